@@ -1,0 +1,11 @@
+namespace DPUruNet
+{
+    public static class DPUruConst
+    {
+
+        /// <summary>
+        /// Equals int.MaxValue, the largest value an int can hold.
+        /// </summary>
+        public const int DPFJ_PROBABILITY_ONE = (int)0X7FFFFFFF;
+    }
+}

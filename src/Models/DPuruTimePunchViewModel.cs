@@ -1,0 +1,8 @@
+using DraveLia.MyProjectName.SevenShift.Dtos;
+
+namespace DraveLia.MyProjectName.Models;
+
+public partial class DPuruTimePunchViewModel : DPuruBaseViewModel
+{
+    
+}

@@ -1,0 +1,103 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Messaging;
+using DraveLia.MyProjectName.FastReport;
+using System.Collections.ObjectModel;
+
+namespace DraveLia.MyProjectName.Models
+{
+    public partial class DateSelectorModel : ObservableObject
+    {
+        [ObservableProperty]
+        private ObservableCollection<int> availableYears;
+
+        [ObservableProperty]
+        private ObservableCollection<AvailableWeekOfYearModel> availableWeeks;
+
+        [ObservableProperty]
+        private ObservableCollection<AvailableDayOfWeekModel> availableDays;
+
+        private int? currentYear;
+        public int? CurrentYear
+        {
+            get => currentYear;
+            // Both lists are cleared even when the year is unchanged, so setting the same year
+            // leaves them empty until another year is chosen.
+            set
+            {
+                AvailableWeeks.Clear();
+                AvailableDays.Clear();
+                if (SetProperty(ref currentYear, value))
+                {
+                    RefreshAvailableWeeks();
+                }
+            }
+        }
+
+        private void RefreshAvailableWeeks()
+        {
+            CurrentWeek = null;
+            AvailableWeeks.Clear();
+
+            // Periods are anchored on a Sunday near January 1 and then moved back one week, so
+            // period 1 starts before the year begins.
+            var firstDayOfYear = new DateTime(CurrentYear ?? DateTime.Now.Year, 1, 1).FirstDayOfWeek(DayOfWeek.Sunday);
+            firstDayOfYear = firstDayOfYear.AddDays(-7);
+
+            // Twenty-six periods of fourteen days cover 364 days; with anchor A, period i runs
+            // from A + 14(i-1) to A + 14(i-1) + 13, so period 2 covers days 14 to 27.
+            for (int i = 1; i <= 26; i++)
+            {
+                var availableWeek = new AvailableWeekOfYearModel(i, firstDayOfYear.AddDays(14 * (i - 1)), firstDayOfYear.AddDays(13 + 14 * (i - 1)));
+                AvailableWeeks.Add(availableWeek);
+            }
+        }
+
+
+        private int GetWeekOfDate(DateTime dateTime)
+        {
+            // Throws if no period contains the date, which can happen for days late in the year
+            // past the last period.
+            return AvailableWeeks.First(x => x.FirstDayOfWeek.Date <= dateTime.Date && x.LastDayOfWeek.Date >= dateTime.Date).Week;
+        }
+
+        [ObservableProperty]
+        private DateTime? currentDay;
+
+        private int? currentWeek;
+        public int? CurrentWeek
+        {
+            get => currentWeek;
+            set
+            {
+                if (SetProperty(ref currentWeek, value))
+                {
+                    AvailableDays.Clear();
+
+                    // Clearing the week leaves the day list empty.
+                    if (value is null) return;
+
+                    var availableWeek = AvailableWeeks.First(x => x.Week == value);
+                    foreach (var day in availableWeek.AvailableDays)
+                    {
+                        AvailableDays.Add(day);
+                    }
+                }
+            }
+        }
+
+        public DateSelectorModel()
+        {
+            // Offers 23 years, from twenty years back through two years ahead.
+            AvailableYears = new ObservableCollection<int>(Enumerable.Range(DateTime.Today.AddYears(-20).Year, 23));
+
+            AvailableWeeks = [];
+            AvailableDays = [];
+
+            // The field is set directly to skip the setter, which would clear the lists and
+            // rebuild them twice; the weeks are then built and today's period is selected.
+            currentYear = DateTime.Now.Year;
+            RefreshAvailableWeeks();
+            CurrentWeek = GetWeekOfDate(DateTime.Now);
+        }
+    }
+}

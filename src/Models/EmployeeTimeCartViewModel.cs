@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.Options;
+using DraveLia.MyProjectName.ObtezaService;
+using DraveLia.MyProjectName.ObtezaService.Dtos;
+using DraveLia.MyProjectName.Models.Core;
+using DraveLia.MyProjectName.Models.TimePunches;
+using DraveLia.MyProjectName.Models.UC;
+using DraveLia.MyProjectName.SevenShift;
+using DraveLia.MyProjectName.SevenShift.Dtos;
+using DraveLia.MyProjectName.Settings;
+using DraveLia.MyProjectName.Views;
+
+namespace DraveLia.MyProjectName.Models;
+
+public partial class EmployeeTimeCartViewModel : ObservableObject
+{
+    private readonly Service7ShiftApp _sevenShiftApp;
+    private readonly Option7Shifts _settings;
+    private readonly QueryToolbarViewModel _queryToolbar;
+    private EmployeeTimeCartWindow? _window;
+    private QueryToolbarViewModel.QueryToolbarArgs _queryToolbarArgs;
+    private readonly IServiceProvider _serviceProvider;
+    private IList<RespRoleDto>? _roles;
+    private IList<DraveLia.MyProjectName.SevenShift.Dtos.Shift>? _shift;
+    private TimePunchesBuilder _timePunchsBuilder;
+
+    public IList<EmployeeExtendDto> Users { get; set; }
+
+    private List<AvailableDayOfWeekModel> AvailableDays = new();
+
+    [ObservableProperty] private List<AvailableDayOfWeekModel> _weeks = new();
+
+    [ObservableProperty]
+    private ObservableCollection<EmployeeTimeCartData> _data = new();
+
+    public EmployeeTimeCartViewModel(QueryToolbarViewModel model,
+        Service7ShiftApp sevenShiftApp, IOptions<Option7Shifts> settings,
+        IServiceProvider serviceProvider)
+    {
+        _serviceProvider = serviceProvider;
+        _sevenShiftApp = sevenShiftApp;
+        _settings = settings.Value;
+        _timePunchsBuilder = new TimePunchesBuilder(serviceProvider);
+        _queryToolbar = model;
+        _queryToolbar.Title = "Employee Time Cart";
+        _queryToolbar.QueryEvent += QueryToolbarQueryEvent;
+    }
+
+    [RelayCommand]
+    public void ToggleWeek(object skip)
+    {
+        // Cleared and refilled in place, so the bound list instance stays the same.
+        _weeks.Clear();
+        // The command parameter is a day offset into the full list; 7 shows the second week,
+        // giving days 7 to 13.
+        _weeks.AddRange(AvailableDays.Skip(int.Parse(skip.ToString()!)).Take(7).ToList());
+
+        Query(_queryToolbarArgs);
+    }
+
+    private async void QueryToolbarQueryEvent(object? sender, QueryToolbarViewModel.QueryToolbarArgs e)
+    {
+        // Clearing the list in place keeps the same instance bound to the view.
+        _weeks.Clear();
+        _weeks.AddRange(e.SelectDate.AvailableDays.Take(7));
+
+        _queryToolbarArgs = e;
+
+        Query(e);
+    }
+
+    private async void Query(QueryToolbarViewModel.QueryToolbarArgs e)
+    {
+        // Nothing is cleared or loaded until both a location and a department are chosen.
+        if (e.Location == null || e.Department == null)
+        {
+            return;
+        }
+
+        // Roles are fetched once and reused for every later query.
+        if (_roles == null)
+        {
+            _roles = (await _sevenShiftApp.GetRolesList(_settings.CompanyId)).Data;
+        }
+
+        Data.Clear();
+
+        // Kept so ToggleWeek can page within the selected range without reading the toolbar again.
+        AvailableDays = e.SelectDate.AvailableDays.ToList();
+
+        for (int i = 0; i < 7; i++)
+        {
+            // Header columns 1 to 7 take the seven visible days, so _weeks must hold at least
+            // seven entries and ShowDialog must have created the window before any query runs.
+            _window.DataGrid.Columns[i + 1].Header = _weeks[i].DisplayValue;
+        }
+
+        // gte and lte are the first and last visible days, so both requests cover the same seven
+        // days.
+        var gte = _weeks.First().Key;
+        var lte = _weeks.Last().Key;
+
+        // Shifts load in parallel with the punches; _shift is only read after Wait, and only when
+        // punches exist.
+        var shiftTask = Task.Run(async () =>
+        {
+            _shift = (await _sevenShiftApp.GetShiftsList(_settings.CompanyId, e.Location!.Id, e.Department.Id, lte: lte, gte: gte)).Data;
+        });
+        
+        var timePunches = await _sevenShiftApp.GetListTimePunchesAsync(
+            _settings.CompanyId,
+            e.Location.Id,
+            e.Department.Id,
+            gte: gte,
+            lte: lte,
+            shifts: true);
+
+        if (timePunches != null && timePunches.Data.Any())
+        {
+            shiftTask.Wait();
+            
+            var tempData = new List<EmployeeTimeCartData>();
+
+            foreach (var userId in timePunches.Data.Select(x => x.UserId).Distinct())
+            {
+                // First throws when a punch belongs to a user missing from Users, which ends this
+                // handler.
+                var user = Users.First(x => x.Id == userId);
+                var datas = timePunches.Data.Where(x => x.UserId == userId);
+
+                var employeeData = new EmployeeTimeCartData()
+                {
+                    User = user,
+                    ShiftInfo = new ShiftInfo()
+                    {
+                        Shifts = _shift.Where(x => x.UserId == userId || x.UserId == 0),
+                        Gte = gte,
+                        Lte = lte
+                    },
+                    Sun = new WeekData()
+                    {
+                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Sunday)
+                    },
+                    Mon = new WeekData()
+                    {
+                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Monday)
+                    },
+                    Tue = new WeekData()
+                    {
+                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Tuesday)
+                    },
+                    Wed = new WeekData()
+                    {
+                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Wednesday)
+                    },
+                    Thu = new WeekData()
+                    {
+                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Thursday)
+                    },
+                    Fri = new WeekData()
+                    {
+                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Friday)
+                    },
+                    Sat = new WeekData()
+                    {
+                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Saturday)
+                    },
+                };
+
+                tempData.Add(employeeData);
+            }
+
+            var users = Users.Where(x => tempData.Any(y => y.User.Id == x.Id)).ToList();
+            var employees = new List<EmployeeViewModel>();
+            
+            foreach (var employeeExtendDto in users)
+            {
+                employees.Add(new EmployeeViewModel(_serviceProvider, employeeExtendDto));
+            }
+
+            // The pay-period totals use the toolbar's year and week together with the configured
+            // location, not the location chosen in the toolbar.
+            var reportPayrollPeriod = await _timePunchsBuilder.GetWeekTimePunchesOfPayrollWeek(_settings.CompanyId,
+                _settings.LocationId, _queryToolbarArgs.SelectDate.CurrentYear.GetValueOrDefault(),
+                _queryToolbarArgs.SelectDate.CurrentWeek.GetValueOrDefault(), employees.AsQueryable());
+
+
+            for (int i = 0; i < tempData.Count; i++)
+            {
+                // Left null when the payroll result has no entry for this employee.
+                tempData[i].ReportPayPeriod =
+                    reportPayrollPeriod.FirstOrDefault(x => x.Employee.Id == tempData[i].User.Id);
+
+                _data.Add(tempData[i]);
+            }
+        }
+
+
+        await Task.CompletedTask;
+    }
+
+    public void ShowDialog()
+    {
+        _window = new EmployeeTimeCartWindow();
+        _window.QueryToolbar.DataContext = _queryToolbar;
+        _window.DataContext = this;
+        _window.ShowDialog();
+    }
+}

@@ -1,0 +1,33 @@
+using CommunityToolkit.Mvvm.Messaging;
+using DraveLia.MyProjectName.Models;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DraveLia.MyProjectName.Views
+{
+    /// <summary>
+    /// WeekServiceChargeAndTipsView.xaml 的交互逻辑
+    /// </summary>
+    public partial class WeekServiceChargeAndTipsView : UserControl, IRecipient<ViewModelMessage>
+    {
+        public WeekServiceChargeAndTipsView()
+        {
+            InitializeComponent();
+
+            // Registration happens once per instance; after Unloaded this view receives no
+            // notices, even if loaded again.
+            WeakReferenceMessenger.Default.Register(this);
+        }
+
+        public void Receive(ViewModelMessage message)
+        {
+            // The action button runs message.Excute; a null snackbar or queue drops the notice.
+            WeekServiceChargeAndTipsViewSnackbar?.MessageQueue?.Enqueue(message.Message, message.Operate, () => { message.Excute(); });
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            WeakReferenceMessenger.Default.Unregister<ViewModelMessage>(this);
+        }
+    }
+}
