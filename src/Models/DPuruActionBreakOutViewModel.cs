@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using DraveLia.MyProjectName.Services;
 
 namespace DraveLia.MyProjectName.Models;
 

@@ -1,10 +1,8 @@
-using DraveLia.MyProjectName.Dtos;
 using DraveLia.MyProjectName.SevenShift.Dtos;
 using Newtonsoft.Json;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
-using DraveLia.MyProjectName.Services;
 
 namespace DraveLia.MyProjectName.Models;
 

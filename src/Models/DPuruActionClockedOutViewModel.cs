@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
-using DraveLia.MyProjectName.Services;
 
 namespace DraveLia.MyProjectName.Models;
 

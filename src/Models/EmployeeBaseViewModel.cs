@@ -8,12 +8,11 @@ using FastReport.Export.Image;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using DraveLia.MyProjectName.ObtezaService;
 using DraveLia.MyProjectName.ObtezaService.Dtos;
-using DraveLia.MyProjectName.ObtezaService.Exceptions;
-using DraveLia.MyProjectName.Extensions.Print.FastReportExtensions;
+using Extensions.Print.FastReportExtensions;
 using DraveLia.MyProjectName.FastReport;
-using DraveLia.MyProjectName.Helpers;
 using DraveLia.MyProjectName.Progress;
 using DraveLia.MyProjectName.Settings;
 using DraveLia.MyProjectName.SevenShift;
@@ -268,7 +267,38 @@ public partial class EmployeeBaseViewModel<T> : ObservableObject where T : class
     #endregion
 
     #region Constructors
+    public EmployeeBaseViewModel(IServiceProvider serviceProvider)
+    {
+        _serviceProvider = serviceProvider;
+        _configuration = serviceProvider.GetService<IConfiguration>();
+        _objectMapper = serviceProvider.GetService<IObjectMapper>();
+        _myProjectNameSettings7Shifts = serviceProvider.GetRequiredService<IOptions<Option7Shifts>>().Value;
+        _fastReportOptions = serviceProvider.GetRequiredService<IOptions<FastReportOptions>>().Value;
+        _sevenShiftApp = serviceProvider.GetRequiredService<Service7ShiftApp>();
+        _obtezaApp = serviceProvider.GetService<ServiceObtezaApp>();
+        _viewModelBuilder = serviceProvider.GetRequiredService<Core.ViewModelBuilder>();
 
+        // Each report shows its dialogs (progress, week picker) on a host of its own.
+        DialogIdentifier = GetType().Name + "_DialogHost";
+        Locations = [];
+        Departments = [];
+        Employees = [];
+        _data = [];
+        filterText = string.Empty;
+
+        // The template is looked up by the name of the rows' type, and saved under the report's
+        // own name when it does not exist yet.
+        ReportTemplet = new FastReportTempletOptions { Source = typeof(T).Name, TempletFileName = $"{GetType().Name}.frx" };
+        LoadReportPrintTempletSettings();
+
+        // Opens on today's pay period; its year is the year the period's last day falls in.
+        DateSelector = new DateSelectorModel();
+        AvailableYears = DateSelector.AvailableYears;
+        AvailableWeeks = new ObservableCollection<int>(Enumerable.Range(1, 26));
+        var reportWeeks = DateTime.Today.ReportWeekOfDate();
+        Year = reportWeeks.Keys.Max().Year;
+        Week = DateTimeExtensions.ReportWeek(reportWeeks, DateTime.Today);
+    }
     #endregion
 
     protected virtual void OnDataChanged(ObservableCollection<T> value)

@@ -111,16 +111,15 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
         // punches exist.
         var shiftTask = Task.Run(async () =>
         {
-            _shift = (await _sevenShiftApp.GetShiftsList(_settings.CompanyId, e.Location!.Id, e.Department.Id, lte: lte, gte: gte)).Data;
+            _shift = (await _sevenShiftApp.GetShiftsList(_settings.CompanyId, e.Location!.Id, e.Department.Id, startLte: lte, startGte: gte)).Data;
         });
         
         var timePunches = await _sevenShiftApp.GetListTimePunchesAsync(
             _settings.CompanyId,
             e.Location.Id,
             e.Department.Id,
-            gte: gte,
-            lte: lte,
-            shifts: true);
+            clockedInGte: gte,
+            clockedInLte: lte);
 
         if (timePunches != null && timePunches.Data.Any())
         {
@@ -189,7 +188,7 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
             // location, not the location chosen in the toolbar.
             var reportPayrollPeriod = await _timePunchsBuilder.GetWeekTimePunchesOfPayrollWeek(_settings.CompanyId,
                 _settings.LocationId, _queryToolbarArgs.SelectDate.CurrentYear.GetValueOrDefault(),
-                _queryToolbarArgs.SelectDate.CurrentWeek.GetValueOrDefault(), employees.AsQueryable());
+                _queryToolbarArgs.SelectDate.CurrentWeek.GetValueOrDefault(), employees.AsQueryable(), null, CancellationToken.None);
 
 
             for (int i = 0; i < tempData.Count; i++)

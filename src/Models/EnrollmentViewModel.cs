@@ -15,7 +15,6 @@ using CommunityToolkit.Mvvm.Input;
 using DPCtlUruNet;
 using DPUruNet;
 using Serilog;
-using Serilog.Core;
 
 namespace DraveLia.MyProjectName.Models;
 

@@ -6,7 +6,6 @@ using DraveLia.MyProjectName.ObtezaService.Dtos;
 using DraveLia.MyProjectName.Models.UC;
 using DraveLia.MyProjectName.SevenShift;
 using DraveLia.MyProjectName.SevenShift.Dtos;
-using DraveLia.MyProjectName.SevenShift.Dtos.Event;
 using DraveLia.MyProjectName.SevenShift.Dtos.Report;
 using DraveLia.MyProjectName.Settings;
 using DraveLia.MyProjectName.Views;

@@ -13,7 +13,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 
-using static DraveLia.MyProjectName.Extensions.Print.FastReportExtensions;
+using Extensions.Print.FastReportExtensions;
 using static DraveLia.MyProjectName.SevenShift.Dtos.Report.RespHoursAndWagesReportDto;
 
 namespace DraveLia.MyProjectName.Models
@@ -100,7 +100,7 @@ namespace DraveLia.MyProjectName.Models
             templetFileName = fastReportTempletOptions.TempletFileName;
         }
 
-        using var report = CreateReport(Data, dataSourceName, templetFileName)
+        using var report = Data.CreateReport(dataSourceName, templetFileName)
           .SetReportParameterValue("ReportDate", $"{From:MM/dd/yyyy}({From:ddd}) - {To:MM/dd/yyyy}({To:ddd})" + $" [#{From.GetIso8601WeekOfYear()} - #{To.GetIso8601WeekOfYear()}]")
           .PrintReportImage(_fastReportOptions.ImageExportFormat, _fastReportOptions.ImageResolution, printKind);
 

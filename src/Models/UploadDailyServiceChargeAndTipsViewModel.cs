@@ -9,7 +9,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using DraveLia.MyProjectName.ObtezaService;
-using DraveLia.MyProjectName.Report;
 using DraveLia.MyProjectName.Settings;
 using Serilog;
 using System.Windows;

@@ -42,4 +42,14 @@ public class Option7Shifts
     public bool AllowFetched7shiftsData { get; set; }
 
     public bool IsRunIdentified { get; set; }
+
+    /// <summary>
+    /// 7shifts API 的地址
+    /// </summary>
+    public string ApiUrl { get; set; } = "https://api.7shifts.com";
+
+    /// <summary>
+    /// 7shifts 网页应用的地址 (报表导出)
+    /// </summary>
+    public string AppUrl { get; set; } = "https://app.7shifts.com";
 }

@@ -45,3 +45,15 @@ public static class OptionJsonHelper
         File.WriteAllText(filePath, content, Encoding.UTF8);
     }
 }
+
+/// <summary>
+/// Wraps an options object under its section name, so that the saved file reads back into the
+/// same options: {"Option7Shifts": {...}}.
+/// </summary>
+public class OptionJsonHelper<T> : Dictionary<string, T>
+{
+    public OptionJsonHelper(T options)
+    {
+        this[typeof(T).Name] = options;
+    }
+}

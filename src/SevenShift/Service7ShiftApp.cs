@@ -1,7 +1,5 @@
-using DraveLia.MyProjectName.Helpers;
 using DraveLia.MyProjectName.SevenShift.Dtos;
 using DraveLia.MyProjectName.SevenShift.Dtos.Report;
-using DraveLia.MyProjectName.SevenShift.Events;
 using DraveLia.MyProjectName.Settings;
 using IdentityModel.Client;
 using Microsoft.Extensions.Configuration;
@@ -60,7 +58,7 @@ namespace DraveLia.MyProjectName.SevenShift
         /// <summary>
         /// 7shifts开放API的请求地址
         /// </summary>
-        const string _baseUrl = "https://api.7shifts.com";
+        string _baseUrl => _settings.ApiUrl;
 
         #endregion 
 
@@ -826,7 +824,7 @@ namespace DraveLia.MyProjectName.SevenShift
         {
             // This request goes to the app host, not _baseUrl, and still carries the same bearer
             // and company headers.
-            var requestUrl = $"https://app.7shifts.com/api/v2/company/{companyId}/worked_hours_and_wages_report?from={from:yyyy-MM-dd}&to={to:yyyy-MM-dd}&location_id={locationId}&layout={layout}&export_type=excel&show_pay={show_pay}&include_tips={include_tips}";
+            var requestUrl = $"{_settings.AppUrl}/api/v2/company/{companyId}/worked_hours_and_wages_report?from={from:yyyy-MM-dd}&to={to:yyyy-MM-dd}&location_id={locationId}&layout={layout}&export_type=excel&show_pay={show_pay}&include_tips={include_tips}";
 
             var requestMessage = await RequestClientAsync(HttpMethod.Get, requestUrl, cancellationToken: default);
 

@@ -102,6 +102,7 @@ public partial class DesktopViewModel : ObservableObject, ISingletonDependency
 
             taskProgresssViewModel.AddTask(GetDepartmentsAsync);
             taskProgresssViewModel.AddTask(GetUsersAsync);
+            taskProgresssViewModel.AddTask(GetUserListAssignments);
             // The kanban step filters Departments by CompanyId and LocationId, so it must run
             // after GetDepartmentsAsync and after LocationId has been chosen.
             taskProgresssViewModel.AddTask(RefreshEmployeesKanbanAsync);

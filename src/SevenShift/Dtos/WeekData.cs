@@ -4,10 +4,7 @@ using System.Data;
 using System.Linq;
 using Obteza.TimeShifts.Organization;
 using DraveLia.MyProjectName.ObtezaService.Dtos;
-using DraveLia.MyProjectName.Models.Schedules;
-using DraveLia.MyProjectName.Models.Shared;
 using DraveLia.MyProjectName.Models.TimePunches;
-using TimeZone = DraveLia.MyProjectName.Models.Shared.TimeZone;
 
 namespace DraveLia.MyProjectName.SevenShift.Dtos
 {

@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace DraveLia.MyProjectName.FastReport
+{
+    /// <summary>
+    /// The report calendar: a year has 26 pay periods of 14 days, the first starting on the first
+    /// day of the week on or before 1 January, less 7 days, as the date selector offers them.
+    /// </summary>
+    public static class DateTimeExtensions
+    {
+        /// <summary>
+        /// Every day of the pay periods of the year that the date belongs to, with its day number,
+        /// week and pay period. A day past the last period of its year that starts the next year's
+        /// first period belongs to the next year.
+        /// </summary>
+        public static Dictionary<DateTime, ReportWeek> ReportWeekOfDate(this DateTime date, DayOfWeek firstDayOfWeek = DayOfWeek.Sunday)
+        {
+            var start = FirstDayOfPayYear(date.Year + 1, firstDayOfWeek);
+            if (date.Date < start) start = FirstDayOfPayYear(date.Year, firstDayOfWeek);
+            return Enumerable.Range(0, 26 * 14).ToDictionary(
+                day => start.AddDays(day),
+                day => new ReportWeek(start.AddDays(day), day + 1, day / 7 + 1, day / 14 + 1));
+        }
+
+        /// <summary>
+        /// The pay period of the date in the given table; 0 where the table does not hold it.
+        /// </summary>
+        public static int ReportWeek(Dictionary<DateTime, ReportWeek> reportWeeks, DateTime date) =>
+            reportWeeks.TryGetValue(date.Date, out var reportWeek) ? reportWeek.DoubleWeekId : 0;
+
+        public static int GetIso8601WeekOfYear(this DateTime date) => ISOWeek.GetWeekOfYear(date);
+
+        /// <summary>The given day of the week on or before the date.</summary>
+        public static DateTime FirstDayOfWeek(this DateTime date, DayOfWeek firstDayOfWeek) =>
+            date.Date.AddDays(-(((int)date.DayOfWeek - (int)firstDayOfWeek + 7) % 7));
+
+        private static DateTime FirstDayOfPayYear(int year, DayOfWeek firstDayOfWeek) =>
+            new DateTime(year, 1, 1).FirstDayOfWeek(firstDayOfWeek).AddDays(-7);
+    }
+}

@@ -1,0 +1,19 @@
+using CommunityToolkit.Mvvm.Messaging;
+using DraveLia.MyProjectName.Models;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DraveLia.MyProjectName.Views
+{
+    /// <summary>
+    /// SickHoursYearBalanceView.xaml 的交互逻辑
+    /// </summary>
+    public partial class SickHoursYearBalanceView : UserControl
+    {
+        public SickHoursYearBalanceView()
+        {
+            // Builds the element tree from the XAML; no messenger registration here.
+            InitializeComponent();
+        }
+    }
+}
