@@ -1,0 +1,98 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using DraveLia.MyProjectName.FastReport;
+using DraveLia.MyProjectName.Localization;
+using DraveLia.MyProjectName.Models.Core;
+using DraveLia.MyProjectName.Models.Desktop;
+using DraveLia.MyProjectName.Models.UC;
+using DraveLia.MyProjectName.ObtezaService;
+using DraveLia.MyProjectName.Settings;
+using DraveLia.MyProjectName.SevenShift;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Volo.Abp.AutoMapper;
+using Volo.Abp.Localization;
+using Volo.Abp.Modularity;
+using Volo.Abp.VirtualFileSystem;
+using Xunit;
+
+namespace DraveLia.MyProjectName.Tests;
+
+/// <summary>
+/// Starts the server stand-in (stubs/ServerStub, copied beside the tests) on a free loopback port,
+/// with its own seed data, and builds the program's services against it.
+/// </summary>
+public sealed class ServerFixture : IDisposable
+{
+    private readonly Process _server;
+
+    public ServerFixture()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Url = $"http://127.0.0.1:{port}";
+        _server = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "ServerStub.dll")}\" --urls {Url}")
+        {
+            RedirectStandardOutput = true,
+            UseShellExecute = false
+        })!;
+        string line;
+        while ((line = _server.StandardOutput.ReadLine()) != null && !line.Contains("Now listening")) { }
+        Assert.NotNull(line);
+        _ = _server.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+    }
+
+    public string Url { get; }
+
+    /// <summary>
+    /// The services as MyProjectNameModule registers them: the settings files merged over the
+    /// host configuration and bound by section, pointed at the stand-in; the object mapper from the
+    /// module's profile; the localized texts.
+    /// </summary>
+    public ServiceProvider CreateServices()
+    {
+        var services = new ServiceCollection();
+        services.AddSingleton<IConfiguration>(new ConfigurationBuilder().Build());
+        var context = new ServiceConfigurationContext(services);
+        new MyProjectNameModule().ConfigureOptionsFiles(context);
+        var configuration = services.GetConfiguration();
+        services.AddOptions();
+        services.AddSingleton(configuration);
+        services.Configure<Option7Shifts>(options => configuration.Bind("Option7Shifts", options));
+        services.Configure<OptionObteza>(options => configuration.Bind("OptionObteza", options));
+        services.Configure<FastReportOptions>(options => configuration.Bind("FastReportOptions", options));
+        services.PostConfigure<Option7Shifts>(options =>
+        {
+            options.ApiUrl = options.AppUrl = Url;
+            options.WebServiceOptions.Url = Url + "/oauth2/token";
+        });
+        services.PostConfigure<OptionObteza>(options => options.Url = Url);
+        services.AddAutoMapperObjectMapper<MyProjectNameModule>();
+        services.Configure<AbpAutoMapperOptions>(options => options.AddMaps<MyProjectNameModule>(validate: false));
+        services.Configure<AbpVirtualFileSystemOptions>(options => options.FileSets.AddEmbedded<MyProjectNameModule>());
+        services.Configure<AbpLocalizationOptions>(options =>
+            options.Resources.Add<MyProjectNameResource>("en").AddVirtualJson("/Localization/MyProjectName"));
+        new AbpLocalizationModule().ConfigureServices(context);
+        services.AddSingleton<Service7ShiftApp>();
+        services.AddSingleton<ServiceObtezaApp>();
+        services.AddTransient<ViewModelBuilder>();
+        services.AddSingleton<DesktopViewModel>();
+        services.AddTransient<QueryToolbarViewModel>();
+        return services.BuildServiceProvider();
+    }
+
+    public void Dispose()
+    {
+        _server.Kill(entireProcessTree: true);
+        _server.Dispose();
+    }
+}
+
+[CollectionDefinition(Name)]
+public class ServerCollection : ICollectionFixture<ServerFixture>
+{
+    public const string Name = "server";
+}
