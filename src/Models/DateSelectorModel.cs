@@ -55,8 +55,8 @@ namespace DraveLia.MyProjectName.Models
 
         private int GetWeekOfDate(DateTime dateTime)
         {
-            // Throws if no period contains the date, which can happen for days late in the year
-            // past the last period.
+            // Throws if no period of CurrentYear contains the date; the constructor picks the year
+            // whose periods hold today.
             return AvailableWeeks.First(x => x.FirstDayOfWeek.Date <= dateTime.Date && x.LastDayOfWeek.Date >= dateTime.Date).Week;
         }
 
@@ -94,8 +94,10 @@ namespace DraveLia.MyProjectName.Models
             AvailableDays = [];
 
             // The field is set directly to skip the setter, which would clear the lists and
-            // rebuild them twice; the weeks are then built and today's period is selected.
-            currentYear = DateTime.Now.Year;
+            // rebuild them twice; the weeks are then built and today's period is selected. The
+            // year is found as the reports find it: a day past the year's last period (from 20
+            // December in 2026) lies in period 1 of the next year, the year its last day falls in.
+            currentYear = DateTime.Today.ReportWeekOfDate().Keys.Max().Year;
             RefreshAvailableWeeks();
             CurrentWeek = GetWeekOfDate(DateTime.Now);
         }

@@ -333,7 +333,7 @@ namespace DraveLia.MyProjectName.Models
                                     outTime = outTime.ToUniversalTime();
                                     outString = $"{outTime:yyyy-MM-ddTHH:mm:ss.fffZ}";
                                 }
-                                var b = new { item.Paid, inString, outString };
+                                var b = new { paid = item.Paid, @in = inString, @out = outString };
                                 list.Add(b);
                             }
                             // Clock-in and clock-out share the same Date, so both times fall on
@@ -344,17 +344,16 @@ namespace DraveLia.MyProjectName.Models
                             clockOutTime = clockOutTime.ToUniversalTime();
                             var json = JsonConvert.SerializeObject(new
                             {
-                                viewModel.LocationId,
-                                viewModel.DepartmentId,
-                                viewModel.RoleId,
-                                viewModel.EmployeeId,
+                                location_id = viewModel.LocationId,
+                                department_id = viewModel.DepartmentId,
+                                role_id = viewModel.RoleId,
+                                user_id = viewModel.EmployeeId,
                                 clocked_in = $"{clockInTime:yyyy-MM-ddTHH:mm:ss.fffZ}",
                                 clocked_out = $"{clockOutTime:yyyy-MM-ddTHH:mm:ss.fffZ}",
                                 breaks = list
                             });
-                            // The JSON uses the property names as they are for the ids and
-                            // snake_case for the times. CompanyId travels separately, as the first
-                            // argument.
+                            // The JSON uses the endpoint's snake_case names, breaks as {paid, in,
+                            // out}. CompanyId travels separately, as the first argument.
                             await _sevenShiftApp.CreateTimePunch(viewModel.CompanyId, json);
                             // The list is reloaded from the service after the write, not patched
                             // locally.
@@ -493,7 +492,7 @@ namespace DraveLia.MyProjectName.Models
                                     outTime = outTime.ToUniversalTime();
                                     outString = $"{outTime:yyyy-MM-ddTHH:mm:ss.fffZ}";
                                 }
-                                var b = new { item.Paid, inString, outString };
+                                var b = new { paid = item.Paid, @in = inString, @out = outString };
                                 list.Add(b);
                             }
                             var clockInTime = viewModel.Date.ToDateTime(viewModel.ClockInTime);
@@ -504,8 +503,8 @@ namespace DraveLia.MyProjectName.Models
                             // department, role, times and breaks are sent.
                             var json = JsonConvert.SerializeObject(new
                             {
-                                viewModel.DepartmentId,
-                                viewModel.RoleId,
+                                department_id = viewModel.DepartmentId,
+                                role_id = viewModel.RoleId,
                                 clocked_in = $"{clockInTime:yyyy-MM-ddTHH:mm:ss.fffZ}",
                                 clocked_out = $"{clockOutTime:yyyy-MM-ddTHH:mm:ss.fffZ}",
                                 breaks = list

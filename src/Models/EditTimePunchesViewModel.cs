@@ -46,10 +46,10 @@ public partial class EditTimePunchesViewModel : ObservableObject
         // 选择了部门, location or department null表示还没有选择
         if (e.Location == null || e.Department == null) return;
 
-        // AvailableDays is assumed to be non-empty and in date order; its first and last keys
-        // bound the whole fetch, and First() throws on an empty set.
+        // AvailableDays is assumed to be non-empty and in date order; its first key and the
+        // midnight ending its last day bound the whole fetch, and First() throws on an empty set.
         var start = e.SelectDate.AvailableDays.First().Key;
-        var end = e.SelectDate.AvailableDays.Last().Key;
+        var end = e.SelectDate.AvailableDays.Last().Key.AddDays(1);
 
         // A user id of 0 stands for no employee selected, so the same value is passed to the punch
         // query and kept in UserId.

@@ -102,8 +102,8 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
             _window.DataGrid.Columns[i + 1].Header = _weeks[i].DisplayValue;
         }
 
-        // gte and lte are the first and last visible days, so both requests cover the same seven
-        // days.
+        // gte and lte are the first and last visible days; both requests run to the midnight
+        // ending lte, so they cover the same seven whole days.
         var gte = _weeks.First().Key;
         var lte = _weeks.Last().Key;
 
@@ -111,7 +111,7 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
         // punches exist.
         var shiftTask = Task.Run(async () =>
         {
-            _shift = (await _sevenShiftApp.GetShiftsList(_settings.CompanyId, e.Location!.Id, e.Department.Id, startLte: lte, startGte: gte)).Data;
+            _shift = (await _sevenShiftApp.GetShiftsList(_settings.CompanyId, e.Location!.Id, e.Department.Id, startLte: lte.AddDays(1), startGte: gte)).Data;
         });
         
         var timePunches = await _sevenShiftApp.GetListTimePunchesAsync(
@@ -119,7 +119,7 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
             e.Location.Id,
             e.Department.Id,
             clockedInGte: gte,
-            clockedInLte: lte);
+            clockedInLte: lte.AddDays(1));
 
         if (timePunches != null && timePunches.Data.Any())
         {

@@ -24,7 +24,7 @@ namespace DraveLia.MyProjectName.Models
         private readonly IServiceProvider _serviceProvider;
         private readonly ServiceObtezaApp? _obtezaApp;
         private EmployeeExtendDto _employeeExtendDto = default!;
-        private EnrollmentWindow? _view = null!;
+        private EnrollmentWindow? _view;
 
         /// <summary>
         /// Keys are finger positions. Values are Base64-encoded XML templates. Replaced entirely on
@@ -331,7 +331,8 @@ namespace DraveLia.MyProjectName.Models
             // the local date and time part of the parsed offset is returned, so any offset in the
             // text is dropped.
             get { return DateTimeOffset.TryParse(_employeeExtendDto.BirthDate, out var dto) ? dto.DateTime : (DateTime?)null; }
-            set { SetProperty(_employeeExtendDto.BirthDate, string.Create(CultureInfo.InvariantCulture, $"{value:ViewModelConst.TimePunchFormat}"), _employeeExtendDto, (u, n) => u.BirthDate = n); }
+            // Stored in the punch format, e.g. "04/12/95 00:00:00"; no date is stored as empty text.
+            set { SetProperty(_employeeExtendDto.BirthDate, value?.ToString(ViewModelConst.TimePunchFormat, CultureInfo.InvariantCulture) ?? string.Empty, _employeeExtendDto, (u, n) => u.BirthDate = n); }
         }
 
         public string Language
@@ -416,7 +417,8 @@ namespace DraveLia.MyProjectName.Models
             // An unparsable or empty stored string reads back as null rather than throwing. Only
             // the local date and time part of the parsed offset is returned.
             get { return DateTimeOffset.TryParse(_employeeExtendDto.HireDate, out var dto) ? dto.DateTime : (DateTime?)null; }
-            set { SetProperty(_employeeExtendDto.HireDate, string.Create(CultureInfo.InvariantCulture, $"{value:ViewModelConst.TimePunchFormat}"), _employeeExtendDto, (u, n) => u.HireDate = n); }
+            // Stored in the punch format, e.g. "04/12/95 00:00:00"; no date is stored as empty text.
+            set { SetProperty(_employeeExtendDto.HireDate, value?.ToString(ViewModelConst.TimePunchFormat, CultureInfo.InvariantCulture) ?? string.Empty, _employeeExtendDto, (u, n) => u.HireDate = n); }
         }
         public string ChineseName
         {

@@ -653,6 +653,9 @@ namespace DraveLia.MyProjectName.Models
                         break;
                     }
                 }
+                // A note made only for printing has never been laid out, and would print blank.
+                view.Measure(new Size(dialog.PrintableAreaWidth, double.PositiveInfinity));
+                view.Arrange(new Rect(view.DesiredSize));
                 dialog.PrintVisual(view, "Clocked Note");
             }
             return Task.CompletedTask;

@@ -741,14 +741,15 @@ namespace DraveLia.MyProjectName.SevenShift
 
             var dateTimeString = breaksIn.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
-            // The breaks array holds one entry with paid and "out". @out is needed because out is
-            // a C# keyword, and the JSON key is written as "out".
+            // The breaks array holds one entry with paid and "in", so the break begun is left open
+            // (no "out") for the next scan to end. @in is needed because in is a C# keyword, and
+            // the JSON key is written as "in".
             var json = JsonConvert.SerializeObject(new
             {
                 breaks = new[] {
                     new {
                         paid = paid,
-                        @out = dateTimeString
+                        @in = dateTimeString
                     }
                 }
             });

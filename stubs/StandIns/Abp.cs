@@ -54,8 +54,23 @@ namespace Volo.Abp.AutoMapper
     {
         private readonly IMapper _mapper;
 
+        /// <summary>The profiles of the assemblies; a type that cannot load (WPF on a runtime without it) is passed over.</summary>
         public AutoMapperObjectMapper(IOptions<AbpAutoMapperOptions> options) =>
-            _mapper = new MapperConfiguration(cfg => cfg.AddMaps(options.Value.Assemblies)).CreateMapper();
+            _mapper = new MapperConfiguration(cfg => cfg.AddProfiles(options.Value.Assemblies.SelectMany(LoadableTypes)
+                .Where(t => typeof(Profile).IsAssignableFrom(t) && !t.IsAbstract)
+                .Select(t => (Profile)Activator.CreateInstance(t)!))).CreateMapper();
+
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.OfType<Type>();
+            }
+        }
 
         public TDestination Map<TSource, TDestination>(TSource source) => _mapper.Map<TSource, TDestination>(source);
     }

@@ -128,6 +128,11 @@ namespace DraveLia.MyProjectName.Models.Core
             var firstDateOfWeeik = findTheWeek.Min(x => x.Value.Date);
             var lastDateOfWeek = findTheWeek.Max(x => x.Value.Date);
             var dailyShiftsList = await GetEmployeeDailyTimePunches(companyId, locationId, firstDateOfWeeik, lastDateOfWeek, progress, cancellationToken);
+            // A day's pool is shared by the points of all the listed staff who worked that day,
+            // each counted as the sheet's daily row counts them (the day's hours and tip point).
+            var staff = employees.ToDictionary(x => x.Id, x => x.EmployeeExtendDto);
+            var dailyTotalPts = dailyShiftsList.Where(x => staff.ContainsKey(x.EmployeeId)).GroupBy(x => x.Date.Date)
+                .ToDictionary(g => g.Key, g => g.Sum(x => new ReportDailyViewModel(staff[x.EmployeeId], x, x.Date).Pts));
 
             // The second week starts the day after the first week's seventh day. Both are fixed
             // seven-day windows counted from the earliest matching date, independent of the latest
@@ -146,7 +151,7 @@ namespace DraveLia.MyProjectName.Models.Core
                     week,
                     weekStart, weekEnd,
                     weekStart2, weekEnd2,
-                    dailyServiceChargeAndTipsList,
+                    dailyServiceChargeAndTipsList, dailyTotalPts,
                     progress, cancellationToken);
                 // Page numbers follow the order of employees, from "Page 1 of N" to "Page N of N".
                 model.PageNo = $"Page {rst.Count + 1} of {employees.Count()}";

@@ -168,9 +168,9 @@ public class PayrollWorksheetReportModel : EmployeeBaseViewModel<SheetItem>
         foreach (var employee in Employees)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            // A DepartmentId of 0 means no department filter. A punch user with no matching entry
-            // in Employees never reaches Data.
-            foreach (var dailyRecord in dailyTimePunchs.Where(x => x.CompanyId == employee.CompanyId && x.UserId == employee.Id && (x.DepartmentId == DepartmentId || DepartmentId == 0)))
+            // No department picked (null, or 0) means no department filter. A punch user with no
+            // matching entry in Employees never reaches Data.
+            foreach (var dailyRecord in dailyTimePunchs.Where(x => x.CompanyId == employee.CompanyId && x.UserId == employee.Id && (x.DepartmentId == DepartmentId || DepartmentId is null or 0)))
             {
                 cancellationToken.ThrowIfCancellationRequested();
 

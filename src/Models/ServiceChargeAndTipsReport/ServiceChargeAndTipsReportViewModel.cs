@@ -152,10 +152,12 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
         Data.Clear();
 
         //备用金
-        decimal lunchServiceCharge = dtos.Where(x => x.Shifts == 0).Sum(x => x.ServiceFee);
-        decimal lunchTips = dtos.Where(x => x.Shifts == 0).Sum(x => x.Tip);
-        decimal dinnerServiceCharge = dtos.Where(x => x.Shifts == 1).Sum(x => x.ServiceFee);
-        decimal dinnerTips = dtos.Where(x => x.Shifts == 1).Sum(x => x.Tip);
+        // Shifts are stored as (int)WorkShifts: 1 is lunch and 2 is dinner; breakfast (0) has no
+        // pool in this report.
+        decimal lunchServiceCharge = dtos.Where(x => x.Shifts == (int)WorkShifts.LunchShift).Sum(x => x.ServiceFee);
+        decimal lunchTips = dtos.Where(x => x.Shifts == (int)WorkShifts.LunchShift).Sum(x => x.Tip);
+        decimal dinnerServiceCharge = dtos.Where(x => x.Shifts == (int)WorkShifts.DinnerShift).Sum(x => x.ServiceFee);
+        decimal dinnerTips = dtos.Where(x => x.Shifts == (int)WorkShifts.DinnerShift).Sum(x => x.Tip);
 
         // Setting these properties raises change notifications for Reserve and Surplus. Surplus is
         // raised again at the end, once the shares exist.

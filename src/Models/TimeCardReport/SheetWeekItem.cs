@@ -46,10 +46,9 @@ namespace DraveLia.MyProjectName.Models.TimeCardReport
         public decimal TotalOt20 => this.Dailys.Sum(x => x.Ot20);
 
         /// <summary>
-        /// Paid on TotalHours, not TotalRegular, so overtime hours are paid once here at base rate
-        /// and again below at 1.5x or 2x.
+        /// Paid on TotalRegular, so overtime hours are paid only below, at 1.5x or 2x.
         /// </summary>
-        public decimal TotalRegularAmount => this.WorkPrice * this.TotalHours;
+        public decimal TotalRegularAmount => this.WorkPrice * this.TotalRegular;
 
         public decimal TotalOt15Amount => this.WorkPrice * this.TotalOt15 * 1.5M;
 
@@ -57,9 +56,9 @@ namespace DraveLia.MyProjectName.Models.TimeCardReport
 
         /// <summary>
         /// Same sum as the three amount properties; change all four together. Example: rate 10, 45
-        /// hours with 5 at 1.5x gives 450 + 75 = 525.
+        /// hours with 5 at 1.5x gives 400 + 75 = 475.
         /// </summary>
-        public decimal TotalAmount => (this.WorkPrice * this.TotalHours) + (this.WorkPrice * this.TotalOt15 * 1.5M) + (this.WorkPrice * this.TotalOt20 * 2M);
+        public decimal TotalAmount => (this.WorkPrice * this.TotalRegular) + (this.WorkPrice * this.TotalOt15 * 1.5M) + (this.WorkPrice * this.TotalOt20 * 2M);
 
     }
 }

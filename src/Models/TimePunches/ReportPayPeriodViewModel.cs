@@ -38,17 +38,17 @@ namespace DraveLia.MyProjectName.Models.TimePunches
         /// period totals. Weeks is appended to and never cleared, so the totals cover every week
         /// added since construction.
         /// </summary>
-        public void Build(IList<EmployeeDailyShiftsTimePunchs> dailyTimePunches, int week, DateTime firstDateOfWeek1, DateTime lastDateOfWeek1, DateTime firstDateOfWeek2, DateTime lastDateOfWeek2, List<DailyServiceChargeAndTipsDto> dailyServiceChargeAndTipsList, IProgress<string> progress, System.Threading.CancellationToken cancellationToken)
+        public void Build(IList<EmployeeDailyShiftsTimePunchs> dailyTimePunches, int week, DateTime firstDateOfWeek1, DateTime lastDateOfWeek1, DateTime firstDateOfWeek2, DateTime lastDateOfWeek2, List<DailyServiceChargeAndTipsDto> dailyServiceChargeAndTipsList, IReadOnlyDictionary<DateTime, decimal> dailyTotalPts, IProgress<string> progress, System.Threading.CancellationToken cancellationToken)
         {
             // The 1 and 2 mark which half of the pay period the week is. The same punch list is
             // passed to both weeks, with each week's own date range.
             var weekViewModel1 = new ReportWeekViewModel(Employee, dailyTimePunches, week, 1, firstDateOfWeek1, lastDateOfWeek1);
             // Service charge and tips are attached to each week before the sums below read
-            // TotalServiceCharge and TotalTips.
-            weekViewModel1.SetServiceChargeAndTips(dailyServiceChargeAndTipsList, progress, cancellationToken);
+            // TotalServiceCharge and TotalTips; dailyTotalPts holds each day's points of all staff.
+            weekViewModel1.SetServiceChargeAndTips(dailyServiceChargeAndTipsList, dailyTotalPts, progress, cancellationToken);
             Weeks.Add(weekViewModel1);
             var weekViewModel2 = new ReportWeekViewModel(Employee, dailyTimePunches, week, 2, firstDateOfWeek2, lastDateOfWeek2);
-            weekViewModel2.SetServiceChargeAndTips(dailyServiceChargeAndTipsList, progress, cancellationToken);
+            weekViewModel2.SetServiceChargeAndTips(dailyServiceChargeAndTipsList, dailyTotalPts, progress, cancellationToken);
             Weeks.Add(weekViewModel2);
             // The pay period and the week both take the same number.
             PayPeriod = week;

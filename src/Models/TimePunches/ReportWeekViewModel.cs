@@ -115,17 +115,16 @@ namespace DraveLia.MyProjectName.Models.TimePunches
 
         public decimal TotalTips => BreakfastTips + LunchTips + DinnerTips;
 
-        public void SetServiceChargeAndTips(List<DailyServiceChargeAndTipsDto> dailyServiceChargeAndTips, IProgress<string> progress, CancellationToken cancellationToken)
+        public void SetServiceChargeAndTips(List<DailyServiceChargeAndTipsDto> dailyServiceChargeAndTips, IReadOnlyDictionary<DateTime, decimal> dailyTotalPts, IProgress<string> progress, CancellationToken cancellationToken)
         {
-            // The week's total Pts is taken before any day is updated, so every day is passed the
-            // same week-wide total.
-            var sumShiftPts = Dailys.Sum(x => x.Pts);
             foreach (var dailyReport in Dailys)
             {
                 // Cancellation is checked before each day. If it fires partway, the earlier days
                 // are already updated and the week totals below are not recomputed.
                 cancellationToken.ThrowIfCancellationRequested();
-                dailyReport.SetServiceChargeAndTips(dailyServiceChargeAndTips, sumShiftPts, progress, cancellationToken);
+                // Each day's pool is shared by that day's points of all the staff who worked it; a
+                // day missing from dailyTotalPts shares nothing.
+                dailyReport.SetServiceChargeAndTips(dailyServiceChargeAndTips, dailyTotalPts.GetValueOrDefault(dailyReport.Date.Date), progress, cancellationToken);
             }
 
             // These must run after the loop, because they read the per-shift values each day has

@@ -1,0 +1,165 @@
+using System.Text;
+using System.Xml.Linq;
+using DPUruNet;
+using DraveLia.MyProjectName.Models;
+using DraveLia.MyProjectName.Models.Core;
+using DraveLia.MyProjectName.ObtezaService;
+using DraveLia.MyProjectName.Settings;
+using DraveLia.MyProjectName.SevenShift;
+using DraveLia.MyProjectName.SevenShift.Dtos;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+using Obteza.TimeShifts.Organization.Dtos;
+using Volo.Abp;
+using Xunit;
+
+namespace DraveLia.MyProjectName.Tests;
+
+/// <summary>
+/// The fingerprint kiosk (jobs 1, 3, 4, 6): its data loaded from 7shifts into Obteza, the fingerprints
+/// it identifies with, the clock actions it sends, and its saved location. IdentificationViewModel
+/// itself names WindowsFormsHost in its constructor, so these go through the classes it calls.
+/// </summary>
+[Collection(ServerCollection.Name)]
+public class KioskTests(ServerFixture server)
+{
+    private const long Company = 1233;
+
+    /// <summary>Job 1: locations, departments and employees are read from 7shifts and stored on Obteza.</summary>
+    [Fact]
+    public async Task TheKiosksDataIsReadFrom7shiftsAndStoredOnObteza()
+    {
+        using var services = server.CreateServices();
+        var builder = services.GetRequiredService<ViewModelBuilder>();
+        var obteza = services.GetRequiredService<ServiceObtezaApp>();
+
+        var locations = await builder.GetAndUpdateLocationsAsync(Company, default);
+        var departments = await builder.GetAndUpdateDepartmentsAsync(Company, default);
+        var employees = await builder.GetAndUpdateEmployeesAsync(Company, default);
+
+        Assert.Equal([5538L], locations.Select(x => x.Id));
+        Assert.Equal([2612L, 2613L], departments.Select(x => x.Id).Order());
+        Assert.Equal([291719L, 291720L, 291721L, 291722L, 291723L], employees.Select(x => x.Id).Order());
+        Assert.Contains(await obteza.FindLocationByAsync(Company), x => x.Id == 5538 && x.Name == "Obteza Bistro Downtown");
+        var storedDepartments = await obteza.FindDepartmentByAsync(Company);
+        Assert.Contains(storedDepartments, x => x.Id == 2612 && x.LocationId == 5538 && x.Name == "Front of House");
+        Assert.Contains(storedDepartments, x => x.Id == 2613 && x.LocationId == 5538 && x.Name == "Back of House");
+        Assert.Contains(await obteza.FindEmployeeByAsync(Company), x => x.Id == 291722 && x.FirstName == "Dana" && x.LastName == "Kim" && x.PunchId == "1004");
+    }
+
+    /// <summary>Job 3: enrolled fingerprints come back from Obteza and decode into the templates the kiosk identifies with.</summary>
+    [Fact]
+    public async Task EnrolledFingerprintsDecodeIntoTheKiosksTemplates()
+    {
+        using var services = server.CreateServices();
+        var obteza = services.GetRequiredService<ServiceObtezaApp>();
+        var enrolled = new Dictionary<int, byte[]> { [2] = Guid.NewGuid().ToByteArray(), [7] = Guid.NewGuid().ToByteArray() };
+        // Uploaded as EmployeeViewModel.CompleteEnrollmentAsync does: Base64 of the template's UTF-8 XML.
+        foreach (var (finger, bytes) in enrolled)
+            await obteza.CreateEmployeeFingerPrintAsync(new EmployeeFingerPrintExtendDto
+            {
+                CompanyId = Company, EmployeeId = 291721, FingerPosition = finger,
+                FingerPrint = Convert.ToBase64String(Encoding.UTF8.GetBytes(Fmd.SerializeXml(Template(bytes))))
+            });
+
+        // Read as StartIdentificationAsync does; an entry that does not decode stops the kiosk.
+        var fmds = new Dictionary<EmployeeFingerPrintExtendDto, Fmd>();
+        foreach (var item in await obteza.GetAllFingerPrints(Company))
+            fmds.Add(item, Fmd.DeserializeXml(Encoding.UTF8.GetString(Convert.FromBase64String(item.FingerPrint))));
+
+        foreach (var (finger, bytes) in enrolled)
+            Assert.Equal(bytes, Assert.Single(fmds, x => x.Key.EmployeeId == 291721 && x.Key.FingerPosition == finger).Value.Bytes);
+    }
+
+    /// <summary>
+    /// Job 4: clock in, begin a break, end it and clock out, each through the action the kiosk
+    /// builds, each seen on the punch on the server.
+    /// </summary>
+    [Fact]
+    public async Task ClockInBreakAndClockOutAreSeenOnThePunch()
+    {
+        using var services = server.CreateServices();
+        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
+        const long user = 291722; // Dana Kim, Dishwasher in Back of House
+        var assignments = await sevenShifts.GetUserListAssignments(Company, user);
+        var role = Assert.Single(assignments.Data.Roles);
+        // The day's punches of the role, as DoClockedAction asks for them.
+        async Task<List<RespTimePunchDto>> Punches() => (await sevenShifts.GetListTimePunchesAsync(
+            role.CompanyId, role.LocationId, role.DepartmentId, role.Id, user, DateTime.Now, true, 200, "clocked_in.desc")).Data;
+        var before = (await Punches()).Select(x => x.Id).ToList();
+
+        // BuildClockedIns: one clock-in per role.
+        await new DPuruActionClockedInViewModel(services)
+        {
+            CompanyId = role.CompanyId, LocationId = role.LocationId, DepartmentId = role.DepartmentId, RoleId = role.Id, EmployeeId = user
+        }.ExecuteAsync();
+        var punch = Assert.Single(await Punches(), x => !before.Contains(x.Id));
+        Assert.Equal((5538L, 2613L, 40564L), (punch.LocationId, punch.DepartmentId, punch.RoleId));
+        Assert.Null(punch.ClockedOut);
+
+        // BuildBreakIn: the open punch goes on a break; an open break has its In and no Out.
+        await new DPuruActionBreakInViewModel(services, punch, role, assignments).ExecuteAsync();
+        punch = Assert.Single(await Punches(), x => x.Id == punch.Id);
+        var openBreak = Assert.Single(punch.Breaks);
+        Assert.False(string.IsNullOrEmpty(openBreak.In));
+        Assert.Null(openBreak.Out);
+
+        // ExecuteBreakOut: the open break is ended.
+        await new DPuruActionBreakOutViewModel(services, punch, role, assignments).ExecuteAsync();
+        punch = Assert.Single(await Punches(), x => x.Id == punch.Id);
+        Assert.NotNull(Assert.Single(punch.Breaks).Out);
+
+        // BuildClockedOut: the punch is closed and keeps its break.
+        await new DPuruActionClockedOutViewModel(services, punch, role, assignments).ExecuteAsync();
+        punch = Assert.Single(await Punches(), x => x.Id == punch.Id);
+        Assert.NotNull(punch.ClockedOut);
+        Assert.Equal(openBreak.In, Assert.Single(punch.Breaks).In);
+    }
+
+    /// <summary>Job 6: the kiosk's location is written to Option7Shifts.json and read back at the next start.</summary>
+    [Fact]
+    public void TheKiosksLocationIsReadBackAtTheNextStart()
+    {
+        var path = Path.Combine(AppContext.BaseDirectory, "Option7Shifts.json");
+        var original = File.ReadAllBytes(path);
+        try
+        {
+            using (var services = server.CreateServices())
+            {
+                // What the LocationId setter does with the kiosk's options.
+                var options = services.GetRequiredService<IOptions<Option7Shifts>>().Value;
+                options.LocationId = 7777;
+                OptionJsonHelper.SaveFile(new OptionJsonHelper<Option7Shifts>(options), path);
+            }
+
+            using var next = server.CreateServices();
+            var readBack = next.GetRequiredService<IOptions<Option7Shifts>>().Value;
+            Assert.Equal(7777, readBack.LocationId);
+            Assert.Equal(1233, readBack.CompanyId);
+            Assert.Equal("stub-7shifts-secret", readBack.WebServiceOptions.AppKey);
+        }
+        finally
+        {
+            File.WriteAllBytes(path, original);
+        }
+    }
+
+    /// <summary>Jobs 1 and 4 rest on both logins: a refused 7shifts token or Obteza login makes the call throw.</summary>
+    [Fact]
+    public async Task ARefusedLoginThrows()
+    {
+        using (var services = server.CreateServices())
+        {
+            services.GetRequiredService<IOptions<Option7Shifts>>().Value.WebServiceOptions.AppKey = "wrong-secret";
+            await Assert.ThrowsAsync<BusinessException>(() => services.GetRequiredService<ViewModelBuilder>().GetAndUpdateLocationsAsync(Company, default));
+        }
+        using (var services = server.CreateServices())
+        {
+            services.GetRequiredService<IOptions<OptionObteza>>().Value.UserPassword = "wrong-password";
+            await Assert.ThrowsAsync<BusinessException>(() => services.GetRequiredService<ViewModelBuilder>().GetAndUpdateLocationsAsync(Company, default));
+        }
+    }
+
+    /// <summary>A template as the reader would make it (the device stand-in keeps the bytes in its XML).</summary>
+    private static Fmd Template(byte[] bytes) => Fmd.DeserializeXml(new XElement("Fmd", Convert.ToBase64String(bytes)).ToString());
+}
