@@ -53,6 +53,26 @@ public class PunchListTests(ServerFixture server)
         Assert.All(rows, x => Assert.Equal(FrontOfHouse, x.TimePunches.DepartmentId));
     }
 
+    /// <summary>Job 25: the time card grid asks for its week's shifts and punches to the end of its last day.</summary>
+    [Fact]
+    public async Task TheTimeCardWeekHoldsItsLastDaysPunchesAndTheWeeksShifts()
+    {
+        using var services = server.CreateServices();
+        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
+        // Saturday 23 November 2024 ends the second week of pay period 24 of 2024.
+        var id = await PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2024, 11, 23, 11, 0, 0), new DateTime(2024, 11, 23, 15, 0, 0));
+        var week2 = Period(2024, 24).Skip(7).ToList();
+        var thisWeek = DateTime.Today.FirstDayOfWeek(DayOfWeek.Sunday);
+
+        // EmployeeTimeCartViewModel.QueryToolbarQueryEvent's two requests for the seven days shown.
+        var punches = await sevenShifts.GetListTimePunchesAsync(Company, Location, BackOfHouse, clockedInGte: week2.First().Key, clockedInLte: week2.Last().Key.AddDays(1));
+        var shifts = (await sevenShifts.GetShiftsList(Company, Location, BackOfHouse, startLte: thisWeek.AddDays(7), startGte: thisWeek)).Data;
+
+        Assert.Contains(punches.Data, x => x.Id == id);
+        Assert.NotEmpty(shifts);
+        Assert.All(shifts, x => Assert.True(x.DepartmentId == BackOfHouse && x.Start.ToLocalTime() >= thisWeek && x.Start.ToLocalTime() <= thisWeek.AddDays(7)));
+    }
+
     /// <summary>Job 26: a clock-in time edited in the grid is put on the punch, which keeps its other times.</summary>
     [Fact]
     public async Task AClockInTimeEditedInTheGridIsSavedOnThePunch()
