@@ -27,8 +27,8 @@ public class DesktopTests(ServerFixture server)
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         var today = DateTime.Today;
         // Ben Carter (Host, Front of House) works a lunch and a dinner today.
-        var lunch = await PunchAsync(sevenShifts, FrontOfHouse, 40562, 291720, today.AddHours(11), today.AddHours(14));
-        var dinner = await PunchAsync(sevenShifts, FrontOfHouse, 40562, 291720, today.AddHours(18), today.AddHours(21));
+        var lunch = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, 40562, 291720, today.AddHours(11), today.AddHours(14));
+        var dinner = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, 40562, 291720, today.AddHours(18), today.AddHours(21));
 
         var desktop = services.GetRequiredService<DesktopViewModel>();
         desktop.CompanyId = Company;
@@ -51,8 +51,8 @@ public class DesktopTests(ServerFixture server)
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         var today = DateTime.Today;
         // Eli Moreno is a Cook in Back of House and a Server in Front of House.
-        var cookPunch = await PunchAsync(sevenShifts, BackOfHouse, 40563, 291723, today.AddHours(9), today.AddHours(10));
-        var serverPunch = await PunchAsync(sevenShifts, FrontOfHouse, 40561, 291723, today.AddHours(10), today.AddHours(11));
+        var cookPunch = await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, 40563, 291723, today.AddHours(9), today.AddHours(10));
+        var serverPunch = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, 40561, 291723, today.AddHours(10), today.AddHours(11));
         var card = Card(await BoardAsync(services, today), BackOfHouse, 291723);
 
         await card.RefreshRoleAssignmentCommand.ExecuteAsync(null);
@@ -112,8 +112,8 @@ public class DesktopTests(ServerFixture server)
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         var today = DateTime.Today;
         // Ana Lopez (Server, Front of House) worked 10:00-14:00 with an unpaid break 12:00-12:30.
-        var id = await PunchAsync(sevenShifts, FrontOfHouse, 40561, 291719, today.AddHours(10), today.AddHours(14),
-            new { paid = false, @in = Utc(today.AddHours(12)), @out = Utc(today.AddHours(12.5)) });
+        var id = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, 40561, 291719, today.AddHours(10), today.AddHours(14),
+            new { paid = false, @in = ServerFixture.Utc(today.AddHours(12)), @out = ServerFixture.Utc(today.AddHours(12.5)) });
         var card = Card(await BoardAsync(services, today), FrontOfHouse, 291719);
         await card.RefreshRoleAssignmentCommand.ExecuteAsync(null);
         await card.RefreshTimePunchesCommand.ExecuteAsync(null);
@@ -158,7 +158,7 @@ public class DesktopTests(ServerFixture server)
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         var today = DateTime.Today;
-        var id = await PunchAsync(sevenShifts, FrontOfHouse, 40562, 291720, today.AddHours(7), today.AddHours(8));
+        var id = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, 40562, 291720, today.AddHours(7), today.AddHours(8));
         var card = Card(await BoardAsync(services, today), FrontOfHouse, 291720);
         await card.RefreshTimePunchesCommand.ExecuteAsync(null);
         var item = Assert.Single(card.TimePunches, x => x.Id == id);
@@ -169,7 +169,7 @@ public class DesktopTests(ServerFixture server)
 
         Assert.DoesNotContain(card.TimePunches, x => x.Id == id);
         await Assert.ThrowsAsync<HttpRequestException>(() => sevenShifts.DeleteTimePunch(Company, id));
-        await Assert.ThrowsAsync<HttpRequestException>(() => sevenShifts.UpdateTimePunch(Company, id, JsonConvert.SerializeObject(new { clocked_out = Utc(today.AddHours(9)) })));
+        await Assert.ThrowsAsync<HttpRequestException>(() => sevenShifts.UpdateTimePunch(Company, id, JsonConvert.SerializeObject(new { clocked_out = ServerFixture.Utc(today.AddHours(9)) })));
     }
 
     /// <summary>The board as MainViewModel loads it: departments and employees uploaded, then BuildDesktopAsync.</summary>
@@ -187,20 +187,7 @@ public class DesktopTests(ServerFixture server)
     private static DesktopEmployeeViewModel Card(IEnumerable<DesktopDepartmentViewModel> board, long departmentId, long userId)
         => Assert.Single(Department(board, departmentId).Employees, x => x.User.Id == userId);
 
-    /// <summary>A closed punch made on the server for the test, in the names the 7shifts API reads; answers its id.</summary>
-    private static async Task<long> PunchAsync(Service7ShiftApp sevenShifts, long departmentId, long roleId, long userId, DateTime clockedIn, DateTime clockedOut, params object[] breaks)
-    {
-        var body = JsonConvert.SerializeObject(new
-        {
-            location_id = Location, department_id = departmentId, role_id = roleId, user_id = userId,
-            clocked_in = Utc(clockedIn), clocked_out = Utc(clockedOut), breaks
-        });
-        return JsonConvert.DeserializeObject<RespCreateTimePunchesDto>(await sevenShifts.CreateTimePunch(Company, body)).Data.Id;
-    }
-
-    private static string Utc(DateTime local) => $"{local.ToUniversalTime():yyyy-MM-ddTHH:mm:ss.fffZ}";
-
-    private static string Utc(DateOnly date, TimeOnly time) => Utc(date.ToDateTime(time));
+    private static string Utc(DateOnly date, TimeOnly time) => ServerFixture.Utc(date.ToDateTime(time));
 
     private static DateTime Local(string time) => DateTimeOffset.Parse(time).LocalDateTime;
 }

@@ -34,7 +34,7 @@ public class PunchListTests(ServerFixture server)
     {
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
-        var id = await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 7, 7, 11, 0, 0), new DateTime(2026, 7, 7, 15, 0, 0));
+        var id = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 7, 7, 11, 0, 0), new DateTime(2026, 7, 7, 15, 0, 0));
         var toolbar = services.GetRequiredService<QueryToolbarViewModel>();
         var list = new TimePunchesViewModel(services, toolbar) { Users = await EmployeesAsync(services) };
 
@@ -60,7 +60,7 @@ public class PunchListTests(ServerFixture server)
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         // Saturday 23 November 2024 ends the second week of pay period 24 of 2024.
-        var id = await PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2024, 11, 23, 11, 0, 0), new DateTime(2024, 11, 23, 15, 0, 0));
+        var id = await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2024, 11, 23, 11, 0, 0), new DateTime(2024, 11, 23, 15, 0, 0));
         var week2 = Period(2024, 24).Skip(7).ToList();
         var thisWeek = DateTime.Today.FirstDayOfWeek(DayOfWeek.Sunday);
 
@@ -79,7 +79,7 @@ public class PunchListTests(ServerFixture server)
     {
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
-        var id = await PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, new DateTime(2024, 11, 14, 11, 0, 0), new DateTime(2024, 11, 14, 15, 0, 0));
+        var id = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, new DateTime(2024, 11, 14, 11, 0, 0), new DateTime(2024, 11, 14, 15, 0, 0));
         var days = Period(2024, 24);
         async Task<RespTimePunchDto> Punch() => (await sevenShifts.GetListTimePunchesAsync(Company, Location, FrontOfHouse, 0, Ben, days.First().Key, days.Last().Key, true, 200L, "clocked_in.desc")).Data.Single(x => x.Id == id);
         var punch = await Punch();
@@ -100,8 +100,8 @@ public class PunchListTests(ServerFixture server)
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         // Ana Lopez serves at 16.50 an hour on 17 and 18 August 2026.
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 17, 11, 0, 0), new DateTime(2026, 8, 17, 15, 0, 0));
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 18, 17, 0, 0), new DateTime(2026, 8, 18, 22, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 17, 11, 0, 0), new DateTime(2026, 8, 17, 15, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 18, 17, 0, 0), new DateTime(2026, 8, 18, 22, 0, 0));
         var report = new HoursAndWagesReportViewModel(sevenShifts, Company, Location);
         var first = report.Report;
         Assert.True(await UntilAsync(() => report.Report != first)); // the query the constructor starts
@@ -121,7 +121,7 @@ public class PunchListTests(ServerFixture server)
     {
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
-        await PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, new DateTime(2026, 8, 26, 11, 0, 0), new DateTime(2026, 8, 26, 15, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, new DateTime(2026, 8, 26, 11, 0, 0), new DateTime(2026, 8, 26, 15, 0, 0));
         var started = DateTime.UtcNow.AddSeconds(-1);
 
         var error = await Record.ExceptionAsync(() => sevenShifts.ExportHoursAndWagesReport(Company, Location, new DateTime(2026, 8, 26), new DateTime(2026, 8, 26)));
@@ -148,9 +148,9 @@ public class PunchListTests(ServerFixture server)
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         // Ana Lopez serves two lunches and a dinner between 30 August and 12 September 2026.
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 31, 11, 0, 0), new DateTime(2026, 8, 31, 15, 0, 0));
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 9, 1, 17, 0, 0), new DateTime(2026, 9, 1, 22, 0, 0));
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 9, 2, 11, 0, 0), new DateTime(2026, 9, 2, 14, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 31, 11, 0, 0), new DateTime(2026, 8, 31, 15, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 9, 1, 17, 0, 0), new DateTime(2026, 9, 1, 22, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 9, 2, 11, 0, 0), new DateTime(2026, 9, 2, 14, 0, 0));
         var tips = new TipsManagerViewModel(sevenShifts, Company, Location,
             services.GetRequiredService<IOptions<Option7Shifts>>(), services.GetRequiredService<IOptions<FastReportOptions>>())
         {
@@ -180,17 +180,6 @@ public class PunchListTests(ServerFixture server)
         foreach (var user in (await services.GetRequiredService<Service7ShiftApp>().GetUsersAsync(Company)).Data)
             employees.Add(await obteza.UploadEmployeeAsync(mapper.Map<RespUserDto, EmployeeExtendDto>(user)));
         return employees;
-    }
-
-    /// <summary>A closed punch made on the server for the test; answers its id.</summary>
-    private static async Task<long> PunchAsync(Service7ShiftApp sevenShifts, long departmentId, long roleId, long userId, DateTime clockedIn, DateTime clockedOut)
-    {
-        var body = JsonConvert.SerializeObject(new
-        {
-            location_id = Location, department_id = departmentId, role_id = roleId, user_id = userId,
-            clocked_in = $"{clockedIn.ToUniversalTime():yyyy-MM-ddTHH:mm:ss.fffZ}", clocked_out = $"{clockedOut.ToUniversalTime():yyyy-MM-ddTHH:mm:ss.fffZ}"
-        });
-        return JsonConvert.DeserializeObject<RespCreateTimePunchesDto>(await sevenShifts.CreateTimePunch(Company, body)).Data.Id;
     }
 
     /// <summary>The text of a spreadsheet's parts; empty for a file that is not one.</summary>

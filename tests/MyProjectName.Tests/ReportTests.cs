@@ -58,10 +58,10 @@ public class ReportTests(ServerFixture server)
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         // Pay period 20 of 2026: 13 to 26 September. Chen Wei, Cook, at 20.00 an hour.
-        await PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2026, 9, 14, 8, 0, 0), new DateTime(2026, 9, 14, 18, 30, 0),
-            new { paid = false, @in = Utc(new DateTime(2026, 9, 14, 12, 0, 0)), @out = Utc(new DateTime(2026, 9, 14, 12, 30, 0)) });
-        await PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2026, 9, 16, 16, 0, 0), new DateTime(2026, 9, 16, 20, 0, 0));
-        await PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2026, 9, 22, 10, 0, 0), new DateTime(2026, 9, 22, 14, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2026, 9, 14, 8, 0, 0), new DateTime(2026, 9, 14, 18, 30, 0),
+            new { paid = false, @in = ServerFixture.Utc(new DateTime(2026, 9, 14, 12, 0, 0)), @out = ServerFixture.Utc(new DateTime(2026, 9, 14, 12, 30, 0)) });
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2026, 9, 16, 16, 0, 0), new DateTime(2026, 9, 16, 20, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2026, 9, 22, 10, 0, 0), new DateTime(2026, 9, 22, 14, 0, 0));
         (await EmployeeAsync(services, Chen)).WorkPrice = 20m;
         var report = new TimeCardReport(services) { Year = 2026, Week = 20 };
 
@@ -86,11 +86,11 @@ public class ReportTests(ServerFixture server)
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         // Pay period 21 of 2026: 27 September to 10 October. Eli Moreno cooks in Back of House and serves in Front of House.
-        await PunchAsync(sevenShifts, BackOfHouse, CookRole, Eli, new DateTime(2026, 9, 27, 7, 0, 0), new DateTime(2026, 9, 27, 17, 0, 0),
-            new { paid = false, @in = Utc(new DateTime(2026, 9, 27, 12, 0, 0)), @out = Utc(new DateTime(2026, 9, 27, 12, 30, 0)) });
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Eli, new DateTime(2026, 9, 29, 17, 0, 0), new DateTime(2026, 9, 29, 23, 30, 0));
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Eli, new DateTime(2026, 10, 10, 22, 0, 0), new DateTime(2026, 10, 10, 23, 0, 0));
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Eli, new DateTime(2026, 10, 11, 0, 30, 0), new DateTime(2026, 10, 11, 2, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Eli, new DateTime(2026, 9, 27, 7, 0, 0), new DateTime(2026, 9, 27, 17, 0, 0),
+            new { paid = false, @in = ServerFixture.Utc(new DateTime(2026, 9, 27, 12, 0, 0)), @out = ServerFixture.Utc(new DateTime(2026, 9, 27, 12, 30, 0)) });
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Eli, new DateTime(2026, 9, 29, 17, 0, 0), new DateTime(2026, 9, 29, 23, 30, 0));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Eli, new DateTime(2026, 10, 10, 22, 0, 0), new DateTime(2026, 10, 10, 23, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Eli, new DateTime(2026, 10, 11, 0, 30, 0), new DateTime(2026, 10, 11, 2, 0, 0));
         var report = new PayrollReport(services) { Year = 2026, Week = 21 };
         Assert.Equal("09/27/26(Sun) - 10/10/26(Sat)", report.PayPeriod); // as the view reads it, which sets the period's dates
 
@@ -111,8 +111,8 @@ public class ReportTests(ServerFixture server)
         var monday = new DateTime(2026, 10, 12);
         await PostDailyTipsAsync(services, monday, WorkShifts.LunchShift, 100m, 40m);
         await PostDailyTipsAsync(services, monday, WorkShifts.DinnerShift, 200m, 80m);
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, monday.AddHours(11), monday.AddHours(16));
-        await PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, monday.AddHours(17), monday.AddHours(22.5));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, monday.AddHours(11), monday.AddHours(16));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, monday.AddHours(17), monday.AddHours(22.5));
         await SetTipPointsAsync(services, new() { [Ana] = 2m, [Ben] = 1m });
         var report = new WeeklyTipsReport(services) { Year = 2026, Week = 22 };
 
@@ -135,8 +135,8 @@ public class ReportTests(ServerFixture server)
         // Pay period 23 of 2026: 25 October to 7 November. Ana and Ben work the same lunch, with 2 points each.
         var monday = new DateTime(2026, 10, 26);
         await PostDailyTipsAsync(services, monday, WorkShifts.LunchShift, 60m, 100m);
-        await PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, monday.AddHours(11), monday.AddHours(16));
-        await PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, monday.AddHours(11), monday.AddHours(16));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, monday.AddHours(11), monday.AddHours(16));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, monday.AddHours(11), monday.AddHours(16));
         await SetTipPointsAsync(services, new() { [Ana] = 2m, [Ben] = 2m });
         var report = new TipsSheetReport(services) { Year = 2026, Week = 23 };
 
@@ -158,9 +158,9 @@ public class ReportTests(ServerFixture server)
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         var obteza = services.GetRequiredService<ServiceObtezaApp>();
         // Pay period 10 of 2025: 27 April to 10 May. Dana Kim worked 30 hours in 2025 up to it.
-        await PunchAsync(sevenShifts, BackOfHouse, DishwasherRole, Dana, new DateTime(2025, 2, 3, 6, 0, 0), new DateTime(2025, 2, 3, 21, 0, 0));
-        await PunchAsync(sevenShifts, BackOfHouse, DishwasherRole, Dana, new DateTime(2025, 4, 28, 6, 0, 0), new DateTime(2025, 4, 28, 21, 0, 0));
-        await PunchAsync(sevenShifts, BackOfHouse, DishwasherRole, Dana, new DateTime(2025, 5, 12, 6, 0, 0), new DateTime(2025, 5, 12, 21, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, DishwasherRole, Dana, new DateTime(2025, 2, 3, 6, 0, 0), new DateTime(2025, 2, 3, 21, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, DishwasherRole, Dana, new DateTime(2025, 4, 28, 6, 0, 0), new DateTime(2025, 4, 28, 21, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, DishwasherRole, Dana, new DateTime(2025, 5, 12, 6, 0, 0), new DateTime(2025, 5, 12, 21, 0, 0));
         await obteza.CreateSickHoursYearBalanceAsync(new SickHoursYearBalanceDto { CompanyId = Company, LocationId = Location, EmployeeId = Dana, Year = 2024, Hrs = 100m });
         foreach (var (period, hours) in new[] { (4, 3m), (10, 2m) })
             await obteza.CreateSickHoursPayPeriodAsync(new SickHoursPayPeriodDto { CompanyId = Company, LocationId = Location, EmployeeId = Dana, Year = 2025, PayPeriod = period, Operation = 1, Hrs = hours });
@@ -218,19 +218,6 @@ public class ReportTests(ServerFixture server)
         var employee = services.GetRequiredService<IObjectMapper>().Map<RespUserDto, EmployeeExtendDto>(users.Data.Single(x => x.Id == userId));
         return new EmployeeViewModel(services, await services.GetRequiredService<ServiceObtezaApp>().UploadEmployeeAsync(employee));
     }
-
-    /// <summary>A closed punch made on the server for the test; answers its id.</summary>
-    private static async Task<long> PunchAsync(Service7ShiftApp sevenShifts, long departmentId, long roleId, long userId, DateTime clockedIn, DateTime clockedOut, params object[] breaks)
-    {
-        var body = JsonConvert.SerializeObject(new
-        {
-            location_id = Location, department_id = departmentId, role_id = roleId, user_id = userId,
-            clocked_in = Utc(clockedIn), clocked_out = Utc(clockedOut), breaks
-        });
-        return JsonConvert.DeserializeObject<RespCreateTimePunchesDto>(await sevenShifts.CreateTimePunch(Company, body)).Data.Id;
-    }
-
-    private static string Utc(DateTime local) => $"{local.ToUniversalTime():yyyy-MM-ddTHH:mm:ss.fffZ}";
 
     /// <summary>Waits up to five seconds for a change posted without being awaited.</summary>
     private static async Task<bool> UntilAsync(Func<Task<bool>> condition)

@@ -11,6 +11,8 @@ using DraveLia.MyProjectName.Settings;
 using DraveLia.MyProjectName.SevenShift;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using DraveLia.MyProjectName.SevenShift.Dtos;
+using Newtonsoft.Json;
 using Volo.Abp.AutoMapper;
 using Volo.Abp.Localization;
 using Volo.Abp.Modularity;
@@ -83,6 +85,19 @@ public sealed class ServerFixture : IDisposable
         services.AddTransient<QueryToolbarViewModel>();
         return services.BuildServiceProvider();
     }
+
+    /// <summary>A closed punch made on the server for a test, in the names the 7shifts API reads; answers its id.</summary>
+    public static async Task<long> PunchAsync(Service7ShiftApp sevenShifts, long departmentId, long roleId, long userId, DateTime clockedIn, DateTime clockedOut, params object[] breaks)
+    {
+        var body = JsonConvert.SerializeObject(new
+        {
+            location_id = 5538, department_id = departmentId, role_id = roleId, user_id = userId,
+            clocked_in = Utc(clockedIn), clocked_out = Utc(clockedOut), breaks
+        });
+        return JsonConvert.DeserializeObject<RespCreateTimePunchesDto>(await sevenShifts.CreateTimePunch(1233, body)).Data.Id;
+    }
+
+    public static string Utc(DateTime local) => $"{local.ToUniversalTime():yyyy-MM-ddTHH:mm:ss.fffZ}";
 
     public void Dispose()
     {
