@@ -74,11 +74,8 @@ public partial class MainViewModel : ObservableObject, ISingletonDependency
         window.Show();
     }
 
-    private static void Show(string title, FrameworkElement view, object dataContext)
-    {
-        view.DataContext = dataContext;
+    private static void Show(string title, FrameworkElement view, object dataContext) =>
         Show(new Window { Title = title, Width = 1100, Height = 760, Content = view }, dataContext);
-    }
 
     [RelayCommand]
     private void OpenEmployees() => Show(new EmployeesWindow(), new EmployeeListViewModel(_serviceProvider, CompanyId, LocationId));
