@@ -1,6 +1,7 @@
 // Stand-in for the Obteza backend (the program's own ABP server), for runs and tests on this machine:
-// every /api/app route of src/ObtezaService/ServiceObtezaApp.cs. Uploads are stored (camelCase keys, as
-// ABP writes them) and answered by the matching find-by/get routes; a missing single record answers 204.
+// the /api/app routes of src/ObtezaService/ServiceObtezaApp.cs that src/ calls. Uploads are stored
+// (camelCase keys, as ABP writes them) and answered by the matching find-by/get routes; a missing single
+// record answers 204.
 using System.Text.Json.Nodes;
 using static ServerStub.Store;
 using static ServerStub.SevenShiftRoutes;
@@ -23,7 +24,7 @@ public static class ObtezaRoutes
             // Links made by department uploads survive a location upload that carries none.
             if (old != null && (o["departments"] as JsonArray)?.Count is null or 0) o["departments"] = old["departments"]?.DeepClone();
         }, "id"));
-        g.MapGet("/location/find-by/{companyId:long}", (long companyId, string condition) => FindBy(s, "location", companyId, condition));
+        g.MapGet("/location/find-by/{companyId:long}", (long companyId) => FindBy(s, "location", companyId));
 
         g.MapPost("/department/upload", async (HttpRequest r) => Upload(s, await In(r, "id", "companyId", "locationId"), "department", (o, _) =>
         {
@@ -33,7 +34,6 @@ public static class ObtezaRoutes
             if (!links.Any(x => L(x?["departmentId"]) == L(o["id"])))
                 links.Add(new JsonObject { ["companyId"] = L(o["companyId"]), ["locationId"] = L(o["locationId"]), ["departmentId"] = L(o["id"]) });
         }, "id"));
-        g.MapGet("/department/find-by/{companyId:long}", (long companyId, string condition) => FindBy(s, "department", companyId, condition));
 
         g.MapPost("/employee/upload", async (HttpRequest r) => Upload(s, await In(r, "id", "companyId"), "employee", (o, old) =>
         {
@@ -41,7 +41,7 @@ public static class ObtezaRoutes
                 if (old?.ContainsKey(k) == true) o[k] = old[k]?.DeepClone();
         }, "id"));
         g.MapPost("/employee/upload-extend", async (HttpRequest r) => Upload(s, await In(r, "id", "companyId"), "employee", null, "id"));
-        g.MapGet("/employee/find-by/{companyId:long}", (long companyId, string condition) => FindBy(s, "employee", companyId, condition));
+        g.MapGet("/employee/find-by/{companyId:long}", (long companyId) => FindBy(s, "employee", companyId));
 
         g.MapPost("/employee-finger-print", async (HttpRequest r) =>
         {
@@ -51,11 +51,10 @@ public static class ObtezaRoutes
         });
         g.MapGet("/employee-finger-print/find-all/{companyId:long}", (long companyId) =>
             Locked(s, () => List(Items(s, "fingerprint").Where(x => L(x["companyId"]) == companyId))));
-        g.MapGet("/employee-finger-print/find-by", (HttpRequest r) => Find(s, r, "fingerprint", false, "companyId", "employeeId"));
 
         g.MapPost("/employee-role-assignment/upload", async (HttpRequest r) =>
             Upload(s, await In(r, "id", "companyId"), "role-assignment", null, "companyId", "employeeId", "id"));
-        g.MapGet("/employee-role-assignment/find-by/{companyId:long}", (long companyId, string condition) => FindBy(s, "role-assignment", companyId, condition));
+        g.MapGet("/employee-role-assignment/find-by/{companyId:long}", (long companyId) => FindBy(s, "role-assignment", companyId));
 
         // Daily service charge and tips: one record a day and shift (0 breakfast, 1 lunch, 2 dinner as the program sends).
         const string tips = "daily-service-charge-and-tips";
@@ -66,9 +65,6 @@ public static class ObtezaRoutes
                 throw new ApiError(400, "Year, Month and Day do not name a date.");
             return Upload(s, o, tips, null, "companyId", "locationId", "year", "month", "day", "shifts");
         });
-        g.MapGet($"/{tips}/find-by-year", (HttpRequest r) => Find(s, r, tips, false, "companyId", "locationId", "year"));
-        g.MapGet($"/{tips}/find-by-month", (HttpRequest r) => Find(s, r, tips, false, "companyId", "locationId", "year", "month"));
-        g.MapGet($"/{tips}/find-by-week", (HttpRequest r) => Find(s, r, tips, false, "companyId", "locationId", "year", "week"));
         g.MapGet($"/{tips}/find-by-report-week", (HttpRequest r) => Find(s, r, tips, false, "companyId", "locationId", "year", "reportWeek=week"));
         g.MapGet($"/{tips}/find-by-day", (HttpRequest r) => Find(s, r, tips, true, "companyId", "locationId", "year", "month", "day"));
         g.MapGet($"/{tips}/find-by-day-shifts", (HttpRequest r) => Find(s, r, tips, true, "companyId", "locationId", "year", "month", "day", "shifts"));
@@ -79,23 +75,10 @@ public static class ObtezaRoutes
         g.MapPost("/sick-hours-pay-period", async (HttpRequest r) =>
             Upload(s, await In(r, "companyId", "locationId", "employeeId", "year"), sick, null, "companyId", "locationId", "employeeId", "year", "payPeriod"));
         g.MapGet($"/{sick}/find-by-year", (HttpRequest r) => Find(s, r, sick, false, "companyId", "locationId", "year"));
-        g.MapGet($"/{sick}/find-by-payperiod", (HttpRequest r) => Find(s, r, sick, true, "companyId", "locationId", "year", "payPeriod"));
-        g.MapGet($"/{sick}/find-by-employee-payperiod", (HttpRequest r) => Find(s, r, sick, true, "companyId", "locationId", "employeeId", "year", "payPeriod"));
-        g.MapGet($"/{sick}/find-by-employee-year", (HttpRequest r) => Locked(s, () =>
-        {
-            // The year's hours of one employee: the sum of its pay periods.
-            var items = Where(s, r, sick, "companyId", "locationId", "employeeId", "year").ToList();
-            if (items.Count == 0) return Results.NoContent();
-            var sum = (JsonObject)items[0].DeepClone();
-            sum["payPeriod"] = 0;
-            sum["hrs"] = items.Sum(x => D(x["hrs"]));
-            return Json(sum);
-        }));
 
         g.MapPost("/sick-hours-year-balance", async (HttpRequest r) =>
             Upload(s, await In(r, "companyId", "locationId", "employeeId", "year"), balance, null, "companyId", "locationId", "employeeId", "year"));
         g.MapGet($"/{balance}/find-by-year", (HttpRequest r) => Find(s, r, balance, false, "companyId", "locationId", "year"));
-        g.MapGet($"/{balance}/find-by-employee-year", (HttpRequest r) => Find(s, r, balance, true, "companyId", "locationId", "employeeId", "year"));
     }
 
     /// <summary>The body with camelCase keys; each named field must be a number other than 0.</summary>
@@ -134,10 +117,8 @@ public static class ObtezaRoutes
         return first == null ? Results.NoContent() : Json(first.DeepClone());
     });
 
-    /// <summary>A company's records; "condition" keeps those with a text field that contains it.</summary>
-    static IResult FindBy(Store s, string name, long companyId, string condition) => Locked(s, () => List(Items(s, name).Where(x =>
-        L(x["companyId"]) == companyId && (string.IsNullOrEmpty(condition) || x.Any(p => p.Value is JsonValue v
-            && v.GetValueKind() == System.Text.Json.JsonValueKind.String && v.ToString().Contains(condition, StringComparison.OrdinalIgnoreCase))))));
+    /// <summary>A company's records.</summary>
+    static IResult FindBy(Store s, string name, long companyId) => Locked(s, () => List(Items(s, name).Where(x => L(x["companyId"]) == companyId)));
 
     static IResult List(IEnumerable<JsonObject> items) => Json(new JsonArray(items.Select(x => x.DeepClone()).ToArray()));
 }

@@ -65,29 +65,6 @@ public static class SevenShiftRoutes
             });
         }));
 
-        c.MapGet("/users/{userId:long}/wages", (long userId) => Locked(s, () =>
-        {
-            _ = s.User(userId) ?? throw new ApiError(404, "User not found.");
-            var today = s.Today().ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-            var mine = s.Wages.Where(w => L(w["user_id"]) == userId).OrderByDescending(w => S(w["effective_date"])).ToList();
-            // Current: the newest wage in force for each role (and for "no role"); upcoming: those not yet in force.
-            var current = mine.Where(w => string.CompareOrdinal(S(w["effective_date"]), today) <= 0).GroupBy(w => L(w["role_id"])).Select(g => g.First());
-            var upcoming = mine.Where(w => string.CompareOrdinal(S(w["effective_date"]), today) > 0).OrderBy(w => S(w["effective_date"]));
-            JsonNode Wage(JsonObject w) => new JsonObject
-            {
-                ["id"] = L(w["id"]), ["effective_date"] = S(w["effective_date"]), ["role_id"] = w["role_id"]?.DeepClone(),
-                ["wage_type"] = S(w["wage_type"]), ["wage_cents"] = L(w["wage_cents"]), ["created"] = S(w["created"]), ["modified"] = S(w["modified"]),
-            };
-            return Json(new JsonObject
-            {
-                ["object"] = "user_wages",
-                ["data"] = new JsonObject
-                {
-                    ["current_wages"] = new JsonArray(current.Select(Wage).ToArray()), ["upcoming_wages"] = new JsonArray(upcoming.Select(Wage).ToArray()),
-                },
-            });
-        }));
-
         c.MapGet("/roles", (HttpRequest r) => Locked(s, () =>
         {
             long? loc = QL(r, "location_id"), dep = QL(r, "department_id");
@@ -96,11 +73,8 @@ public static class SevenShiftRoutes
 
         c.MapGet("/shifts", (HttpRequest r) => Locked(s, () =>
         {
-            var ids = r.Query["shift_ids"].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-                .Select(x => long.TryParse(x, out var id) ? id : throw new ApiError(400, "shift_ids must be numbers.")).ToHashSet();
-            var items = s.Shifts.Where(x => !B(x["deleted"]) && Match(r, x, "location_id", "department_id", "role_id", "user_id")
-                && (ids.Count == 0 || ids.Contains(L(x["id"]))) && InRange(s, r, x, "start") && InRange(s, r, x, "end"));
-            return Page(r, "shifts", Sort(s, items, r.Query["sort_by"], "start.asc"));
+            var items = s.Shifts.Where(x => !B(x["deleted"]) && Match(r, x, "location_id", "department_id") && InRange(s, r, x, "start"));
+            return Page(r, "shifts", Sort(s, items, null, "start.asc"));
         }));
 
         c.MapGet("/schedule_shifts", (HttpRequest r) => Locked(s, () =>
@@ -111,15 +85,6 @@ public static class SevenShiftRoutes
             var items = s.Shifts.Where(x => !B(x["deleted"]) && Match(r, x, "location_id") && s.Local(s.Time(x["start"])).Date >= first
                 && s.Local(s.Time(x["start"])).Date < first.AddDays(7)).OrderBy(x => s.Time(x["start"]));
             return Json(new JsonObject { ["object"] = "schedule_shifts", ["data"] = new JsonArray(items.Select(x => Scheduled(s, x)).ToArray()) });
-        }));
-
-        c.MapGet("/shifts_scheduled/{userId:long}", (long userId, HttpRequest r) => Locked(s, () =>
-        {
-            _ = s.User(userId) ?? throw new ApiError(404, "User not found.");
-            var today = s.Today();
-            var items = s.Shifts.Where(x => !B(x["deleted"]) && L(x["user_id"]) == userId && Match(r, x, "location_id")
-                && s.Local(s.Time(x["start"])).Date == today).OrderBy(x => s.Time(x["start"]));
-            return Json(new JsonObject { ["object"] = "shifts_scheduled", ["data"] = new JsonArray(items.Select(x => Scheduled(s, x)).ToArray()) });
         }));
 
         c.MapGet("/time_punches", (HttpRequest r) => Locked(s, () =>
@@ -176,12 +141,9 @@ public static class SevenShiftRoutes
             if (companyId != s.CompanyId) throw new ApiError(404, "Company not found.");
             if (r.Query["export_type"] != "excel") throw new ApiError(400, "export_type must be excel.");
             var (loc, from, to) = ReportArgs(s, r);
-            bool detailed = (r.Query["layout"].ToString() is "" or "detailed"), pay = r.Query["show_pay"] != "false", tips = r.Query["include_tips"] != "false";
             var lines = Lines(s, loc, from, to);
-            var rows = detailed
-                ? lines.Select(x => Row(s, x.User, x.Role, [x], pay, tips, x)).ToList()
-                : lines.GroupBy(x => (L(x.Punch["user_id"]), L(x.Punch["role_id"]))).Select(g => Row(s, g.First().User, g.First().Role, g.ToList(), pay, tips, null)).ToList();
-            if (rows.Count == 0) rows.Add(Row(s, null, null, [], pay, tips, null)); // a sheet with headers and one empty row
+            var rows = lines.Select(x => Row(s, x.User, x.Role, [x], x)).ToList();
+            if (rows.Count == 0) rows.Add(Row(s, null, null, [], null)); // a sheet with headers and one empty row
             using var ms = new MemoryStream();
             ms.SaveAs(rows, sheetName: "Hours and Wages", excelType: ExcelType.XLSX);
             return Results.File(ms.ToArray(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
@@ -308,9 +270,7 @@ public static class SevenShiftRoutes
         return lines;
     }
 
-    static readonly string[] ZeroTotals = ["holiday_hours", "holiday_pay", "compliance_exceptions_pay", "cash_tips", "credit_card_tips",
-        "total_payment_tips", "withheld_cc_amount", "auto_gratuity", "tip_in", "tip_out", "earned_tips", "pos_declared_tips", "tips_paid",
-        "tips_paid_on_shift", "tips_paid_on_payouts", "tip_credit", "tip_shortage", "non_premium_overtime_hours", "non_premium_overtime_pay"];
+    static readonly string[] ZeroTotals = ["holiday_hours"];
 
     static JsonObject Total(IEnumerable<Line> lines)
     {
@@ -343,15 +303,11 @@ public static class SevenShiftRoutes
                 ["week"] = w.Key.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), ["salaried"] = false,
                 ["shifts"] = new JsonArray(w.Select(x => (JsonNode)new JsonObject
                 {
-                    ["user_id"] = u.Key, ["date"] = s.LocalIso(x.In), ["week_label"] = x.Week.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-                    ["day_label"] = s.Local(x.In).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-                    ["label"] = $"{s.Local(x.In):HH:mm} - {s.Local(x.Out):HH:mm}", ["location_id"] = L(x.Punch["location_id"]),
-                    ["location_label"] = S(s.Location(L(x.Punch["location_id"]))?["name"]), ["role_id"] = L(x.Punch["role_id"]),
-                    ["role_label"] = S(x.Role?["name"]) ?? "", ["role_color"] = S(x.Role?["color"]) ?? "", ["wage"] = L(x.Punch["hourly_wage"]),
-                    ["status"] = 1, ["salaried"] = false, ["breaks"] = new JsonArray(x.Breaks.Select(b => (JsonNode)b).ToArray()),
-                    ["compliance_exceptions"] = new JsonArray(), ["total"] = Total([x]),
+                    ["user_id"] = u.Key, ["date"] = s.LocalIso(x.In), ["location_id"] = L(x.Punch["location_id"]), ["role_id"] = L(x.Punch["role_id"]),
+                    ["wage"] = L(x.Punch["hourly_wage"]), ["status"] = 1, ["salaried"] = false, ["breaks"] = new JsonArray(x.Breaks.Select(b => (JsonNode)b).ToArray()),
+                    ["compliance_exceptions"] = new JsonArray(),
                 }).ToArray()),
-                ["lone_compliance_exceptions"] = new JsonArray(), ["total"] = Total(w),
+                ["lone_compliance_exceptions"] = new JsonArray(),
             }).ToArray()),
             ["roles"] = new JsonArray(u.GroupBy(x => L(x.Punch["role_id"])).Select(g => (JsonNode)new JsonObject
             {
@@ -368,33 +324,26 @@ public static class SevenShiftRoutes
         };
     }
 
-    /// <summary>One spreadsheet row: a shift (detailed layout) or a user's role total (other layouts).</summary>
-    static Dictionary<string, object> Row(Store s, JsonObject user, JsonObject role, List<Line> lines, bool pay, bool tips, Line shift)
+    /// <summary>One spreadsheet row: a shift.</summary>
+    static Dictionary<string, object> Row(Store s, JsonObject user, JsonObject role, List<Line> lines, Line shift)
     {
         var row = new Dictionary<string, object>
         {
             ["Employee ID"] = S(user?["employee_id"]) ?? "", ["First Name"] = S(user?["first_name"]) ?? "", ["Last Name"] = S(user?["last_name"]) ?? "",
             ["Role"] = S(role?["name"]) ?? "",
         };
-        if (shift != null || lines.Count == 0)
-        {
-            row["Date"] = shift == null ? "" : s.Local(shift.In).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-            row["Clocked In"] = shift == null ? "" : s.Local(shift.In).ToString("HH:mm", CultureInfo.InvariantCulture);
-            row["Clocked Out"] = shift == null ? "" : s.Local(shift.Out).ToString("HH:mm", CultureInfo.InvariantCulture);
-            row["Breaks"] = shift == null ? "" : string.Join("; ", shift.Breaks);
-        }
-        else row["Shifts"] = lines.Count;
+        row["Date"] = shift == null ? "" : s.Local(shift.In).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        row["Clocked In"] = shift == null ? "" : s.Local(shift.In).ToString("HH:mm", CultureInfo.InvariantCulture);
+        row["Clocked Out"] = shift == null ? "" : s.Local(shift.Out).ToString("HH:mm", CultureInfo.InvariantCulture);
+        row["Breaks"] = shift == null ? "" : string.Join("; ", shift.Breaks);
         row["Regular Hours"] = Math.Round(lines.Sum(x => x.Regular), 2);
         row["Overtime Hours"] = Math.Round(lines.Sum(x => x.Overtime), 2);
         row["Total Hours"] = Math.Round(lines.Sum(x => x.Hours), 2);
-        if (pay)
-        {
-            row["Wage"] = lines.FirstOrDefault()?.Wage ?? 0;
-            row["Regular Pay"] = Math.Round(lines.Sum(x => x.RegularPay), 2);
-            row["Overtime Pay"] = Math.Round(lines.Sum(x => x.OvertimePay), 2);
-            row["Total Pay"] = Math.Round(lines.Sum(x => x.RegularPay + x.OvertimePay), 2);
-        }
-        if (tips) row["Tips"] = Math.Round(lines.Sum(x => x.Tips), 2);
+        row["Wage"] = lines.FirstOrDefault()?.Wage ?? 0;
+        row["Regular Pay"] = Math.Round(lines.Sum(x => x.RegularPay), 2);
+        row["Overtime Pay"] = Math.Round(lines.Sum(x => x.OvertimePay), 2);
+        row["Total Pay"] = Math.Round(lines.Sum(x => x.RegularPay + x.OvertimePay), 2);
+        row["Tips"] = Math.Round(lines.Sum(x => x.Tips), 2);
         return row;
     }
     #endregion
@@ -483,12 +432,10 @@ public static class SevenShiftRoutes
     /// <summary>A shift in the older schedule shape (RespScheduledShiftDto): times as location wall time with offset.</summary>
     static JsonNode Scheduled(Store s, JsonObject x) => new JsonObject
     {
-        ["id"] = L(x["id"]), ["location_id"] = L(x["location_id"]), ["user_id"] = L(x["user_id"]), ["role_id"] = L(x["role_id"]),
+        ["location_id"] = L(x["location_id"]), ["user_id"] = L(x["user_id"]), ["role_id"] = L(x["role_id"]),
         ["department_id"] = L(x["department_id"]), ["start"] = s.LocalIso(s.Time(x["start"])), ["end"] = s.LocalIso(s.Time(x["end"])),
-        ["close"] = B(x["close"]), ["bd"] = B(x["business_decline"]), ["notes"] = S(x["notes"]), ["draft"] = B(x["draft"]),
-        ["open"] = B(x["open"]), ["open_offer_type"] = 0, ["station"] = L(x["station"]), ["station_name"] = S(x["station_name"]) ?? "",
-        ["deleted"] = B(x["deleted"]), ["last_published"] = S(x["modified"]), ["status"] = 1, ["start_iso"] = s.LocalIso(s.Time(x["start"])),
-        ["end_iso"] = s.LocalIso(s.Time(x["end"])), ["last_published_iso"] = S(x["modified"]), ["company_id"] = L(x["company_id"]),
+        ["notes"] = S(x["notes"]), ["draft"] = B(x["draft"]), ["open"] = B(x["open"]), ["station_name"] = S(x["station_name"]) ?? "",
+        ["company_id"] = L(x["company_id"]),
     };
     #endregion
 }

@@ -191,7 +191,6 @@ public class Store
 
     #region JSON helpers
     public static long L(JsonNode n) => n is JsonValue v && decimal.TryParse(v.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? (long)d : 0;
-    public static decimal D(JsonNode n) => n is JsonValue v && decimal.TryParse(v.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
     public static bool B(JsonNode n) => n is JsonValue v && bool.TryParse(v.ToString(), out var b) && b;
     public static string S(JsonNode n) => n?.ToString();
 

@@ -94,20 +94,17 @@ namespace Volo.Abp.Localization
     [AttributeUsage(AttributeTargets.Class)]
     public class LocalizationResourceNameAttribute : Attribute
     {
-        public LocalizationResourceNameAttribute(string name) => Name = name;
-
-        public string Name { get; }
+        public LocalizationResourceNameAttribute(string name)
+        {
+        }
     }
 
     public class LocalizationResource
     {
-        public LocalizationResource(Type resourceType, string defaultCultureName)
+        public LocalizationResource(string defaultCultureName)
         {
-            ResourceType = resourceType;
             DefaultCultureName = defaultCultureName;
         }
-
-        public Type ResourceType { get; }
 
         public string DefaultCultureName { get; }
 
@@ -123,7 +120,7 @@ namespace Volo.Abp.Localization
     public class LocalizationResourceDictionary : Dictionary<Type, LocalizationResource>
     {
         public LocalizationResource Add<TResource>(string defaultCultureName) =>
-            this[typeof(TResource)] = new LocalizationResource(typeof(TResource), defaultCultureName);
+            this[typeof(TResource)] = new LocalizationResource(defaultCultureName);
     }
 
     public class AbpLocalizationOptions
@@ -204,8 +201,8 @@ namespace Volo.Abp.Localization.ExceptionHandling
 {
     public class AbpExceptionLocalizationOptions
     {
-        public Dictionary<string, Type> ErrorCodeNamespaceMappings { get; } = new();
-
-        public void MapCodeNamespace(string errorCodeNamespace, Type type) => ErrorCodeNamespaceMappings[errorCodeNamespace] = type;
+        public void MapCodeNamespace(string errorCodeNamespace, Type type)
+        {
+        }
     }
 }

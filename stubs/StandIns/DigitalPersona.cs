@@ -1,6 +1,6 @@
 // Stand-in for the DigitalPersona U.are.U SDK (DPUruNet, DPCtlUruNet), a fingerprint device's library
-// that the package registry here does not serve. There is one stand-in reader and no real capture: the
-// two controls start and stop, and raise their events only when code raises them.
+// that the package registry here does not serve. There is one stand-in reader and no real capture: no
+// event of its two controls is ever raised.
 using System.ComponentModel;
 using System.Xml.Linq;
 
@@ -10,15 +10,12 @@ namespace DPUruNet
     {
         public enum CapturePriority
         {
-            DP_PRIORITY_COOPERATIVE = 2,
-            DP_PRIORITY_EXCLUSIVE = 4
+            DP_PRIORITY_COOPERATIVE = 2
         }
 
         public enum ResultCode : uint
         {
-            DP_SUCCESS = 0,
-            DP_NO_FINGER = 0x05BA000C,
-            DP_FAKE_FINGER = 0x05BA0014
+            DP_SUCCESS = 0
         }
     }
 
@@ -27,7 +24,7 @@ namespace DPUruNet
     {
         private Fmd(byte[] bytes) => Bytes = bytes;
 
-        public byte[] Bytes { get; }
+        private byte[] Bytes { get; }
 
         public static string SerializeXml(Fmd fmd) => new XElement("Fmd", Convert.ToBase64String(fmd.Bytes)).ToString();
 
@@ -158,6 +155,8 @@ namespace DPCtlUruNet
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int DisabledFingerMask { get; set; }
 
-        public void Cancel() => OnCancel?.Invoke(this, Constants.ResultCode.DP_SUCCESS, 0);
+        public void Cancel()
+        {
+        }
     }
 }

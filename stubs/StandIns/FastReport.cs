@@ -1,6 +1,6 @@
 // Stand-in for FastReport, a report renderer that the package registry here does not serve. A Report
-// keeps its registered data, parameters and template file (Save and Load); it renders nothing, and
-// Export writes one blank page image per prepared page.
+// keeps the names of its registered data sources, its parameters and template file (Save and Load); it
+// renders nothing, and Export writes one blank page image per prepared page.
 using System.Collections;
 using System.IO;
 using System.Xml.Linq;
@@ -20,7 +20,7 @@ namespace FastReport
         public void RegisterData(IEnumerable data, string name) => RegisterData(data, name, 1);
 
         public void RegisterData(IEnumerable data, string name, int maxNestingLevel) =>
-            _dataSources[name] = new DataSourceBase(name, data);
+            _dataSources[name] = new DataSourceBase(name);
 
         public DataSourceBase? GetDataSource(string alias) =>
             _dataSources.TryGetValue(alias, out var dataSource) ? dataSource : null;
@@ -42,7 +42,7 @@ namespace FastReport
             {
                 var name = (string)element.Attribute("Name")!;
                 if (!_dataSources.TryGetValue(name, out var dataSource))
-                    _dataSources[name] = dataSource = new DataSourceBase(name, Array.Empty<object>());
+                    _dataSources[name] = dataSource = new DataSourceBase(name);
                 dataSource.Enabled = (bool)element.Attribute("Enabled")!;
             }
         }
@@ -68,15 +68,12 @@ namespace FastReport.Data
 {
     public class DataSourceBase
     {
-        public DataSourceBase(string name, IEnumerable data)
+        public DataSourceBase(string name)
         {
             Name = name;
-            Data = data;
         }
 
         public string Name { get; }
-
-        public IEnumerable Data { get; }
 
         public bool Enabled { get; set; }
     }
