@@ -7,7 +7,9 @@ namespace DraveLia.MyProjectName.FastReport
 {
     /// <summary>
     /// The report calendar: a year has 26 pay periods of 14 days, the first starting on the first
-    /// day of the week on or before 1 January, less 7 days, as the date selector offers them.
+    /// day of the week on or before 1 January, less 7 days, as the date selector offers them. The
+    /// last period runs on to the day before the next year's first (21 days where the year has
+    /// 53 weeks), so every day lies in one period.
     /// </summary>
     public static class DateTimeExtensions
     {
@@ -18,11 +20,11 @@ namespace DraveLia.MyProjectName.FastReport
         /// </summary>
         public static Dictionary<DateTime, ReportWeek> ReportWeekOfDate(this DateTime date, DayOfWeek firstDayOfWeek = DayOfWeek.Sunday)
         {
-            var start = FirstDayOfPayYear(date.Year + 1, firstDayOfWeek);
-            if (date.Date < start) start = FirstDayOfPayYear(date.Year, firstDayOfWeek);
-            return Enumerable.Range(0, 26 * 14).ToDictionary(
+            var year = date.Date < FirstDayOfPayYear(date.Year + 1, firstDayOfWeek) ? date.Year : date.Year + 1;
+            var start = FirstDayOfPayYear(year, firstDayOfWeek);
+            return Enumerable.Range(0, (FirstDayOfPayYear(year + 1, firstDayOfWeek) - start).Days).ToDictionary(
                 day => start.AddDays(day),
-                day => new ReportWeek(start.AddDays(day), day + 1, day / 7 + 1, day / 14 + 1));
+                day => new ReportWeek(start.AddDays(day), day + 1, day / 7 + 1, Math.Min(day / 14 + 1, 26)));
         }
 
         /// <summary>

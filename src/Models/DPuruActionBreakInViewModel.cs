@@ -37,7 +37,8 @@ namespace DraveLia.MyProjectName.Models
                 CompanyId,
                 TimePunchId,
                 breakIn.ToUniversalTime(),
-                true);
+                true,
+                Breaks);
 
             // Shows, for example, "[Break In   ] Ana - 03/05/24 14:07:09".
             ResultMessage = $"[Break In   ] {EmployeeName} - {breakIn.ToString("MM/dd/yy HH:mm:ss", CultureInfo.InvariantCulture)}";

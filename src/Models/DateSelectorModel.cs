@@ -42,12 +42,14 @@ namespace DraveLia.MyProjectName.Models
             // period 1 starts before the year begins.
             var firstDayOfYear = new DateTime(CurrentYear ?? DateTime.Now.Year, 1, 1).FirstDayOfWeek(DayOfWeek.Sunday);
             firstDayOfYear = firstDayOfYear.AddDays(-7);
+            var firstDayOfNextYear = new DateTime((CurrentYear ?? DateTime.Now.Year) + 1, 1, 1).FirstDayOfWeek(DayOfWeek.Sunday).AddDays(-7);
 
             // Twenty-six periods of fourteen days cover 364 days; with anchor A, period i runs
-            // from A + 14(i-1) to A + 14(i-1) + 13, so period 2 covers days 14 to 27.
+            // from A + 14(i-1) to A + 14(i-1) + 13, so period 2 covers days 14 to 27. Period 26
+            // runs to the day before the next year's period 1, 21 days in a year of 53 weeks.
             for (int i = 1; i <= 26; i++)
             {
-                var availableWeek = new AvailableWeekOfYearModel(i, firstDayOfYear.AddDays(14 * (i - 1)), firstDayOfYear.AddDays(13 + 14 * (i - 1)));
+                var availableWeek = new AvailableWeekOfYearModel(i, firstDayOfYear.AddDays(14 * (i - 1)), i == 26 ? firstDayOfNextYear.AddDays(-1) : firstDayOfYear.AddDays(13 + 14 * (i - 1)));
                 AvailableWeeks.Add(availableWeek);
             }
         }

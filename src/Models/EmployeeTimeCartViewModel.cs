@@ -78,8 +78,8 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
 
     private async void Query(QueryToolbarViewModel.QueryToolbarArgs e)
     {
-        // Nothing is cleared or loaded until both a location and a department are chosen.
-        if (e.Location == null || e.Department == null)
+        // Nothing is cleared or loaded until a query has run with a location and a department.
+        if (e?.Location == null || e.Department == null)
         {
             return;
         }
@@ -102,8 +102,8 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
             _window.DataGrid.Columns[i + 1].Header = _weeks[i].DisplayValue;
         }
 
-        // gte and lte are the first and last visible days; both requests run to the midnight
-        // ending lte, so they cover the same seven whole days.
+        // gte and lte are the first and last visible days; both requests and the scheduled hours
+        // run to the midnight ending lte, so they cover the same seven whole days.
         var gte = _weeks.First().Key;
         var lte = _weeks.Last().Key;
 
@@ -141,7 +141,7 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
                     {
                         Shifts = _shift.Where(x => x.UserId == userId || x.UserId == 0),
                         Gte = gte,
-                        Lte = lte
+                        Lte = lte.AddDays(1)
                     },
                     Sun = new WeekData()
                     {

@@ -384,7 +384,7 @@ namespace DraveLia.MyProjectName.Models
                 {
                     foreach (var item in IdentificationResult.Indexes)
                     {
-                        await DoClockedAction(item).ConfigureAwait(false);
+                        await DoClockedAction(item);
                     }
                     return;
                 }

@@ -16,7 +16,6 @@ using DraveLia.MyProjectName.Models.SickHours;
 using DraveLia.MyProjectName.Models.TimeCardReport;
 using DraveLia.MyProjectName.Settings;
 using DraveLia.MyProjectName.SevenShift;
-using DraveLia.MyProjectName.Uare;
 using DraveLia.MyProjectName.Views;
 using Volo.Abp.DependencyInjection;
 
@@ -40,11 +39,13 @@ public partial class MainViewModel : ObservableObject, ISingletonDependency
         _serviceProvider = serviceProvider;
         _settings7Shifts = serviceProvider.GetRequiredService<IOptions<Option7Shifts>>().Value;
         Desktop = desktop;
+        Desktop.CompanyId = CompanyId;
+        Desktop.LocationId = LocationId;
     }
 
     public DesktopViewModel Desktop { get; }
 
-    public WorkShifts[] AvailableServiceHours { get; } = Enum.GetValues<WorkShifts>();
+    public WorkShifts[] AvailableServiceHours { get; } = [WorkShifts.LunchShift, WorkShifts.DinnerShift];
 
     private long CompanyId => _settings7Shifts.CompanyId;
 
@@ -58,8 +59,6 @@ public partial class MainViewModel : ObservableObject, ISingletonDependency
     private async Task InitAsync(object parameter)
     {
         _lastProgressView = parameter ?? _lastProgressView;
-        Desktop.CompanyId = CompanyId;
-        Desktop.LocationId = LocationId;
         await Desktop.RefurbishAsync(_lastProgressView, ServerDate, ServiceHours);
     }
 
@@ -147,7 +146,4 @@ public partial class MainViewModel : ObservableObject, ISingletonDependency
             _serviceProvider.GetRequiredService<EditTimePunchesViewModel>().ShowDialog(employee.User.Id);
         }
     }
-
-    [RelayCommand]
-    private void OpenIdentification() => _serviceProvider.GetRequiredService<IdentificationWindow>().Show();
 }

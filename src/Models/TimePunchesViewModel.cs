@@ -50,7 +50,7 @@ namespace DraveLia.MyProjectName.Models
         /// </summary>
         private async void QueryToolbarQueryEvent(object? sender, QueryToolbarViewModel.QueryToolbarArgs e)
         {
-            if (e.Location == null) return;
+            if (e.Location == null || e.Department == null) return;
             // Roles are fetched once and cached for all later queries. A role added later shows as
             // "not found" until a new view model is created.
             if(_roles==null)

@@ -45,7 +45,11 @@ namespace DraveLia.MyProjectName.Models
         [ObservableProperty, NotifyPropertyChangedFor(nameof(Year))]
         DateTime currentDate=DateTime.Now;
 
-        public int Year => CurrentDate.Year;
+        /// <summary>
+        /// The pay year, as the reports look records up with the period: a day from 20 to 31
+        /// December may lie in period 1 of the next year.
+        /// </summary>
+        public int Year => CurrentDate.ReportWeekOfDate().Keys.Max().Year;
 
         public int Month => CurrentDate.Month;
 

@@ -107,7 +107,7 @@ namespace DraveLia.MyProjectName.Progress
             this.View.DataContext = this;
 
             //创建进度框Window
-            await DialogHost.Show(this.View, dialogIdentifier, async (sender, eventArgs) =>
+            await DialogHost.Show(this.View, dialogIdentifier, async (object sender, DialogOpenedEventArgs eventArgs) =>
             {
                 // Runs in the dialog's opened handler, so the task starts only once the dialog is
                 // on screen.

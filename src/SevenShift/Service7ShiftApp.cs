@@ -735,23 +735,22 @@ namespace DraveLia.MyProjectName.SevenShift
         /// <param name="paid">是否带薪 ：1:带薪，0:无薪</param>
         /// <returns></returns>
         /// <exception cref="BusinessException"></exception>
-        public async Task<RespCreateTimePunchesDto> CreateTimePunchBreaksInAsync(long companyId, long timePunchId, DateTime breaksIn, bool paid = true)
+        public async Task<RespCreateTimePunchesDto> CreateTimePunchBreaksInAsync(long companyId, long timePunchId, DateTime breaksIn, bool paid = true, IEnumerable<RespTimePunchDto.RespTimePunchBreakDto> breaks = null)
         {
             var requestUrl = $"{_baseUrl}/v2/company/{companyId}/time_punches/{timePunchId}";
 
             var dateTimeString = breaksIn.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
-            // The breaks array holds one entry with paid and "in", so the break begun is left open
-            // (no "out") for the next scan to end. @in is needed because in is a C# keyword, and
-            // the JSON key is written as "in".
+            // The update replaces the punch's breaks, so its breaks go back with one entry added,
+            // with paid and "in": the break begun is left open (no "out") for the next scan to end.
+            // @in is needed because in is a C# keyword, and the JSON key is written as "in".
             var json = JsonConvert.SerializeObject(new
             {
-                breaks = new[] {
-                    new {
-                        paid = paid,
-                        @in = dateTimeString
-                    }
-                }
+                breaks = (breaks ?? []).Cast<object>().Append(new
+                {
+                    paid = paid,
+                    @in = dateTimeString
+                })
             });
 
             return await SendAsync<RespCreateTimePunchesDto>(HttpMethod.Put, requestUrl, json, cancellationToken: default) ?? throw new BusinessException(message: "没有找到用户排班信息，请稍后重试。", code: null, details: null, innerException: null, logLevel: LogLevel.Warning);

@@ -4,15 +4,17 @@ using DraveLia.MyProjectName.Models.Desktop;
 using DraveLia.MyProjectName.SevenShift;
 using DraveLia.MyProjectName.SevenShift.Dtos;
 using Microsoft.Extensions.DependencyInjection;
+using DraveLia.MyProjectName.Settings;
+using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Xunit;
 
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// The main window's board (jobs 7-11): the day's departments, employees and punches of a shift, an
-/// employee's card, and punches added, edited and deleted by hand. The editor dialog is WPF, so the
-/// hand-made punches are sent as the commands build them once the dialog says "done".
+/// The main window's board (jobs 7, 8, 11): the day's departments, employees and punches of a shift, an
+/// employee's card, and a punch deleted by hand. Punches added and edited by hand (jobs 9, 10) are left
+/// to reading: their commands build the punch in the editor dialog, WPF.
 /// </summary>
 [Collection(ServerCollection.Name)]
 public class DesktopTests(ServerFixture server)
@@ -43,6 +45,22 @@ public class DesktopTests(ServerFixture server)
         Assert.DoesNotContain(dinner, ids);
     }
 
+    /// <summary>Job 7: a reload keeps the location the first load fell back to, where the settings name one that doesn't exist.</summary>
+    [Fact]
+    public async Task AReloadKeepsTheBoardsLocation()
+    {
+        using var services = server.CreateServices();
+        services.GetRequiredService<IOptions<Option7Shifts>>().Value.LocationId = 9999;
+        var main = new MainViewModel(services, services.GetRequiredService<DesktopViewModel>());
+        Assert.Equal((Company, 9999L), (main.Desktop.CompanyId, main.Desktop.LocationId));
+        // What the first load's locations step falls back to; RefurbishAsync runs it in the progress dialog (WPF).
+        main.Desktop.LocationId = Location;
+
+        await main.InitCommand.ExecuteAsync(null); // a reload, as a change of date or shift starts it; its dialog can't open here
+
+        Assert.Equal(Location, main.Desktop.LocationId);
+    }
+
     /// <summary>Job 8: an employee's card loads the employee's roles and the day's punches of its department.</summary>
     [Fact]
     public async Task TheCardLoadsItsRolesAndTheDaysPunches()
@@ -62,93 +80,6 @@ public class DesktopTests(ServerFixture server)
             card.Roles.Select(x => (x.Id, x.DepartmentName, x.Name)).OrderBy(x => x.Id));
         Assert.Contains(card.TimePunches, x => x.Id == cookPunch);
         Assert.DoesNotContain(card.TimePunches, x => x.Id == serverPunch);
-    }
-
-    /// <summary>Job 9: a punch added by hand is created for the card's employee and role, with its break.</summary>
-    [Fact]
-    public async Task APunchAddedByHandIsCreatedForTheRoleWithItsBreaks()
-    {
-        using var services = server.CreateServices();
-        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
-        var today = DateTime.Today;
-        var card = Card(await BoardAsync(services, today), BackOfHouse, 291721); // Chen Wei, Cook
-        await card.RefreshRoleAssignmentCommand.ExecuteAsync(null);
-        await card.RefreshTimePunchesCommand.ExecuteAsync(null);
-        var before = card.TimePunches.Select(x => x.Id).ToList();
-
-        // The editor as CreateTimePunchCommand opens it, filled in and closed with "done".
-        var editor = new TimePunchEditorViewModel(Assert.Single(card.Roles)) { EmployeeId = card.User.Id };
-        editor.Date = DateOnly.FromDateTime(today);
-        editor.ClockInTime = new TimeOnly(10, 0);
-        editor.ClockOutTime = new TimeOnly(14, 0);
-        await editor.AddBreakCommand.ExecuteAsync(null);
-        editor.Breaks[0].Paid = false;
-        editor.Breaks[0].In = new TimeOnly(12, 0);
-        editor.Breaks[0].Out = new TimeOnly(12, 30);
-        // The body CreateTimePunchAsync sends (DesktopEmployeeViewModel.cs:315-358).
-        var breaks = editor.Breaks.Select(item => (object)new
-        {
-            paid = item.Paid, @in = Utc(editor.Date, item.In), @out = item.Out is { } o ? Utc(editor.Date, o) : null
-        }).ToList();
-        await sevenShifts.CreateTimePunch(editor.CompanyId, JsonConvert.SerializeObject(new
-        {
-            location_id = editor.LocationId, department_id = editor.DepartmentId, role_id = editor.RoleId, user_id = editor.EmployeeId,
-            clocked_in = Utc(editor.Date, editor.ClockInTime), clocked_out = Utc(editor.Date, editor.ClockOutTime), breaks
-        }));
-        await card.RefreshTimePunchesCommand.ExecuteAsync(null);
-
-        var punch = Assert.Single(card.TimePunches, x => !before.Contains(x.Id));
-        Assert.Equal((291721L, Location, BackOfHouse, 40563L), (punch.UserId, punch.LocationId, punch.DepartmentId, punch.RoleId));
-        Assert.Equal((today.AddHours(10), today.AddHours(14)), (Local(punch.ClockedIn), Local(punch.ClockedOut)));
-        var pause = Assert.Single(punch.Breaks);
-        Assert.Equal((false, today.AddHours(12), today.AddHours(12.5)), (pause.Paid, Local(pause.In), Local(pause.Out)));
-    }
-
-    /// <summary>Job 10: a punch edited by hand gets its new times and keeps its break.</summary>
-    [Fact]
-    public async Task APunchEditedByHandGetsItsNewTimesAndKeepsItsBreak()
-    {
-        using var services = server.CreateServices();
-        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
-        var today = DateTime.Today;
-        // Ana Lopez (Server, Front of House) worked 10:00-14:00 with an unpaid break 12:00-12:30.
-        var id = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, 40561, 291719, today.AddHours(10), today.AddHours(14),
-            new { paid = false, @in = ServerFixture.Utc(today.AddHours(12)), @out = ServerFixture.Utc(today.AddHours(12.5)) });
-        var card = Card(await BoardAsync(services, today), FrontOfHouse, 291719);
-        await card.RefreshRoleAssignmentCommand.ExecuteAsync(null);
-        await card.RefreshTimePunchesCommand.ExecuteAsync(null);
-        var item = Assert.Single(card.TimePunches, x => x.Id == id);
-
-        // The editor as UpdateTimePuncheCommand fills it from the card's punch; the clock-out moves to 15:00.
-        var role = card.Roles.First(x => x.CompanyId == item.CompanyId && x.LocationId == item.LocationId
-            && x.DepartmentId == item.DepartmentId && x.Employee.Id == item.UserId && x.Id == item.RoleId);
-        var editor = new TimePunchEditorViewModel(role)
-        {
-            TimePunchId = item.Id, Date = DateOnly.FromDateTime(Local(item.ClockedIn)),
-            ClockInTime = TimeOnly.FromDateTime(Local(item.ClockedIn)), ClockOutTime = new TimeOnly(15, 0)
-        };
-        foreach (var b in item.Breaks)
-            editor.Breaks.Add(new TimePunchBreakEditorViewModel
-            {
-                Id = b.Id, UserId = b.UserId, CustomBreakId = b.CustomBreakId, Paid = b.Paid, Deleted = b.Deleted,
-                In = TimeOnly.FromDateTime(Local(b.In)), Out = TimeOnly.FromDateTime(Local(b.Out))
-            });
-        // The body UpdateTimePuncheAsync sends (DesktopEmployeeViewModel.cs:483-515).
-        var breaks = editor.Breaks.Select(b => (object)new
-        {
-            paid = b.Paid, @in = Utc(editor.Date, b.In), @out = b.Out is { } o ? Utc(editor.Date, o) : null
-        }).ToList();
-        await sevenShifts.UpdateTimePunch(editor.CompanyId, editor.TimePunchId, JsonConvert.SerializeObject(new
-        {
-            department_id = editor.DepartmentId, role_id = editor.RoleId,
-            clocked_in = Utc(editor.Date, editor.ClockInTime), clocked_out = Utc(editor.Date, editor.ClockOutTime), breaks
-        }));
-        await card.RefreshTimePunchesCommand.ExecuteAsync(null);
-
-        var punch = Assert.Single(card.TimePunches, x => x.Id == id);
-        Assert.Equal((today.AddHours(10), today.AddHours(15)), (Local(punch.ClockedIn), Local(punch.ClockedOut)));
-        var pause = Assert.Single(punch.Breaks);
-        Assert.Equal((false, today.AddHours(12), today.AddHours(12.5)), (pause.Paid, Local(pause.In), Local(pause.Out)));
     }
 
     /// <summary>Job 11: a punch deleted by hand leaves the card; a missing punch cannot be edited or deleted.</summary>
@@ -186,8 +117,4 @@ public class DesktopTests(ServerFixture server)
 
     private static DesktopEmployeeViewModel Card(IEnumerable<DesktopDepartmentViewModel> board, long departmentId, long userId)
         => Assert.Single(Department(board, departmentId).Employees, x => x.User.Id == userId);
-
-    private static string Utc(DateOnly date, TimeOnly time) => ServerFixture.Utc(date.ToDateTime(time));
-
-    private static DateTime Local(string time) => DateTimeOffset.Parse(time).LocalDateTime;
 }

@@ -1,6 +1,5 @@
-using System.Text;
-using System.Xml.Linq;
-using DPUruNet;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using DraveLia.MyProjectName.Models;
 using DraveLia.MyProjectName.Models.Core;
 using DraveLia.MyProjectName.ObtezaService;
@@ -9,16 +8,15 @@ using DraveLia.MyProjectName.SevenShift;
 using DraveLia.MyProjectName.SevenShift.Dtos;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
-using Obteza.TimeShifts.Organization.Dtos;
 using Volo.Abp;
 using Xunit;
 
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// The fingerprint kiosk (jobs 1, 3, 4, 6): its data loaded from 7shifts into Obteza, the fingerprints
-/// it identifies with, the clock actions it sends, and its saved location. IdentificationViewModel
-/// itself names WindowsFormsHost in its constructor, so these go through the classes it calls.
+/// The fingerprint kiosk (jobs 1, 4, 6): its data loaded from 7shifts into Obteza, the clock actions it
+/// sends, and its saved location. IdentificationViewModel names WindowsFormsHost in its constructor and
+/// in StartIdentificationAsync (job 3, left to reading), so these go through the classes it calls.
 /// </summary>
 [Collection(ServerCollection.Name)]
 public class KioskTests(ServerFixture server)
@@ -40,35 +38,10 @@ public class KioskTests(ServerFixture server)
         Assert.Equal([5538L], locations.Select(x => x.Id));
         Assert.Equal([2612L, 2613L], departments.Select(x => x.Id).Order());
         Assert.Equal([291719L, 291720L, 291721L, 291722L, 291723L], employees.Select(x => x.Id).Order());
-        Assert.Contains(await obteza.FindLocationByAsync(Company), x => x.Id == 5538 && x.Name == "Obteza Bistro Downtown");
-        var storedDepartments = await obteza.FindDepartmentByAsync(Company);
-        Assert.Contains(storedDepartments, x => x.Id == 2612 && x.LocationId == 5538 && x.Name == "Front of House");
-        Assert.Contains(storedDepartments, x => x.Id == 2613 && x.LocationId == 5538 && x.Name == "Back of House");
+        var stored = Assert.Single(await obteza.FindLocationByAsync(Company), x => x.Id == 5538);
+        Assert.Equal("Obteza Bistro Downtown", stored.Name);
+        Assert.Equal([2612L, 2613L], stored.Departments.Select(x => x.DepartmentId).Order());
         Assert.Contains(await obteza.FindEmployeeByAsync(Company), x => x.Id == 291722 && x.FirstName == "Dana" && x.LastName == "Kim" && x.PunchId == "1004");
-    }
-
-    /// <summary>Job 3: enrolled fingerprints come back from Obteza and decode into the templates the kiosk identifies with.</summary>
-    [Fact]
-    public async Task EnrolledFingerprintsDecodeIntoTheKiosksTemplates()
-    {
-        using var services = server.CreateServices();
-        var obteza = services.GetRequiredService<ServiceObtezaApp>();
-        var enrolled = new Dictionary<int, byte[]> { [2] = Guid.NewGuid().ToByteArray(), [7] = Guid.NewGuid().ToByteArray() };
-        // Uploaded as EmployeeViewModel.CompleteEnrollmentAsync does: Base64 of the template's UTF-8 XML.
-        foreach (var (finger, bytes) in enrolled)
-            await obteza.CreateEmployeeFingerPrintAsync(new EmployeeFingerPrintExtendDto
-            {
-                CompanyId = Company, EmployeeId = 291721, FingerPosition = finger,
-                FingerPrint = Convert.ToBase64String(Encoding.UTF8.GetBytes(Fmd.SerializeXml(Template(bytes))))
-            });
-
-        // Read as StartIdentificationAsync does; an entry that does not decode stops the kiosk.
-        var fmds = new Dictionary<EmployeeFingerPrintExtendDto, Fmd>();
-        foreach (var item in await obteza.GetAllFingerPrints(Company))
-            fmds.Add(item, Fmd.DeserializeXml(Encoding.UTF8.GetString(Convert.FromBase64String(item.FingerPrint))));
-
-        foreach (var (finger, bytes) in enrolled)
-            Assert.Equal(bytes, Assert.Single(fmds, x => x.Key.EmployeeId == 291721 && x.Key.FingerPosition == finger).Value.Bytes);
     }
 
     /// <summary>
@@ -107,13 +80,20 @@ public class KioskTests(ServerFixture server)
         // ExecuteBreakOut: the open break is ended.
         await new DPuruActionBreakOutViewModel(services, punch, role, assignments).ExecuteAsync();
         punch = Assert.Single(await Punches(), x => x.Id == punch.Id);
-        Assert.NotNull(Assert.Single(punch.Breaks).Out);
+        var firstBreak = Assert.Single(punch.Breaks);
+        Assert.NotNull(firstBreak.Out);
 
-        // BuildClockedOut: the punch is closed and keeps its break.
+        // A second break begun keeps the first.
+        await new DPuruActionBreakInViewModel(services, punch, role, assignments).ExecuteAsync();
+        punch = Assert.Single(await Punches(), x => x.Id == punch.Id);
+        Assert.Equal(2, punch.Breaks.Count);
+        Assert.Contains(punch.Breaks, x => x.In == firstBreak.In && x.Out == firstBreak.Out);
+
+        // BuildClockedOut: the punch is closed and keeps its breaks.
         await new DPuruActionClockedOutViewModel(services, punch, role, assignments).ExecuteAsync();
         punch = Assert.Single(await Punches(), x => x.Id == punch.Id);
         Assert.NotNull(punch.ClockedOut);
-        Assert.Equal(openBreak.In, Assert.Single(punch.Breaks).In);
+        Assert.Contains(punch.Breaks, x => x.In == openBreak.In);
     }
 
     /// <summary>Job 6: the kiosk's location is written to Option7Shifts.json and read back at the next start.</summary>
@@ -126,10 +106,11 @@ public class KioskTests(ServerFixture server)
         {
             using (var services = server.CreateServices())
             {
-                // What the LocationId setter does with the kiosk's options.
-                var options = services.GetRequiredService<IOptions<Option7Shifts>>().Value;
-                options.LocationId = 7777;
-                OptionJsonHelper.SaveFile(new OptionJsonHelper<Option7Shifts>(options), path);
+                // The kiosk's view model without its constructor, which names WindowsFormsHost (WPF), holding its options.
+                var kiosk = (IdentificationViewModel)RuntimeHelpers.GetUninitializedObject(typeof(IdentificationViewModel));
+                typeof(IdentificationViewModel).GetField("_option7Shifts", BindingFlags.NonPublic | BindingFlags.Instance)!
+                    .SetValue(kiosk, services.GetRequiredService<IOptions<Option7Shifts>>().Value);
+                kiosk.LocationId = 7777;
             }
 
             using var next = server.CreateServices();
@@ -159,7 +140,4 @@ public class KioskTests(ServerFixture server)
             await Assert.ThrowsAsync<BusinessException>(() => services.GetRequiredService<ViewModelBuilder>().GetAndUpdateLocationsAsync(Company, default));
         }
     }
-
-    /// <summary>A template as the reader would make it (the device stand-in keeps the bytes in its XML).</summary>
-    private static Fmd Template(byte[] bytes) => Fmd.DeserializeXml(new XElement("Fmd", Convert.ToBase64String(bytes)).ToString());
 }

@@ -5,33 +5,30 @@ using Xunit;
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// The reports find a pay period's days through ReportWeekOfDate; the date selector offers the
-/// same periods.
+/// Jobs 18-28 pick a pay year and period in the date selector; the reports find its days through
+/// ReportWeekOfDate.
 /// </summary>
 public class PayPeriodTests
 {
+    /// <summary>Every day lies in one period of one pay year, the same in both, through years of 53 weeks (2028, 2033, 2039).</summary>
     [Fact]
-    public void ReportWeeksAgreeWithTheDateSelectorsPeriods()
+    public void EveryDayLiesInOnePayPeriodOfOnePayYear()
     {
-        var selector = new DateSelectorModel { CurrentYear = 2027 };
-        var reportWeeks = new DateTime(2027, 1, 1).ReportWeekOfDate();
-
-        foreach (var period in selector.AvailableWeeks)
+        var selector = new DateSelectorModel();
+        DateTime? next = null;
+        for (var year = 2026; year <= 2040; year++)
         {
-            var days = reportWeeks.Values.Where(x => x.DoubleWeekId == period.Week).Select(x => x.Date).ToList();
-            Assert.Equal(period.FirstDayOfWeek, days.Min());
-            Assert.Equal(period.LastDayOfWeek, days.Max());
+            selector.CurrentYear = year;
+            foreach (var period in selector.AvailableWeeks)
+            {
+                Assert.Equal(next ?? period.FirstDayOfWeek, period.FirstDayOfWeek);
+                foreach (var day in period.AvailableDays.Select(x => x.Key))
+                {
+                    var reportWeeks = day.ReportWeekOfDate();
+                    Assert.Equal((year, period.Week), (reportWeeks.Keys.Max().Year, DateTimeExtensions.ReportWeek(reportWeeks, day)));
+                }
+                next = period.LastDayOfWeek.AddDays(1);
+            }
         }
-    }
-
-    [Fact]
-    public void ADayPastTheYearsLastPeriodStartsTheNextYear()
-    {
-        // 2026's 26th period ends on Saturday 19 December; 2027's first starts the next day.
-        var reportWeeks = new DateTime(2026, 12, 20).ReportWeekOfDate();
-
-        Assert.Equal(1, DateTimeExtensions.ReportWeek(reportWeeks, new DateTime(2026, 12, 20)));
-        Assert.Equal(new DateTime(2027, 12, 18), reportWeeks.Keys.Max());
-        Assert.Equal(26, DateTimeExtensions.ReportWeek(new DateTime(2026, 1, 1).ReportWeekOfDate(), new DateTime(2026, 12, 19)));
     }
 }

@@ -3,23 +3,18 @@ using System.IO.Compression;
 using DraveLia.MyProjectName.FastReport;
 using DraveLia.MyProjectName.Models;
 using DraveLia.MyProjectName.Models.UC;
-using DraveLia.MyProjectName.ObtezaService;
-using DraveLia.MyProjectName.ObtezaService.Dtos;
 using DraveLia.MyProjectName.Settings;
 using DraveLia.MyProjectName.SevenShift;
 using DraveLia.MyProjectName.SevenShift.Dtos;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
-using Newtonsoft.Json;
-using Volo.Abp.ObjectMapping;
 using Xunit;
 
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// The punch lists and the 7shifts reports (jobs 24-28). The time card grid and the edit grid set up
-/// their WPF windows in their query handlers, so for those the calls the handlers make are sent as they
-/// make them, for the days their toolbar shows.
+/// The punch lists and the 7shifts reports (jobs 24, 26-28). The time card grid (job 25) is left to
+/// reading: its query handler fills the columns of its WPF window.
 /// </summary>
 [Collection(ServerCollection.Name)]
 public class PunchListTests(ServerFixture server)
@@ -36,16 +31,16 @@ public class PunchListTests(ServerFixture server)
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
         var id = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 7, 7, 11, 0, 0), new DateTime(2026, 7, 7, 15, 0, 0));
         var toolbar = services.GetRequiredService<QueryToolbarViewModel>();
-        var list = new TimePunchesViewModel(services, toolbar) { Users = await EmployeesAsync(services) };
+        var list = new TimePunchesViewModel(services, toolbar) { Users = await ServerFixture.EmployeesAsync(services) };
 
         // The toolbar view's Loaded, then a location and a department picked, then Query.
         await toolbar.LoadedCommand.ExecuteAsync(null);
-        Assert.True(await UntilAsync(() => toolbar.Locations.Any(x => x.Id == Location)));
+        Assert.True(await ServerFixture.UntilAsync(() => toolbar.Locations.Any(x => x.Id == Location)));
         toolbar.Location = toolbar.Locations.Single(x => x.Id == Location);
-        Assert.True(await UntilAsync(() => toolbar.Departments.Any(x => x.Id == FrontOfHouse)));
+        Assert.True(await ServerFixture.UntilAsync(() => toolbar.Departments.Any(x => x.Id == FrontOfHouse)));
         toolbar.Department = toolbar.Departments.Single(x => x.Id == FrontOfHouse);
         await toolbar.QueryCommand.ExecuteAsync(null);
-        Assert.True(await UntilAsync(() => list.Data.Any(x => x.TimePunches.Id == id)));
+        Assert.True(await ServerFixture.UntilAsync(() => list.Data.Any(x => x.TimePunches.Id == id)));
 
         var rows = list.Data.ToArray();
         var row = rows.Single(x => x.TimePunches.Id == id);
@@ -53,44 +48,37 @@ public class PunchListTests(ServerFixture server)
         Assert.All(rows, x => Assert.Equal(FrontOfHouse, x.TimePunches.DepartmentId));
     }
 
-    /// <summary>Job 25: the time card grid asks for its week's shifts and punches to the end of its last day.</summary>
+    /// <summary>Job 26: a clock-out edited in the grid is saved at the local time typed, on the punch's local day; the machine is on Pacific time here.</summary>
     [Fact]
-    public async Task TheTimeCardWeekHoldsItsLastDaysPunchesAndTheWeeksShifts()
+    public async Task AClockOutTimeEditedInTheGridIsSavedAtTheLocalTimeTyped()
     {
-        using var services = server.CreateServices();
-        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
-        // Saturday 23 November 2024 ends the second week of pay period 24 of 2024.
-        var id = await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2024, 11, 23, 11, 0, 0), new DateTime(2024, 11, 23, 15, 0, 0));
-        var week2 = Period(2024, 24).Skip(7).ToList();
-        var thisWeek = DateTime.Today.FirstDayOfWeek(DayOfWeek.Sunday);
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "America/Los_Angeles");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            using var services = server.CreateServices();
+            var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
+            // Ben Carter hosts from 17:00 to 22:00 on 14 November 2024, 01:00 to 06:00 UTC the next day.
+            var id = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, new DateTime(2024, 11, 14, 17, 0, 0), new DateTime(2024, 11, 14, 22, 0, 0));
+            var days = Period(2024, 24);
+            async Task<RespTimePunchDto> Punch() => (await sevenShifts.GetListTimePunchesAsync(Company, Location, FrontOfHouse, 0, Ben, days.First().Key, days.Last().Key, true, 200L, "clocked_in.desc")).Data.Single(x => x.Id == id);
+            var punch = await Punch();
+            Assert.Equal(("17:00", "22:00"), (punch.ClockedInTime, punch.ClockedOutTime));
 
-        // EmployeeTimeCartViewModel.QueryToolbarQueryEvent's two requests for the seven days shown.
-        var punches = await sevenShifts.GetListTimePunchesAsync(Company, Location, BackOfHouse, clockedInGte: week2.First().Key, clockedInLte: week2.Last().Key.AddDays(1));
-        var shifts = (await sevenShifts.GetShiftsList(Company, Location, BackOfHouse, startLte: thisWeek.AddDays(7), startGte: thisWeek)).Data;
+            // The grid's rows carry the service (the query handler sets it); the setter PUTs without waiting.
+            punch.SevenShiftApp = sevenShifts;
+            punch.ClockedOutTime = "21:30";
 
-        Assert.Contains(punches.Data, x => x.Id == id);
-        Assert.NotEmpty(shifts);
-        Assert.All(shifts, x => Assert.True(x.DepartmentId == BackOfHouse && x.Start.ToLocalTime() >= thisWeek && x.Start.ToLocalTime() <= thisWeek.AddDays(7)));
-    }
-
-    /// <summary>Job 26: a clock-in time edited in the grid is put on the punch, which keeps its other times.</summary>
-    [Fact]
-    public async Task AClockInTimeEditedInTheGridIsSavedOnThePunch()
-    {
-        using var services = server.CreateServices();
-        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
-        var id = await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, new DateTime(2024, 11, 14, 11, 0, 0), new DateTime(2024, 11, 14, 15, 0, 0));
-        var days = Period(2024, 24);
-        async Task<RespTimePunchDto> Punch() => (await sevenShifts.GetListTimePunchesAsync(Company, Location, FrontOfHouse, 0, Ben, days.First().Key, days.Last().Key, true, 200L, "clocked_in.desc")).Data.Single(x => x.Id == id);
-        var punch = await Punch();
-
-        // The grid's rows carry the service (the query handler sets it); the setter PUTs without waiting.
-        punch.SevenShiftApp = sevenShifts;
-        punch.ClockedInTime = "10:15";
-
-        Assert.Equal("10:15", punch.ClockedInTime);
-        Assert.True(await UntilAsync(async () => DateTimeOffset.Parse((await Punch()).ClockedIn) == new DateTimeOffset(2024, 11, 14, 10, 15, 0, TimeSpan.Zero)));
-        Assert.Equal(new DateTimeOffset(2024, 11, 14, 15, 0, 0, TimeSpan.Zero), DateTimeOffset.Parse((await Punch()).ClockedOut));
+            var pacific = TimeSpan.FromHours(-8);
+            Assert.True(await ServerFixture.UntilAsync(async () => DateTimeOffset.Parse((await Punch()).ClockedOut) == new DateTimeOffset(2024, 11, 14, 21, 30, 0, pacific)));
+            Assert.Equal(new DateTimeOffset(2024, 11, 14, 17, 0, 0, pacific), DateTimeOffset.Parse((await Punch()).ClockedIn));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     /// <summary>Job 27: the hours and wages query reports the dates' hours and pay of each employee.</summary>
@@ -104,7 +92,7 @@ public class PunchListTests(ServerFixture server)
         await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 18, 17, 0, 0), new DateTime(2026, 8, 18, 22, 0, 0));
         var report = new HoursAndWagesReportViewModel(sevenShifts, Company, Location);
         var first = report.Report;
-        Assert.True(await UntilAsync(() => report.Report != first)); // the query the constructor starts
+        Assert.True(await ServerFixture.UntilAsync(() => report.Report != first)); // the query the constructor starts
 
         report.From = new DateTime(2026, 8, 16);
         report.To = new DateTime(2026, 8, 29);
@@ -171,17 +159,6 @@ public class PunchListTests(ServerFixture server)
         return [.. selector.AvailableDays];
     }
 
-    /// <summary>The company's employees as the lists hold them: 7shifts users, mapped and uploaded to Obteza.</summary>
-    private static async Task<List<EmployeeExtendDto>> EmployeesAsync(ServiceProvider services)
-    {
-        var mapper = services.GetRequiredService<IObjectMapper>();
-        var obteza = services.GetRequiredService<ServiceObtezaApp>();
-        var employees = new List<EmployeeExtendDto>();
-        foreach (var user in (await services.GetRequiredService<Service7ShiftApp>().GetUsersAsync(Company)).Data)
-            employees.Add(await obteza.UploadEmployeeAsync(mapper.Map<RespUserDto, EmployeeExtendDto>(user)));
-        return employees;
-    }
-
     /// <summary>The text of a spreadsheet's parts; empty for a file that is not one.</summary>
     private static string Text(string xlsx)
     {
@@ -194,24 +171,5 @@ public class PunchListTests(ServerFixture server)
         {
             return string.Empty;
         }
-    }
-
-    /// <summary>Waits up to five seconds for work started without being awaited (the lists' loads, the query handler, the PUT).</summary>
-    private static async Task<bool> UntilAsync(Func<bool> condition) => await UntilAsync(() => Task.FromResult(condition()));
-
-    private static async Task<bool> UntilAsync(Func<Task<bool>> condition)
-    {
-        for (var i = 0; i < 50; i++, await Task.Delay(100))
-        {
-            try
-            {
-                if (await condition()) return true;
-            }
-            catch (InvalidOperationException)
-            {
-                // A list being filled on another thread while it is read.
-            }
-        }
-        return false;
     }
 }

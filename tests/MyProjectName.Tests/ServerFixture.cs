@@ -13,6 +13,8 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using DraveLia.MyProjectName.SevenShift.Dtos;
 using Newtonsoft.Json;
+using DraveLia.MyProjectName.ObtezaService.Dtos;
+using Volo.Abp.ObjectMapping;
 using Volo.Abp.AutoMapper;
 using Volo.Abp.Localization;
 using Volo.Abp.Modularity;
@@ -31,6 +33,9 @@ public sealed class ServerFixture : IDisposable
 
     public ServerFixture()
     {
+        // The tests' local time is the zone of the stand-in's location (data.json), whatever the machine's.
+        Environment.SetEnvironmentVariable("TZ", "Etc/UTC");
+        TimeZoneInfo.ClearCachedData();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -96,6 +101,36 @@ public sealed class ServerFixture : IDisposable
         });
         return JsonConvert.DeserializeObject<RespCreateTimePunchesDto>(await sevenShifts.CreateTimePunch(1233, body)).Data.Id;
     }
+
+    /// <summary>The company's employees as the lists hold them: 7shifts users, mapped and uploaded to Obteza.</summary>
+    public static async Task<List<EmployeeExtendDto>> EmployeesAsync(IServiceProvider services)
+    {
+        var mapper = services.GetRequiredService<IObjectMapper>();
+        var obteza = services.GetRequiredService<ServiceObtezaApp>();
+        var employees = new List<EmployeeExtendDto>();
+        foreach (var user in (await services.GetRequiredService<Service7ShiftApp>().GetUsersAsync(1233)).Data)
+            employees.Add(await obteza.UploadEmployeeAsync(mapper.Map<RespUserDto, EmployeeExtendDto>(user)));
+        return employees;
+    }
+
+    /// <summary>Waits, a minute at most, for work the program starts without awaiting it (list loads, query handlers, posts).</summary>
+    public static async Task<bool> UntilAsync(Func<Task<bool>> condition)
+    {
+        for (var i = 0; i < 600; i++, await Task.Delay(100))
+        {
+            try
+            {
+                if (await condition()) return true;
+            }
+            catch (InvalidOperationException)
+            {
+                // A list being filled on another thread while it is read.
+            }
+        }
+        return false;
+    }
+
+    public static Task<bool> UntilAsync(Func<bool> condition) => UntilAsync(() => Task.FromResult(condition()));
 
     public static string Utc(DateTime local) => $"{local.ToUniversalTime():yyyy-MM-ddTHH:mm:ss.fffZ}";
 

@@ -56,8 +56,8 @@ namespace DraveLia.MyProjectName.Models.ServiceChargeAndTipsSheetReport
                 //   获取所有职员信息
                 progress.Report("正在加载职员信息...");
                 var queryEmployees = Employees.AsQueryable();
-                // With one employee chosen, only that employee is queried and the list isn't
-                // reloaded.
+                // With one employee chosen, the list isn't reloaded and only that employee's page
+                // is kept; the days' pools are still shared by the points of all the listed staff.
                 if (EmployeeId is { } employeeId && employeeId > 0)
                 {
                     queryEmployees = queryEmployees.Where(x => x.Id == EmployeeId.Value);
@@ -68,8 +68,8 @@ namespace DraveLia.MyProjectName.Models.ServiceChargeAndTipsSheetReport
                 }
 
                 var builder = new TimePunchesBuilder(_serviceProvider);
-                var weekTimePunches = await builder.GetWeekTimePunchesOfPayrollWeek(CompanyId, LocationId.Value, Year, Week, queryEmployees, progress, cancellationToken);
-                foreach (var item in weekTimePunches)
+                var weekTimePunches = await builder.GetWeekTimePunchesOfPayrollWeek(CompanyId, LocationId.Value, Year, Week, Employees.AsQueryable(), progress, cancellationToken);
+                foreach (var item in weekTimePunches.Where(x => queryEmployees.Any(y => y.Id == x.Employee.Id)))
                 {
                     Data.Add(item);
                 }

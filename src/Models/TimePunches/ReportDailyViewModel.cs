@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using DraveLia.MyProjectName;
 using DraveLia.MyProjectName.ObtezaService.Dtos;
+using DraveLia.MyProjectName.FastReport;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -75,8 +76,8 @@ namespace DraveLia.MyProjectName.Models.TimePunches
             // totals.
             if (_timePunch == null)
                 return;
-            // Rows are matched on calendar day only. The time of day in Date is ignored.
-            var temp = dailyServiceChargeAndTipsList.Where(x => x.Year == this.Date.Year && x.Month == this.Date.Month && x.Day == this.Date.Day);
+            // Rows are matched on the day, stored with its pay year. The time of day in Date is ignored.
+            var temp = dailyServiceChargeAndTipsList.Where(x => x.Year == this.Date.ReportWeekOfDate().Keys.Max().Year && x.Month == this.Date.Month && x.Day == this.Date.Day);
             // Shifts 0, 1 and 2 are breakfast, lunch and dinner. OtherShift never receives a
             // service charge, tips or points.
             var breakfastSum = temp.Where(x => x.Shifts == 0);

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using DraveLia.MyProjectName.ObtezaService;
 using DraveLia.MyProjectName.ObtezaService.Dtos;
 
@@ -96,22 +97,19 @@ public class RespTimePunchDto
             if (string.IsNullOrEmpty(ClockedIn))
                 return "";
             var tmp = DateTime.Parse(ClockedIn);
-            tmp = tmp.ToUniversalTime();
-            // Displayed in UTC, e.g. a stored "2024-05-01T09:30:00-04:00" shows as "13:30".
+            // Displayed in local time, e.g. a stored "2024-05-01T13:30:00Z" shows as "09:30" on
+            // a machine four hours behind UTC.
             return tmp.ToString("HH:mm");
         }
         set
         {
             if (string.IsNullOrEmpty(value))
                 return;
-            // Takes the date part from the current clock-in in UTC and replaces the time with
-            // value, which must be "HH:mm"; the new text is then sent to the service straight
-            // away.
-            var tmp = DateTime.Parse(ClockedIn);
-            tmp = tmp.ToUniversalTime();
-            // The zzz offset comes from a UTC-converted DateTime, so it reflects how .NET formats
-            // that value, not the offset the service originally sent.
-            ClockedIn = tmp.ToString($"yyyy-MM-ddT{value}:00zzz");
+            // Takes the local date of the current clock-in and puts the local time value, which
+            // must be "HH:mm", on it, with the local offset of that time; the new text is then
+            // sent to the service straight away.
+            var tmp = DateTime.Parse(ClockedIn).Date.Add(TimeSpan.Parse(value));
+            ClockedIn = tmp.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture);
             SevenShiftApp.UpdateTimePunches(this);
         }
     }
@@ -124,16 +122,14 @@ public class RespTimePunchDto
             if (string.IsNullOrEmpty(ClockedOut))
                 return "";
             var tmp = DateTime.Parse(ClockedOut);
-            tmp = tmp.ToUniversalTime();
             return tmp.ToString("HH:mm");
         }
         set
         {
             if (string.IsNullOrEmpty(value))
                 return;
-            var tmp = DateTime.Parse(ClockedOut);
-            tmp = tmp.ToUniversalTime();
-            ClockedOut = tmp.ToString($"yyyy-MM-ddT{value}:00zzz");
+            var tmp = DateTime.Parse(ClockedOut).Date.Add(TimeSpan.Parse(value));
+            ClockedOut = tmp.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture);
             SevenShiftApp.UpdateTimePunches(this);
         }
     }
