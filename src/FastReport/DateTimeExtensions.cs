@@ -20,12 +20,18 @@ namespace DraveLia.MyProjectName.FastReport
         /// </summary>
         public static Dictionary<DateTime, ReportWeek> ReportWeekOfDate(this DateTime date, DayOfWeek firstDayOfWeek = DayOfWeek.Sunday)
         {
-            var year = date.Date < FirstDayOfPayYear(date.Year + 1, firstDayOfWeek) ? date.Year : date.Year + 1;
+            var year = date.PayYear(firstDayOfWeek);
             var start = FirstDayOfPayYear(year, firstDayOfWeek);
             return Enumerable.Range(0, (FirstDayOfPayYear(year + 1, firstDayOfWeek) - start).Days).ToDictionary(
                 day => start.AddDays(day),
                 day => new ReportWeek(start.AddDays(day), day + 1, day / 7 + 1, Math.Min(day / 14 + 1, 26)));
         }
+
+        /// <summary>
+        /// The pay year of the date: the year its pay period's last day falls in.
+        /// </summary>
+        public static int PayYear(this DateTime date, DayOfWeek firstDayOfWeek = DayOfWeek.Sunday) =>
+            date.Date < FirstDayOfPayYear(date.Year + 1, firstDayOfWeek) ? date.Year : date.Year + 1;
 
         /// <summary>
         /// The pay period of the date in the given table; 0 where the table does not hold it.

@@ -99,7 +99,7 @@ namespace DraveLia.MyProjectName.Models
             // rebuild them twice; the weeks are then built and today's period is selected. The
             // year is found as the reports find it: a day past the year's last period (from 20
             // December in 2026) lies in period 1 of the next year, the year its last day falls in.
-            currentYear = DateTime.Today.ReportWeekOfDate().Keys.Max().Year;
+            currentYear = DateTime.Today.PayYear();
             RefreshAvailableWeeks();
             CurrentWeek = GetWeekOfDate(DateTime.Now);
         }

@@ -296,7 +296,7 @@ public partial class EmployeeBaseViewModel<T> : ObservableObject where T : class
         AvailableYears = DateSelector.AvailableYears;
         AvailableWeeks = new ObservableCollection<int>(Enumerable.Range(1, 26));
         var reportWeeks = DateTime.Today.ReportWeekOfDate();
-        Year = reportWeeks.Keys.Max().Year;
+        Year = DateTime.Today.PayYear();
         Week = DateTimeExtensions.ReportWeek(reportWeeks, DateTime.Today);
     }
     #endregion

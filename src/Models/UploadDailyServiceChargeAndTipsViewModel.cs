@@ -49,7 +49,7 @@ namespace DraveLia.MyProjectName.Models
         /// The pay year, as the reports look records up with the period: a day from 20 to 31
         /// December may lie in period 1 of the next year.
         /// </summary>
-        public int Year => CurrentDate.ReportWeekOfDate().Keys.Max().Year;
+        public int Year => CurrentDate.PayYear();
 
         public int Month => CurrentDate.Month;
 

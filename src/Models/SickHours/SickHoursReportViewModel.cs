@@ -17,8 +17,6 @@ public class SickHoursReportViewModel : EmployeeBaseViewModel<SickHoursReportIte
         CompanyId = companyId;
         LocationRefreshAndUploadCommand.Execute(CancellationToken.None);
         LocationId = locationId;
-        // Opens on the pay period that contains today, in the pay year the base constructor set.
-        Week = DateTimeExtensions.ReportWeek(DateTimeExtensions.ReportWeekOfDate(DateTime.Now), DateTime.Now);
         // Matches on Chinese, first or last name or punch id. A null punch id becomes an empty
         // string so Contains does not throw.
         SetFilter((SickHoursReportItem item) =>

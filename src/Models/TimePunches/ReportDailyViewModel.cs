@@ -77,7 +77,7 @@ namespace DraveLia.MyProjectName.Models.TimePunches
             if (_timePunch == null)
                 return;
             // Rows are matched on the day, stored with its pay year. The time of day in Date is ignored.
-            var temp = dailyServiceChargeAndTipsList.Where(x => x.Year == this.Date.ReportWeekOfDate().Keys.Max().Year && x.Month == this.Date.Month && x.Day == this.Date.Day);
+            var temp = dailyServiceChargeAndTipsList.Where(x => x.Year == this.Date.PayYear() && x.Month == this.Date.Month && x.Day == this.Date.Day);
             // Shifts 0, 1 and 2 are breakfast, lunch and dinner. OtherShift never receives a
             // service charge, tips or points.
             var breakfastSum = temp.Where(x => x.Shifts == 0);
