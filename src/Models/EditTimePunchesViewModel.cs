@@ -65,7 +65,7 @@ public partial class EditTimePunchesViewModel : ObservableObject
             var clockIn = new GroupData
             {
                 Date = day.Key,
-                List = clockIns.Data.Where(x => x.Created.Date == day.Key.Date).ToList()
+                List = clockIns.Data.Where(x => x.ClockedInDateTime.Date == day.Key.Date).ToList()
             };
 
             // Each day is padded to at least four rows with blank punches; a day with more than
@@ -85,7 +85,7 @@ public partial class EditTimePunchesViewModel : ObservableObject
             var clockIn = new GroupData
             {
                 Date = day.Key,
-                List = clockIns.Data.Where(x => x.Created.Date == day.Key.Date).ToList()
+                List = clockIns.Data.Where(x => x.ClockedInDateTime.Date == day.Key.Date).ToList()
             };
 
             for (int i = clockIn.List.Count; i < 4; i++)

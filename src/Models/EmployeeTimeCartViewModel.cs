@@ -145,47 +145,47 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
                     },
                     Sun = new WeekData()
                     {
-                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Sunday)
+                        TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Sunday)
                     },
                     Mon = new WeekData()
                     {
-                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Monday)
+                        TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Monday)
                     },
                     Tue = new WeekData()
                     {
-                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Tuesday)
+                        TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Tuesday)
                     },
                     Wed = new WeekData()
                     {
-                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Wednesday)
+                        TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Wednesday)
                     },
                     Thu = new WeekData()
                     {
-                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Thursday)
+                        TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Thursday)
                     },
                     Fri = new WeekData()
                     {
-                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Friday)
+                        TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Friday)
                     },
                     Sat = new WeekData()
                     {
-                        TimePunchesItems = datas.Where(x => x.Created.DayOfWeek == DayOfWeek.Saturday)
+                        TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Saturday)
                     },
                 };
 
                 tempData.Add(employeeData);
             }
 
-            var users = Users.Where(x => tempData.Any(y => y.User.Id == x.Id)).ToList();
             var employees = new List<EmployeeViewModel>();
             
-            foreach (var employeeExtendDto in users)
+            foreach (var employeeExtendDto in Users)
             {
                 employees.Add(new EmployeeViewModel(_serviceProvider, employeeExtendDto));
             }
 
-            // The pay-period totals use the toolbar's year and week together with the configured
-            // location, not the location chosen in the toolbar.
+            // The pay-period totals share each day's pool among all of Users, as the tips sheet does,
+            // and use the toolbar's year and week together with the configured location, not the
+            // location chosen in the toolbar.
             var reportPayrollPeriod = await _timePunchsBuilder.GetWeekTimePunchesOfPayrollWeek(_settings.CompanyId,
                 _settings.LocationId, _queryToolbarArgs.SelectDate.CurrentYear.GetValueOrDefault(),
                 _queryToolbarArgs.SelectDate.CurrentWeek.GetValueOrDefault(), employees.AsQueryable(), null, CancellationToken.None);

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.IO.Compression;
+using System.Text.Json.Nodes;
 using DraveLia.MyProjectName.FastReport;
 using DraveLia.MyProjectName.Models;
 using DraveLia.MyProjectName.Models.UC;
@@ -14,7 +15,7 @@ namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
 /// The punch lists and the 7shifts reports (jobs 24, 26-28). The time card grid (job 25) is left to
-/// reading: its query handler fills the columns of its WPF window.
+/// reading but for its scheduled hours: its query handler fills the columns of its WPF window.
 /// </summary>
 [Collection(ServerCollection.Name)]
 public class PunchListTests(ServerFixture server)
@@ -81,6 +82,39 @@ public class PunchListTests(ServerFixture server)
         }
     }
 
+    /// <summary>Job 25: the time card grid's scheduled hours take each shift on its local day; the location and the machine are on Pacific time here.</summary>
+    [Fact]
+    public async Task TheTimeCardGridsScheduledHoursTakeEachShiftOnItsLocalDay()
+    {
+        // Chen Wei's week at a Pacific location: Monday 17-22, Tuesday 11-15 and Saturday 17-22.
+        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+        data["locations"][0]["timezone"] = "America/Los_Angeles";
+        data["schedule"] = new JsonArray(new[] { (1, "17:00", "22:00"), (2, "11:00", "15:00"), (6, "17:00", "22:00") }.Select(x => (JsonNode)new JsonObject
+        {
+            ["id"] = 900100 + x.Item1, ["user_id"] = Chen, ["role_id"] = CookRole, ["department_id"] = BackOfHouse, ["day"] = x.Item1, ["start"] = x.Item2, ["end"] = x.Item3,
+        }).ToArray());
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, data.ToJsonString());
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        try
+        {
+            using var pacific = new ServerFixture(file);
+            using var services = pacific.CreateServices();
+            // The shown week as the grid's query takes it, from Sunday to the midnight ending Saturday.
+            var sunday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
+            var shifts = (await services.GetRequiredService<Service7ShiftApp>().GetShiftsList(Company, Location, BackOfHouse, startLte: sunday.AddDays(7), startGte: sunday)).Data;
+
+            var info = new ShiftInfo { Shifts = shifts.Where(x => x.UserId == Chen), Gte = sunday, Lte = sunday.AddDays(7) };
+            Assert.Equal((14d, 0d), (info.ShiftHours, info.ShiftOvertimeHours));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+            File.Delete(file);
+        }
+    }
+
     /// <summary>Job 27: the hours and wages query reports the dates' hours and pay of each employee.</summary>
     [Fact]
     public async Task TheHoursAndWagesQueryReportsTheDatesHoursAndPay()
@@ -91,8 +125,7 @@ public class PunchListTests(ServerFixture server)
         await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 17, 11, 0, 0), new DateTime(2026, 8, 17, 15, 0, 0));
         await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, new DateTime(2026, 8, 18, 17, 0, 0), new DateTime(2026, 8, 18, 22, 0, 0));
         var report = new HoursAndWagesReportViewModel(sevenShifts, Company, Location);
-        var first = report.Report;
-        Assert.True(await ServerFixture.UntilAsync(() => report.Report != first)); // the query the constructor starts
+        Assert.True(await ServerFixture.UntilAsync(() => report.Report.Start == report.From)); // the query the constructor starts
 
         report.From = new DateTime(2026, 8, 16);
         report.To = new DateTime(2026, 8, 29);

@@ -94,6 +94,24 @@ public class ReportTests(ServerFixture server)
         Assert.Equal(380m, sheet.TotalAmount);
     }
 
+    /// <summary>Job 18: the time card of period 26 of a 53-week pay year runs its second week to the period's last day.</summary>
+    [Fact]
+    public async Task TheTimeCardOfA21DayPeriodShowsItsThirdWeek()
+    {
+        using var services = server.CreateServices();
+        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
+        // Pay period 26 of 2028: 3 to 23 December.
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2028, 12, 5, 10, 0, 0), new DateTime(2028, 12, 5, 15, 0, 0));
+        await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2028, 12, 19, 10, 0, 0), new DateTime(2028, 12, 19, 14, 0, 0));
+        var report = new TimeCardReport(services) { Year = 2028, Week = 26 };
+
+        await RefreshAsync(report);
+
+        var sheet = Assert.Single(report.Data, x => x.Employee.Id == Chen);
+        Assert.Equal(("12/03/28(Sun) - 12/23/28(Sat)", "12/29/2028"), (sheet.PayPeriod, sheet.PayDate));
+        Assert.Equal((5m, 14, 4m, 9m), (sheet.Weeks[0].TotalHours, sheet.Weeks[1].Dailys.Count, sheet.Weeks[1].TotalHours, sheet.TotalHours));
+    }
+
     /// <summary>Job 19: with no department picked, the worksheet has a row per employee and department with the period's hours, to its last second.</summary>
     [Fact]
     public async Task ThePayrollWorksheetTotalsEachDepartmentsHoursOfThePeriod()

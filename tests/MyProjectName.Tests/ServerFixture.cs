@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using DraveLia.MyProjectName.FastReport;
 using DraveLia.MyProjectName.Localization;
 using DraveLia.MyProjectName.Models.Core;
@@ -31,17 +32,20 @@ public sealed class ServerFixture : IDisposable
 {
     private readonly Process _server;
 
-    public ServerFixture()
+    public ServerFixture() : this(Path.Combine(AppContext.BaseDirectory, "data.json")) { }
+
+    /// <summary>A stand-in with the seed data of dataFile.</summary>
+    internal ServerFixture(string dataFile)
     {
-        // The tests' local time is the zone of the stand-in's location (data.json), whatever the machine's.
-        Environment.SetEnvironmentVariable("TZ", "Etc/UTC");
+        // The tests' local time is the zone of the stand-in's location, whatever the machine's.
+        Environment.SetEnvironmentVariable("TZ", (string)JsonNode.Parse(File.ReadAllText(dataFile))["locations"][0]["timezone"]);
         TimeZoneInfo.ClearCachedData();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         Url = $"http://127.0.0.1:{port}";
-        _server = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "ServerStub.dll")}\" --urls {Url}")
+        _server = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "ServerStub.dll")}\" --urls {Url} --DataFile \"{dataFile}\"")
         {
             RedirectStandardOutput = true,
             UseShellExecute = false

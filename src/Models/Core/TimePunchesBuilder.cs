@@ -134,13 +134,12 @@ namespace DraveLia.MyProjectName.Models.Core
             var dailyTotalPts = dailyShiftsList.Where(x => staff.ContainsKey(x.EmployeeId)).GroupBy(x => x.Date.Date)
                 .ToDictionary(g => g.Key, g => g.Sum(x => new ReportDailyViewModel(staff[x.EmployeeId], x, x.Date).Pts));
 
-            // The second week starts the day after the first week's seventh day. Both are fixed
-            // seven-day windows counted from the earliest matching date, independent of the latest
-            // matching date.
+            // The second week starts the day after the first week's seventh day and runs to the
+            // period's last day, so period 26 of a 53-week pay year gives it fourteen days.
             var weekStart = findTheWeek.Min(x => x.Value.Date);
             var weekEnd = weekStart.AddDays(6);
             var weekStart2 = weekEnd.AddDays(1);
-            var weekEnd2 = weekStart2.AddDays(6);
+            var weekEnd2 = lastDateOfWeek;
             foreach (var employee in employees)
             {
                 cancellationToken.ThrowIfCancellationRequested();

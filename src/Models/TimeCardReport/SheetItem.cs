@@ -88,15 +88,16 @@ namespace DraveLia.MyProjectName.Models.TimeCardReport
             // The start date is the earliest date whose DoubleWeekId equals Week, searched within
             // the report weeks of Year with Sunday as the first day; Min throws if no date carries
             // that id.
-            var firstDateOfWeek1 = DateTimeExtensions.ReportWeekOfDate(dateOfYear, DayOfWeek.Sunday).Where(x => x.Value.DoubleWeekId == Week).Min(x => x.Value.Date);
+            var period = DateTimeExtensions.ReportWeekOfDate(dateOfYear, DayOfWeek.Sunday).Where(x => x.Value.DoubleWeekId == Week).Select(x => x.Value.Date).ToList();
+            var firstDateOfWeek1 = period.Min();
             var lastDateOfWeek1 = firstDateOfWeek1.AddDays(6);
             var week1TimePunches = timePunches.Where(x => x.LocationId == LocationId && x.EmployeeId == Employee.Id && x.Date >= firstDateOfWeek1.Date && x.Date <= lastDateOfWeek1.Date).ToList();
             BuildWeek("Week 1", firstDateOfWeek1, lastDateOfWeek1, week1TimePunches, Employee.WorkPrice);
 
-            // Week 2 starts the day after week 1 ends, so the two weeks cover fourteen consecutive
-            // days, e.g. Sunday 01/05 through Saturday 01/18.
+            // Week 2 starts the day after week 1 ends and runs to the period's last day, so the two
+            // weeks cover the whole period, e.g. Sunday 01/05 through Saturday 01/18.
             var firstDateOfWeek2 = lastDateOfWeek1.AddDays(1);
-            var lastDateOfWeek2 = firstDateOfWeek2.AddDays(6);
+            var lastDateOfWeek2 = period.Max();
             var week2TimePunches = timePunches.Where(x => x.LocationId == LocationId && x.EmployeeId == Employee.Id && x.Date >= firstDateOfWeek2.Date && x.Date <= lastDateOfWeek2.Date).ToList();
 
             BuildWeek("Week 2", firstDateOfWeek2, lastDateOfWeek2, week2TimePunches, Employee.WorkPrice);
@@ -106,8 +107,8 @@ namespace DraveLia.MyProjectName.Models.TimeCardReport
             PayDate = lastDateOfWeek2.AddDays(6).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             PayPeriod = firstDateOfWeek1.ToString("MM/dd/yy(ddd)", CultureInfo.InvariantCulture) + " - " + lastDateOfWeek2.ToString("MM/dd/yy(ddd)", CultureInfo.InvariantCulture);
 
-            // Meal counts and departments use the whole fourteen-day range, so they match the two
-            // weeks shown on the page.
+            // Meal counts and departments use the whole period, so they match the two weeks shown
+            // on the page.
             var timeSheetTimePunches = timePunches.Where(x => x.LocationId == LocationId && x.EmployeeId == Employee.Id && x.Date >= firstDateOfWeek1.Date && x.Date <= lastDateOfWeek2.Date);
             var timeSheetDetails = timeSheetTimePunches.SelectMany(x => x.Details).ToList();
             var breakfastMealCount = timeSheetDetails.Sum(x => x.BreakfastMealCount);
@@ -128,7 +129,8 @@ namespace DraveLia.MyProjectName.Models.TimeCardReport
         private void BuildWeek(string name, DateTime firstDateOfWeek, DateTime lastDateOfWeek, IList<EmployeeDailyTimePunchesOfDepartment> timePunches, decimal workPrice)
         {
             var weekItem = new SheetWeekItem(name, workPrice);
-            // The loop adds one daily item per date, inclusive, so a week always holds seven days.
+            // The loop adds one daily item per date, inclusive: seven days, or fourteen in the
+            // second week of a 21-day period.
             for (var currentDate = firstDateOfWeek; currentDate <= lastDateOfWeek; currentDate = currentDate.AddDays(1))
             {
                 var dailyItem = BuildDaily(timePunches, currentDate);

@@ -39,15 +39,15 @@ namespace DraveLia.MyProjectName.SevenShift.Dtos
         public int DinnerShiftsCount => Shifts.Count(x => x.Start.ToLocalTime().TimeOfDay >= TimeSpan.Parse("16:30:00"));
         public int ShiftsCount => LunchShiftsCount + DinnerShiftsCount;
         /// <summary>
-        /// Each day, keyed by Start.Date, sums its shifts and counts at most 8 hours. For example,
+        /// Each local day of Start sums its shifts and counts at most 8 hours. For example,
         /// 5 h + 4.5 h gives 8 here and 1.5 in ShiftOvertimeHours.
         /// </summary>
-        public double ShiftHours => Shifts.Where(x=>x.Start>=Gte && x.Start<=Lte).GroupBy(x=>x.Start.Date).Select(x => new
+        public double ShiftHours => Shifts.Where(x=>x.Start.ToLocalTime()>=Gte && x.Start.ToLocalTime()<=Lte).GroupBy(x=>x.Start.ToLocalTime().Date).Select(x => new
         {
             Hours = x.Sum(y => y.End.ToLocalTime().Subtract(y.Start.ToLocalTime()).TotalHours)
         }).Sum(x=>x.Hours>=8? 8:x.Hours);
 
-        public double ShiftOvertimeHours => Shifts.Where(x=>x.Start>=Gte && x.Start<=Lte).GroupBy(x=>x.Start.Date).Select(x => new
+        public double ShiftOvertimeHours => Shifts.Where(x=>x.Start.ToLocalTime()>=Gte && x.Start.ToLocalTime()<=Lte).GroupBy(x=>x.Start.ToLocalTime().Date).Select(x => new
         {
             Hours = x.Sum(y => y.End.ToLocalTime().Subtract(y.Start.ToLocalTime()).TotalHours)
         }).Sum(x=>x.Hours>8? x.Hours - 8:0);
