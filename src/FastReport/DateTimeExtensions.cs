@@ -45,7 +45,8 @@ namespace DraveLia.MyProjectName.FastReport
         public static DateTime FirstDayOfWeek(this DateTime date, DayOfWeek firstDayOfWeek) =>
             date.Date.AddDays(-(((int)date.DayOfWeek - (int)firstDayOfWeek + 7) % 7));
 
-        private static DateTime FirstDayOfPayYear(int year, DayOfWeek firstDayOfWeek) =>
+        /// <summary>The first day of the pay year's period 1.</summary>
+        public static DateTime FirstDayOfPayYear(int year, DayOfWeek firstDayOfWeek) =>
             new DateTime(year, 1, 1).FirstDayOfWeek(firstDayOfWeek).AddDays(-7);
     }
 }

@@ -42,7 +42,7 @@ namespace DraveLia.MyProjectName.Models
             // period 1 starts before the year begins.
             var firstDayOfYear = new DateTime(CurrentYear ?? DateTime.Now.Year, 1, 1).FirstDayOfWeek(DayOfWeek.Sunday);
             firstDayOfYear = firstDayOfYear.AddDays(-7);
-            var firstDayOfNextYear = new DateTime((CurrentYear ?? DateTime.Now.Year) + 1, 1, 1).FirstDayOfWeek(DayOfWeek.Sunday).AddDays(-7);
+            var firstDayOfNextYear = DateTimeExtensions.FirstDayOfPayYear((CurrentYear ?? DateTime.Now.Year) + 1, DayOfWeek.Sunday);
 
             // Twenty-six periods of fourteen days cover 364 days; with anchor A, period i runs
             // from A + 14(i-1) to A + 14(i-1) + 13, so period 2 covers days 14 to 27. Period 26

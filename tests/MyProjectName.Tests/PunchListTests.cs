@@ -87,7 +87,7 @@ public class PunchListTests(ServerFixture server)
     public async Task TheTimeCardGridsScheduledHoursTakeEachShiftOnItsLocalDay()
     {
         // Chen Wei's week at a Pacific location: Monday 17-22, Tuesday 11-15 and Saturday 17-22.
-        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+        var data = JsonNode.Parse(File.ReadAllText(ServerFixture.DataFile));
         data["locations"][0]["timezone"] = "America/Los_Angeles";
         data["schedule"] = new JsonArray(new[] { (1, "17:00", "22:00"), (2, "11:00", "15:00"), (6, "17:00", "22:00") }.Select(x => (JsonNode)new JsonObject
         {

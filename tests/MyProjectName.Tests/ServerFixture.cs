@@ -32,7 +32,10 @@ public sealed class ServerFixture : IDisposable
 {
     private readonly Process _server;
 
-    public ServerFixture() : this(Path.Combine(AppContext.BaseDirectory, "data.json")) { }
+    /// <summary>The stand-in's seed data, copied beside the tests.</summary>
+    public static readonly string DataFile = Path.Combine(AppContext.BaseDirectory, "data.json");
+
+    public ServerFixture() : this(DataFile) { }
 
     /// <summary>A stand-in with the seed data of dataFile.</summary>
     internal ServerFixture(string dataFile)
