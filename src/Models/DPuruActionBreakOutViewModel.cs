@@ -21,7 +21,7 @@ public class DPuruActionBreakOutViewModel : DPuruActionBaseViewModel
         CompanyId = timePunchDto.CompanyId;
         LocationId = timePunchDto.LocationId;
         DepartmentId = timePunchDto.DepartmentId;
-        RoleId = timePunchDto.Id;
+        RoleId = timePunchDto.RoleId;
         RoleName = role.Name;
         EmployeeId = timePunchDto.UserId;
         TimePunchId = timePunchDto.Id;

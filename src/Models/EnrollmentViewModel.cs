@@ -157,11 +157,13 @@ public partial class EnrollmentViewModel(EmployeeViewModel employeeViewModel) : 
             throw new InvalidOperationException($"当前没有可用的指纹仪。");
         }
         
-        // An existing control gets the current reader, but a new control then replaces it in the
-        // field.
+        // An existing control gets the current reader and is hosted again, so no second control
+        // is made.
         if ( null != _enrollmentControl)
         {
             _enrollmentControl.Reader = CurrentReader;
+            enrollmentHost.Child = _enrollmentControl;
+            return Task.CompletedTask;
         }
 
         // Cooperative priority is passed as the capture priority for the new control.
@@ -274,7 +276,7 @@ public partial class EnrollmentViewModel(EmployeeViewModel employeeViewModel) : 
             // view is the one shown.
             foreach (var fiv in captureResult.Data.Views)
             {
-                var bitmap = CreateBitmap(fiv.RawImage, fiv.Width, fiv.Height);
+                using var bitmap = CreateBitmap(fiv.RawImage, fiv.Width, fiv.Height);
 
                 // Convert the bitmap to BitmapImage and assign it to the CurrentFingerPrint property
                 CurrentFingerPrint = ConvertBitmapToBitmapImage(bitmap);

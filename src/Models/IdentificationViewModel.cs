@@ -258,6 +258,12 @@ namespace DraveLia.MyProjectName.Models
                             await StartIdentificationCommand.ExecuteAsync(_identificationControlHost);
                         }
                     }
+                    // The found readers that were not picked are disposed; only CurrentReader stays
+                    // in use.
+                    foreach (Reader reader in readers.Where(x => x != CurrentReader))
+                    {
+                        reader.Dispose();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -303,7 +309,10 @@ namespace DraveLia.MyProjectName.Models
                 this._identificationControl.TabIndex = 0;
                 _identificationControl.OnIdentify += OnFinishIdentification;
                 _identificationControl.MaximumResult = 10;
+                // The control it replaces is disposed once the host no longer shows it.
+                var previousControl = identificationHost.Child;
                 identificationHost.Child = _identificationControl;
+                previousControl?.Dispose();
                 if (_identificationControl.StartIdentification())
                 {
                     var str = L["IdentificationViewModel:FingerprintDeviceStartedSuccessfully"];
@@ -641,10 +650,10 @@ namespace DraveLia.MyProjectName.Models
                 // used when no name is set. If no queue has that name, the dialog's default queue
                 // prints.
                 var printName = _fastReportOptions?.Value.ReportTemplets
-                     .FirstOrDefault(x => x.Key == "ClockedNote").Value.PrintName ?? "POs-80C";
+                     .FirstOrDefault(x => x.Key == "ClockedNote").Value?.PrintName ?? "POs-80C";
                 var dialog = new PrintDialog();
-                var printServer = new LocalPrintServer();
-                var printQueues = printServer.GetPrintQueues();
+                using var printServer = new LocalPrintServer();
+                using var printQueues = printServer.GetPrintQueues();
                 foreach (var print in printQueues)
                 {
                     if (print.Name == printName)
