@@ -20,10 +20,11 @@ namespace DraveLia.MyProjectName.Models
         public int? CurrentYear
         {
             get => currentYear;
-            // Both lists are cleared even when the year is unchanged, so setting the same year
-            // leaves them empty until another year is chosen.
+            // Setting the year it already holds keeps its weeks and days; another year clears both
+            // lists and builds its weeks.
             set
             {
+                if (value == currentYear) return;
                 AvailableWeeks.Clear();
                 AvailableDays.Clear();
                 if (SetProperty(ref currentYear, value))

@@ -315,9 +315,9 @@ namespace DraveLia.MyProjectName.Models
                             List<object> list = new List<object>();
                             foreach (var item in viewModel.Breaks)
                             {
-                                // The break time is combined with the dialog's single Date, so
-                                // every break is placed on that day.
-                                var inTime = viewModel.Date.ToDateTime(item.In);
+                                // The break time is combined with the dialog's Date, or with the
+                                // next day when it is earlier than the clock-in time (past midnight).
+                                var inTime = viewModel.Date.AddDays(item.In < viewModel.ClockInTime ? 1 : 0).ToDateTime(item.In);
                                 // ToUniversalTime treats the combined value as local time. For
                                 // example, 09:30 on 2024-05-01 at UTC+8 becomes "2024-04-30T... "
                                 // only if local time is before UTC midnight; here it gives
@@ -329,18 +329,18 @@ namespace DraveLia.MyProjectName.Models
                                 string? outString = null;
                                 if (item.Out != null)
                                 {
-                                    var outTime = viewModel.Date.ToDateTime(item.Out.Value);
+                                    var outTime = viewModel.Date.AddDays(item.Out.Value < viewModel.ClockInTime ? 1 : 0).ToDateTime(item.Out.Value);
                                     outTime = outTime.ToUniversalTime();
                                     outString = $"{outTime:yyyy-MM-ddTHH:mm:ss.fffZ}";
                                 }
                                 var b = new { paid = item.Paid, @in = inString, @out = outString };
                                 list.Add(b);
                             }
-                            // Clock-in and clock-out share the same Date, so both times fall on
-                            // that one calendar day.
+                            // Clock-in falls on Date; a clock-out earlier than the clock-in time
+                            // ends a shift past midnight and falls on the next day.
                             var clockInTime = viewModel.Date.ToDateTime(viewModel.ClockInTime);
                             clockInTime = clockInTime.ToUniversalTime();
-                            var clockOutTime = viewModel.Date.ToDateTime(viewModel.ClockOutTime);
+                            var clockOutTime = viewModel.Date.AddDays(viewModel.ClockOutTime < viewModel.ClockInTime ? 1 : 0).ToDateTime(viewModel.ClockOutTime);
                             clockOutTime = clockOutTime.ToUniversalTime();
                             var json = JsonConvert.SerializeObject(new
                             {
@@ -378,8 +378,8 @@ namespace DraveLia.MyProjectName.Models
             {
                 if (parameter is DesktopEmployeeTimePunchItemViewModel timePunch)
                 {
-                    // Each ?? throw turns a null field into an ArgumentException. Here that
-                    // exception is only logged, and the user sees nothing.
+                    // Each ?? throw turns a null field into an ArgumentException, which the
+                    // catch below logs and shows.
                     var companyId = timePunch?.CompanyId ?? throw new ArgumentException("CompanyId is empty.");
                     var id = timePunch?.Id ?? throw new ArgumentException("PuncheId is empty.");
                     var _departmentId = timePunch?.DepartmentId ?? throw new ArgumentException("DepartmentId is empty.");
@@ -393,6 +393,7 @@ namespace DraveLia.MyProjectName.Models
             catch (Exception ex)
             {
                 Log.Error(ex.Message);
+                MessageBox.Show("删除考勤记录失败,请重试!" + ex.Message);
             }
         }
 
@@ -404,7 +405,7 @@ namespace DraveLia.MyProjectName.Models
                 if (parameter is DesktopEmployeeTimePunchItemViewModel timePunch)
                 {
                     // First throws if no loaded role matches the punch, for example before
-                    // RefreshRoleAssignment has run. That failure is only logged.
+                    // RefreshRoleAssignment has run. That failure is logged and shown.
                     var role = Roles.First(x => x.CompanyId == timePunch.CompanyId
                         && x.LocationId == timePunch.LocationId
                         && x.DepartmentId == timePunch.DepartmentId
@@ -482,13 +483,13 @@ namespace DraveLia.MyProjectName.Models
                             List<object> list = new List<object>();
                             foreach (var item in viewModel.Breaks)
                             {
-                                var inTime = viewModel.Date.ToDateTime(item.In);
+                                var inTime = viewModel.Date.AddDays(item.In < viewModel.ClockInTime ? 1 : 0).ToDateTime(item.In);
                                 inTime = inTime.ToUniversalTime();
                                 string inString = $"{inTime:yyyy-MM-ddTHH:mm:ss.fffZ}";
                                 string? outString = null;
                                 if (item.Out != null)
                                 {
-                                    var outTime = viewModel.Date.ToDateTime(item.Out.Value);
+                                    var outTime = viewModel.Date.AddDays(item.Out.Value < viewModel.ClockInTime ? 1 : 0).ToDateTime(item.Out.Value);
                                     outTime = outTime.ToUniversalTime();
                                     outString = $"{outTime:yyyy-MM-ddTHH:mm:ss.fffZ}";
                                 }
@@ -497,7 +498,7 @@ namespace DraveLia.MyProjectName.Models
                             }
                             var clockInTime = viewModel.Date.ToDateTime(viewModel.ClockInTime);
                             clockInTime = clockInTime.ToUniversalTime();
-                            var clockOutTime = viewModel.Date.ToDateTime(viewModel.ClockOutTime);
+                            var clockOutTime = viewModel.Date.AddDays(viewModel.ClockOutTime < viewModel.ClockInTime ? 1 : 0).ToDateTime(viewModel.ClockOutTime);
                             clockOutTime = clockOutTime.ToUniversalTime();
                             // The update payload leaves out location and employee. Only the
                             // department, role, times and breaks are sent.
@@ -520,6 +521,7 @@ namespace DraveLia.MyProjectName.Models
             catch (Exception ex)
             {
                 Log.Error(ex.Message);
+                MessageBox.Show("修改考勤记录失败,请重试!" + ex.Message);
             }
         }
 

@@ -128,7 +128,7 @@ public partial class DesktopEmployeeTimePunchItemViewModel : ObservableObject
     /// ClockedInLocal and TodayWorkingMinutes test it for null. Setting it re-announces every value
     /// derived from it, so a new derived property must be added to this list.
     /// </summary>
-    public string ClockedIn { get => timePunchesItem.ClockedIn ?? null!; set { if (SetProperty(timePunchesItem.ClockedIn, value, timePunchesItem, (u, n) => u.ClockedIn = n)) { OnPropertyChanged(nameof(ClockedInLocal)); OnPropertyChanged(nameof(TodayWorkingMinutes)); OnPropertyChanged(nameof(TodayBreakMinutes)); OnPropertyChanged(nameof(TodayTotalMinutes)); } } }
+    public string ClockedIn { get => timePunchesItem.ClockedIn ?? null!; set { if (SetProperty(timePunchesItem.ClockedIn, value, timePunchesItem, (u, n) => u.ClockedIn = n)) { OnPropertyChanged(nameof(ClockedInLocal)); OnPropertyChanged(nameof(TodayWorkingMinutes)); OnPropertyChanged(nameof(TodayBreakMinutes)); OnPropertyChanged(nameof(TodayTotalMinutes)); OnPropertyChanged(nameof(TotalHours)); } } }
 
     public string? ClockedInLocal
     {
@@ -151,7 +151,7 @@ public partial class DesktopEmployeeTimePunchItemViewModel : ObservableObject
         }
     }
 
-    public string? ClockedOut { get => timePunchesItem.ClockedOut; set { if (SetProperty(timePunchesItem.ClockedOut, value, timePunchesItem, (u, n) => u.ClockedOut = n)) { OnPropertyChanged(nameof(ClockedOutLocal)); OnPropertyChanged(nameof(TodayWorkingMinutes)); OnPropertyChanged(nameof(TodayBreakMinutes)); OnPropertyChanged(nameof(TodayTotalMinutes)); } } }
+    public string? ClockedOut { get => timePunchesItem.ClockedOut; set { if (SetProperty(timePunchesItem.ClockedOut, value, timePunchesItem, (u, n) => u.ClockedOut = n)) { OnPropertyChanged(nameof(ClockedOutLocal)); OnPropertyChanged(nameof(TodayWorkingMinutes)); OnPropertyChanged(nameof(TodayBreakMinutes)); OnPropertyChanged(nameof(TodayTotalMinutes)); OnPropertyChanged(nameof(TotalHours)); } } }
 
     public string? ClockedOutLocal
     {

@@ -28,6 +28,7 @@ public partial class EditTimePunchesViewModel : ObservableObject
     private readonly Option7Shifts _settings7Shifts;
     private readonly QueryToolbarViewModel _queryToolbar;
     private EditTimePunchesWindow _window;
+    private int _queries;
 
     public EditTimePunchesViewModel(IServiceProvider serviceProvider, QueryToolbarViewModel model)
     {
@@ -40,6 +41,7 @@ public partial class EditTimePunchesViewModel : ObservableObject
 
     private async void QueryToolbarQueryEvent(object sender, QueryToolbarViewModel.QueryToolbarArgs e)
     {
+        var query = ++_queries;
         Data.Clear();
         Data2.Clear();
 
@@ -55,9 +57,11 @@ public partial class EditTimePunchesViewModel : ObservableObject
         // query and kept in UserId.
         UserId = e.User == null ? 0 : e.User.Id;
 
-        // One call fetches the whole period, capped at 200 punches, newest first; the days below
-        // are then cut from this single result.
+        // One call fetches the whole period, 200 punches a page, newest first; the days below are
+        // then cut from this single result.
         var clockIns = await _sevenShiftApp.GetListTimePunchesAsync(_settings7Shifts.CompanyId, e.Location.Id, e.Department.Id, 0, UserId, start, end, true, 200L, "clocked_in.desc");
+        // A later query has cleared the grids meanwhile and fills them itself.
+        if (query != _queries) return;
         // The first seven days fill Data and the rest fill Data2, so a two-week period becomes one
         // week per grid.
         foreach (var day in e.SelectDate.AvailableDays.Take(7))

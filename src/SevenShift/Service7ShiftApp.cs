@@ -559,7 +559,12 @@ namespace DraveLia.MyProjectName.SevenShift
 
             var requestUrl = $"{_baseUrl}/v2/company/{companyId}/time_punches?{string.Join("&", filter)}";
 
-            return await SendAsync<RespListTimePunchesDto>(HttpMethod.Get, requestUrl, cancellationToken: default) ?? throw new BusinessException(message: "没有找到用户考勤信息，请稍后重试。", code: null, details: null, innerException: null, logLevel: LogLevel.Warning);
+            var result = await SendAsync<RespListTimePunchesDto>(HttpMethod.Get, requestUrl, cancellationToken: default) ?? throw new BusinessException(message: "没有找到用户考勤信息，请稍后重试。", code: null, details: null, innerException: null, logLevel: LogLevel.Warning);
+            // From a clock-in date on, every later page is followed, so the period comes back whole;
+            // with no start date only the newest page of up to limit rows is returned.
+            if (clockedInGte.HasValue)
+                await GetAllCursor(result, requestUrl);
+            return result;
         }
 
         /// <summary>

@@ -82,6 +82,24 @@ public class PunchListTests(ServerFixture server)
         }
     }
 
+    /// <summary>Job 26: the grid's query with no employee picked brings every punch of the period, past the 200 of a page.</summary>
+    [Fact]
+    public async Task TheGridsQueryBringsEveryPunchOfThePeriod()
+    {
+        using var services = server.CreateServices();
+        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
+        // Chen Wei cooks 201 half hours, one an hour from the first day of pay period 3 of 2024.
+        var days = Period(2024, 3);
+        var ids = new List<long>();
+        for (var i = 0; i < 201; i++)
+            ids.Add(await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, days[0].Key.AddHours(i), days[0].Key.AddHours(i).AddMinutes(30)));
+
+        // The query handler's fetch of the period for the department, with no employee picked.
+        var punches = await sevenShifts.GetListTimePunchesAsync(Company, Location, BackOfHouse, 0, 0, days.First().Key, days.Last().Key.AddDays(1), true, 200L, "clocked_in.desc");
+
+        Assert.Equal(ids.Order(), punches.Data.Select(x => x.Id).Order());
+    }
+
     /// <summary>Job 25: the time card grid's scheduled hours take each shift on its local day; the location and the machine are on Pacific time here.</summary>
     [Fact]
     public async Task TheTimeCardGridsScheduledHoursTakeEachShiftOnItsLocalDay()

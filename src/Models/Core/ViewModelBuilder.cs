@@ -116,8 +116,8 @@ namespace DraveLia.MyProjectName.Models.Core
                 // Keeps only stored employees whose Id appears in this department's user list,
                 // ordered by EmployeeId. An employee in several departments appears on each board.
                 var filteredEmployees = employees.Where(dbEmployee =>
-                    sevenShiftEmployees.Data.Any(sevenShiftEmployee =>
-                        sevenShiftEmployee.Id == dbEmployee.Id)).OrderBy(x=>x.EmployeeId).ToList();
+                    sevenShiftEmployees.Data?.Any(sevenShiftEmployee =>
+                        sevenShiftEmployee.Id == dbEmployee.Id) == true).OrderBy(x=>x.EmployeeId).ToList();
 
                 // Every employee view model gets the same date, which sets the day the board
                 // shows.
