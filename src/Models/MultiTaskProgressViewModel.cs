@@ -38,8 +38,8 @@ namespace DraveLia.MyProjectName.Models
          // 启动计时器任务
          Task.Run(async () =>
           {
-             // Ticks once a second until CancellationTokenSource is cancelled; cancelling is the
-             // only thing that stops this loop.
+             // Ticks once a second until CancellationTokenSource is cancelled, by the cancel
+             // command or at the end of the run.
              while (!CancellationTokenSource.Token.IsCancellationRequested)
              {
                 await Task.Delay(1000);
@@ -92,17 +92,20 @@ namespace DraveLia.MyProjectName.Models
          {
             try
             {
+               using var stepsToken = CancellationTokenSource.CreateLinkedTokenSource(token, CancellationTokenSource.Token);
                // Steps run one after another in insertion order; the first exception stops the
                // remaining steps.
                foreach (var task in Tasks.Keys)
                {
                   var taskStatus = Tasks[task];
                   taskStatus.IsIndeterminate = true;
-                  // The token is the command's own token, not CancellationTokenSource, so
-                  // CancelAsync does not reach running steps.
-                  await task(ProgressReport, taskStatus, token);
+                  // The command's own token is linked with CancellationTokenSource, so CancelAsync
+                  // reaches running steps too.
+                  await task(ProgressReport, taskStatus, stepsToken.Token);
                   taskStatus.IsIndeterminate = false;
                }
+               // A cancelled run keeps the cancel text.
+               if (!stepsToken.IsCancellationRequested) Status = " 所有步骤完成。";
             }
             catch (Exception e)
             {
@@ -110,8 +113,6 @@ namespace DraveLia.MyProjectName.Models
             }
             finally
             {
-               // Runs after the catch too, so an error message is replaced by the completion text.
-               Status = " 所有步骤完成。";
                await Task.Delay(TimeSpan.FromSeconds(0.5));
 
                eventArgs.Session.Close();
@@ -120,6 +121,8 @@ namespace DraveLia.MyProjectName.Models
                {
                   eventArgs.Session.Close(false);
                }
+               // Stops the elapsed-time loop.
+               CancellationTokenSource.Cancel();
             }
          });
       }

@@ -72,12 +72,7 @@ public partial class ProgressStatus : ObservableObject
 
         Prompt = message;
 
-        // Step is recomputed only when maxCount differs from Maximum; otherwise the previous Step
-        // is kept.
-        if (maxCount != Maximum)
-        {
-            Step = GetStep(maxCount);
-        }
+        Step = GetStep(maxCount);
 
         return this;
     }

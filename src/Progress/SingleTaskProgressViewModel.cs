@@ -72,7 +72,8 @@ namespace DraveLia.MyProjectName.Progress
             _serviceProvider = serviceProvider;
 
             // Adds one to ExecutionTimeSeconds about every second; it re-reads
-            // CancellationTokenSource each pass and stops once that source is cancelled.
+            // CancellationTokenSource each pass and stops once that source is cancelled, as the end
+            // of a run does.
             _ = Task.Run(async () =>
             {
                 while (!CancellationTokenSource.Token.IsCancellationRequested)
@@ -121,6 +122,8 @@ namespace DraveLia.MyProjectName.Progress
                         await this.ExecuteTask(this, token);
                     }
 
+                    if (!token.IsCancellationRequested) this.Status += " 所有步骤完成。";
+
                 }
                 catch (Exception ex)
                 {
@@ -130,8 +133,6 @@ namespace DraveLia.MyProjectName.Progress
                 }
                 finally
                 {
-                    this.Status += " 所有步骤完成。";
-
                     // Keeps the final status visible for half a second before closing.
                     await Task.Delay(TimeSpan.FromSeconds(0.5));
 
@@ -141,6 +142,8 @@ namespace DraveLia.MyProjectName.Progress
                     {
                         eventArgs.Session.Close(false);
                     }
+
+                    this.CancellationTokenSource.Cancel();
                 }
             });
         }

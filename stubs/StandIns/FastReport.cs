@@ -15,7 +15,8 @@ namespace FastReport
 
         private readonly Dictionary<string, object?> _parameters = new();
 
-        internal int PreparedPages { get; private set; }
+        /// <summary>As in FastReport, null until the first Prepare.</summary>
+        public Preview.PreparedPages? PreparedPages { get; private set; }
 
         public void RegisterData(IEnumerable data, string name) => RegisterData(data, name, 1);
 
@@ -52,7 +53,8 @@ namespace FastReport
         /// <summary>Each prepare adds one page, or starts again from one when append is false.</summary>
         public bool Prepare(bool append)
         {
-            PreparedPages = append ? PreparedPages + 1 : 1;
+            if (PreparedPages == null || !append) PreparedPages = new Preview.PreparedPages();
+            PreparedPages.Count++;
             return true;
         }
 
@@ -76,6 +78,14 @@ namespace FastReport.Data
         public string Name { get; }
 
         public bool Enabled { get; set; }
+    }
+}
+
+namespace FastReport.Preview
+{
+    public class PreparedPages
+    {
+        public int Count { get; internal set; }
     }
 }
 
@@ -114,7 +124,7 @@ namespace FastReport.Export.Image
         public override void Export(Report report, string fileName)
         {
             GeneratedFiles.Clear();
-            var pages = Math.Max(1, report.PreparedPages);
+            var pages = Math.Max(1, report.PreparedPages?.Count ?? 0);
             for (var page = 0; page < pages; page++)
             {
                 var path = page == 0 || !SeparateFiles

@@ -161,10 +161,12 @@ public static class FastReportExtension
             templetFileName);
         if (File.Exists(templetPath))
         {
-            report.Prepare(true);
+            // A report that CreateReport has prepared keeps its pages; only an unprepared one is prepared here.
+            if (report.PreparedPages == null || report.PreparedPages.Count == 0) report.Prepare(true);
+            // Load resets the dictionary, so the data is registered after it.
+            report.Load(templetPath);
             report.RegisterData(registerData, registerDataName);
             report.GetDataSource(registerDataName).Enabled = true;
-            report.Load(templetPath);
             report.Prepare(true);
         }
 
@@ -280,7 +282,7 @@ public static class FastReportExtension
         if (printDialog.ShowDialog() != true) return;
         foreach (var printFile in printFiles)
         {
-            var printDoc = new System.Drawing.Printing.PrintDocument();
+            using var printDoc = new System.Drawing.Printing.PrintDocument();
             DefaultPrinterName = printDialog.PrintQueue.FullName;
             // Orientation follows the choice made in the WPF dialog's print ticket.
             printDoc.DefaultPageSettings.Landscape = printDialog.PrintTicket.PageOrientation == System.Printing.PageOrientation.Landscape;//设置打印方向
@@ -289,7 +291,7 @@ public static class FastReportExtension
             printDoc.DefaultPageSettings.Margins.Bottom = 0;
             printDoc.DefaultPageSettings.Margins.Left = 0;
             printDoc.DefaultPageSettings.Margins.Right = 0;
-            var imgToPrint = new System.Drawing.Bitmap(printFile);
+            using var imgToPrint = new System.Drawing.Bitmap(printFile);
             printDoc.PrintPage += delegate(object sender, System.Drawing.Printing.PrintPageEventArgs e)
             {
                 if (e.Graphics is { } graphics)
