@@ -68,6 +68,7 @@ public class ServiceObtezaApp : ISingletonDependency
         {
             Address = address,
             ClientId = clientId,
+            ClientSecret = clientSecret,
             Scope = scope,
             UserName = userName,
             Password = userPassword
@@ -171,7 +172,7 @@ public class ServiceObtezaApp : ISingletonDependency
         string requestContent,
         CancellationToken cancellationToken = default)
     {
-        var request = await RequestClientAsync(method, requestUrl);
+        var request = await RequestClientAsync(method, requestUrl, cancellationToken);
 
         // The body is always sent as UTF-8 JSON, which matches the Accept header set on the
         // request.
@@ -210,7 +211,7 @@ public class ServiceObtezaApp : ISingletonDependency
     {
         // The condition query parameter is appended only when it is non-empty. Null and "" both
         // request every location for the company.
-        var requestUrl = $"{_baseUrl}/api/app/location/find-by/{companyId}{(string.IsNullOrEmpty(condition) ? string.Empty : "?condition=" + condition)}";
+        var requestUrl = $"{_baseUrl}/api/app/location/find-by/{companyId}{(string.IsNullOrEmpty(condition) ? string.Empty : "?condition=" + Uri.EscapeDataString(condition))}";
         var result = await SendAsync(HttpMethod.Get, requestUrl, cancellationToken);
         return JsonConvert.DeserializeObject<List<LocationExtendDto>>(result) ?? [];
     }
@@ -225,7 +226,7 @@ public class ServiceObtezaApp : ISingletonDependency
 
     public async Task<List<DepartmentExtendDto>> FindDepartmentByAsync(long companyId, string? condition = default, CancellationToken cancellationToken = default)
     {
-        var requestUrl = $"{_baseUrl}/api/app/department/find-by/{companyId}{(string.IsNullOrEmpty(condition) ? string.Empty : "?condition=" + condition)}";
+        var requestUrl = $"{_baseUrl}/api/app/department/find-by/{companyId}{(string.IsNullOrEmpty(condition) ? string.Empty : "?condition=" + Uri.EscapeDataString(condition))}";
         var result = await SendAsync(HttpMethod.Get, requestUrl, cancellationToken);
         return JsonConvert.DeserializeObject<List<DepartmentExtendDto>>(result) ?? [];
     }
@@ -248,7 +249,7 @@ public class ServiceObtezaApp : ISingletonDependency
 
     public async Task<List<EmployeeExtendDto>> FindEmployeeByAsync(long companyId, string? condition = default, CancellationToken cancellationToken = default)
     {
-        var requestUrl = $"{_baseUrl}/api/app/employee/find-by/{companyId}{(string.IsNullOrEmpty(condition) ? string.Empty : "?condition=" + condition)}";
+        var requestUrl = $"{_baseUrl}/api/app/employee/find-by/{companyId}{(string.IsNullOrEmpty(condition) ? string.Empty : "?condition=" + Uri.EscapeDataString(condition))}";
         var result = await SendAsync(HttpMethod.Get, requestUrl, cancellationToken);
         return JsonConvert.DeserializeObject<List<EmployeeExtendDto>>(result) ?? [];
     }
@@ -287,7 +288,7 @@ public class ServiceObtezaApp : ISingletonDependency
 
     public async Task<List<EmployeeRoleAssignmentExtendDto>> FindRoleAssignmentByAsync(long companyId, string? condition = default, CancellationToken cancellationToken = default)
     {
-        var requestUrl = $"{_baseUrl}/api/app/employee-role-assignment/find-by/{companyId}{(string.IsNullOrEmpty(condition) ? string.Empty : "?condition=" + condition)}";
+        var requestUrl = $"{_baseUrl}/api/app/employee-role-assignment/find-by/{companyId}{(string.IsNullOrEmpty(condition) ? string.Empty : "?condition=" + Uri.EscapeDataString(condition))}";
         var result = await SendAsync(HttpMethod.Get, requestUrl, cancellationToken);
         return JsonConvert.DeserializeObject<List<EmployeeRoleAssignmentExtendDto>>(result) ?? [];
     }

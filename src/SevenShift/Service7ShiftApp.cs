@@ -498,9 +498,9 @@ namespace DraveLia.MyProjectName.SevenShift
 
             if (!localize_search_time)
             {
-                // When local search time is off, the window is built from today's local date
-                // converted to UTC, not from date. It is written without a Z.
-                var now = DateTime.Now.Date;
+                // When local search time is off, the window is the local calendar day of date
+                // converted to UTC. It is written without a Z.
+                var now = date.Date;
                 var utcStartTime = now.ToUniversalTime();
                 var utcEndTime = now.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime();
 
@@ -841,7 +841,8 @@ namespace DraveLia.MyProjectName.SevenShift
             // 获取文件内容并保存到临时目录
             string tempFilePath = Path.GetTempFileName();
             // GetTempFileName creates an empty .tmp file. Changing the extension gives a new path,
-            // and that empty .tmp file is left behind.
+            // so that empty .tmp file is deleted first.
+            File.Delete(tempFilePath);
             tempFilePath = Path.ChangeExtension(tempFilePath, ".xlsx");
 
             using (var stream = await response.Content.ReadAsStreamAsync())
@@ -978,9 +979,10 @@ namespace DraveLia.MyProjectName.SevenShift
             }
             catch (Exception ex)
             {
-                // Failures are written to the console and swallowed. The caller cannot tell
-                // whether the update succeeded.
+                // Failures are written to the console and thrown on, so the caller sees that the
+                // update failed.
                 Console.WriteLine(ex);
+                throw;
             }
         }
         #endregion 更新打卡

@@ -81,8 +81,8 @@ app.MapPost("/oauth2/token", async (HttpRequest r) =>
     return ok ? Token("7shifts", form) : OAuthError("invalid_client", "Unknown client or wrong secret.");
 });
 
-// Obteza: password grant at {OptionObteza.Url}/connect/token. The program sends no client secret, so a client
-// marked "public" may leave it out; a secret that is sent must match.
+// Obteza: password grant at {OptionObteza.Url}/connect/token with the client secret of OptionObteza.AppKey; only a
+// client marked "public" may leave it out; a secret that is sent must match.
 app.MapPost("/connect/token", async (HttpRequest r) =>
 {
     var (form, id, secret) = await ReadTokenRequest(r);

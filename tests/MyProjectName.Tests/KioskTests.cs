@@ -125,7 +125,7 @@ public class KioskTests(ServerFixture server)
         }
     }
 
-    /// <summary>Jobs 1 and 4 rest on both logins: a refused 7shifts token or Obteza login makes the call throw.</summary>
+    /// <summary>Jobs 1 and 4 rest on both logins: a refused 7shifts token, Obteza login or Obteza client secret makes the call throw.</summary>
     [Fact]
     public async Task ARefusedLoginThrows()
     {
@@ -137,6 +137,11 @@ public class KioskTests(ServerFixture server)
         using (var services = server.CreateServices())
         {
             services.GetRequiredService<IOptions<OptionObteza>>().Value.UserPassword = "wrong-password";
+            await Assert.ThrowsAsync<BusinessException>(() => services.GetRequiredService<ViewModelBuilder>().GetAndUpdateLocationsAsync(Company, default));
+        }
+        using (var services = server.CreateServices())
+        {
+            services.GetRequiredService<IOptions<OptionObteza>>().Value.AppKey = "wrong-secret";
             await Assert.ThrowsAsync<BusinessException>(() => services.GetRequiredService<ViewModelBuilder>().GetAndUpdateLocationsAsync(Company, default));
         }
     }

@@ -100,6 +100,38 @@ public class PunchListTests(ServerFixture server)
         Assert.Equal(ids.Order(), punches.Data.Select(x => x.Id).Order());
     }
 
+    /// <summary>Job 26: a clock-out typed in the grid on an open punch closes it on its clock-in's day.</summary>
+    [Fact]
+    public async Task AClockOutTimeTypedOnAnOpenPunchClosesIt()
+    {
+        using var services = server.CreateServices();
+        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
+        // Chen Wei clocked in at the kiosk at 11:00 on 3 March 2025 and has not clocked out.
+        await sevenShifts.ClockedInAsync(Company, Location, BackOfHouse, CookRole, Chen, new DateTime(2025, 3, 3, 11, 0, 0));
+        async Task<RespTimePunchDto> Punch() => Assert.Single((await sevenShifts.GetListTimePunchesAsync(Company, Location, BackOfHouse, 0, Chen, new DateTime(2025, 3, 3), new DateTime(2025, 3, 4), true, 200L, "clocked_in.desc")).Data);
+        var punch = await Punch();
+        Assert.Equal("", punch.ClockedOutTime);
+
+        punch.SevenShiftApp = sevenShifts;
+        punch.ClockedOutTime = "15:00";
+
+        Assert.True(await ServerFixture.UntilAsync(async () => (await Punch()).ClockedOut is { } o && DateTimeOffset.Parse(o) == new DateTime(2025, 3, 3, 15, 0, 0)));
+    }
+
+    /// <summary>Job 26: a punch update the server refuses, a clock-out before the clock-in, throws.</summary>
+    [Fact]
+    public async Task ARefusedPunchUpdateThrows()
+    {
+        using var services = server.CreateServices();
+        var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
+        var id = await ServerFixture.PunchAsync(sevenShifts, BackOfHouse, CookRole, Chen, new DateTime(2025, 3, 10, 11, 0, 0), new DateTime(2025, 3, 10, 15, 0, 0));
+        var punch = (await sevenShifts.GetListTimePunchesAsync(Company, Location, BackOfHouse, 0, Chen, new DateTime(2025, 3, 10), new DateTime(2025, 3, 11), true, 200L, "clocked_in.desc")).Data.Single(x => x.Id == id);
+
+        punch.ClockedOut = ServerFixture.Utc(new DateTime(2025, 3, 10, 10, 0, 0));
+
+        await Assert.ThrowsAsync<HttpRequestException>(() => sevenShifts.UpdateTimePunches(punch));
+    }
+
     /// <summary>Job 25: the time card grid's scheduled hours take each shift on its local day; the location and the machine are on Pacific time here.</summary>
     [Fact]
     public async Task TheTimeCardGridsScheduledHoursTakeEachShiftOnItsLocalDay()

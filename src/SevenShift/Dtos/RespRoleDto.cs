@@ -4,19 +4,18 @@ using Newtonsoft.Json;
 namespace DraveLia.MyProjectName.SevenShift.Dtos
 {
     /// <summary>
-    /// Ids are int here, while the shift DTO holds role ids as long; Newtonsoft.Json throws on a
-    /// value beyond int range.
+    /// Ids are long here, as the shift DTO holds them.
     /// </summary>
     public class RespRoleDto
     {
         [JsonProperty("id")]
-        public int Id { get; set; }
+        public long Id { get; set; }
         [JsonProperty("company_id")]
-        public int CompanyId { get; set; }
+        public long CompanyId { get; set; }
         [JsonProperty("location_id")]
-        public int LocationId { get; set; }
+        public long LocationId { get; set; }
         [JsonProperty("department_id")]
-        public int DepartmentId { get; set; }
+        public long DepartmentId { get; set; }
         [JsonProperty("color")]
         public string Color { get; set; }
         [JsonProperty("num_stations")]
@@ -46,7 +45,7 @@ namespace DraveLia.MyProjectName.SevenShift.Dtos
         [JsonProperty("id")]
         public int Id { get; set; }
         [JsonProperty("role_id")]
-        public int RoleId { get; set; }
+        public long RoleId { get; set; }
         [JsonProperty("station_number")]
         public int StationNumber { get; set; }
         [JsonProperty("name")]

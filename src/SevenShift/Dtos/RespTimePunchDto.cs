@@ -128,7 +128,8 @@ public class RespTimePunchDto
         {
             if (string.IsNullOrEmpty(value))
                 return;
-            var tmp = DateTime.Parse(ClockedOut).Date.Add(TimeSpan.Parse(value));
+            // An open punch has no clock-out yet, so the clock-in's local date is taken.
+            var tmp = DateTime.Parse(string.IsNullOrEmpty(ClockedOut) ? ClockedIn : ClockedOut).Date.Add(TimeSpan.Parse(value));
             ClockedOut = tmp.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture);
             SevenShiftApp.UpdateTimePunches(this);
         }
