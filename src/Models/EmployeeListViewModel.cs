@@ -47,10 +47,10 @@ public class EmployeeListViewModel : EmployeeBaseViewModel<EmployeeViewModel>
         LocationRefreshAndUploadCommand.Execute(CancellationToken.None); 
 
         // 设置filter
-        SetFilter(item => item.ChineseName.Contains(FilterText)
+        SetFilter(item => (item.ChineseName ?? string.Empty).Contains(FilterText)
             || item.FirstName.Contains(FilterText)
             || item.LastName.Contains(FilterText)
-            || item.EmployeeId.ToString().Contains(FilterText));
+            || (item.EmployeeId ?? string.Empty).Contains(FilterText));
 
         ReportTemplet.Source = "Employees";
         LoadReportPrintTempletSettings();

@@ -140,22 +140,24 @@ public class ReportTests(ServerFixture server)
     {
         using var services = server.CreateServices();
         var sevenShifts = services.GetRequiredService<Service7ShiftApp>();
-        // Pay period 22 of 2026: 11 to 24 October. Ana (2 points) works the lunch, Ben (1 point) the dinner.
+        // Pay period 22 of 2026: 11 to 24 October. Ana (2 points) works a lunch and a short dinner, Ben (1 point) a dinner.
         var monday = new DateTime(2026, 10, 12);
         await TipsAsync(services, 2026, 22, monday, WorkShifts.LunchShift, 100m, 40m);
         await TipsAsync(services, 2026, 22, monday, WorkShifts.DinnerShift, 200m, 80m);
         await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, monday.AddHours(11), monday.AddHours(16));
         await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, HostRole, Ben, monday.AddHours(17), monday.AddHours(22.5));
+        await ServerFixture.PunchAsync(sevenShifts, FrontOfHouse, ServerRole, Ana, monday.AddHours(42), monday.AddHours(44));
         await SetTipPointsAsync(services, new() { [Ana] = 2m, [Ben] = 1m });
         var report = new WeeklyTipsReport(services) { Year = 2026, Week = 22 };
 
         await RefreshAsync(report);
 
         Assert.Equal((100m, 40m, 200m, 80m), (report.LunchServiceChargeTotal, report.LunchTipsTotal, report.DinnerServiceChargeTotal, report.DinnerTipsTotal));
-        // Points by the week's hours: Ana 5 h gives 2 x 1.1, Ben 5.5 h gives 1 x 1.25, in each shift; shares floored to the cent.
+        // Points by each shift's hours of the week: Ana's 5 h lunch gives 2 x 1.1 and her 2 h dinner 2 x 0.9, Ben's 5.5 h
+        // dinner 1 x 1.25 and no lunch points, as he worked none; shares floored to the cent.
         var (ana, ben) = (report.Data.Single(x => x.Employee.Id == Ana), report.Data.Single(x => x.Employee.Id == Ben));
-        Assert.Equal((1, 0, 2.2m, 19.13m), (ana.Lunch.Show, ana.Dinner.Show, ana.Lunch.Pts, ana.Lunch.Tips));
-        Assert.Equal((0, 1, 1.25m, 21.73m), (ben.Lunch.Show, ben.Dinner.Show, ben.Dinner.Pts, ben.Dinner.Tips));
+        Assert.Equal((1, 1, 2.2m, 1.8m, 30m, 35.40m), (ana.Lunch.Show, ana.Dinner.Show, ana.Lunch.Pts, ana.Dinner.Pts, ana.Lunch.Tips, ana.Dinner.Tips));
+        Assert.Equal((0, 1, 0m, 1.25m, 0m, 24.59m), (ben.Lunch.Show, ben.Dinner.Show, ben.Lunch.Pts, ben.Dinner.Pts, ben.Lunch.Tips, ben.Dinner.Tips));
         Assert.Equal(30m, report.Reserve.Tips);
     }
 

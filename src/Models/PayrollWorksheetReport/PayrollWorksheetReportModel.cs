@@ -23,8 +23,8 @@ public class PayrollWorksheetReportModel : EmployeeBaseViewModel<SheetItem>
         LocationId = locationId;
 
         // Filter matching is case-sensitive substring matching on names and the employee number. A
-        // null employee number matches as an empty string.
-        SetFilter(item => item.Employee.ChineseName.Contains(FilterText)
+        // null Chinese name or employee number matches as an empty string.
+        SetFilter(item => (item.Employee.ChineseName ?? string.Empty).Contains(FilterText)
         || item.Employee.FirstName.Contains(FilterText)
         || item.Employee.LastName.Contains(FilterText)
         || (item.Employee.EmployeeId?.ToString() ?? string.Empty).Contains(FilterText));

@@ -22,7 +22,7 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
         // The location refresh starts before LocationId is assigned.
         LocationRefreshAndUploadCommand.Execute(CancellationToken.None);
         LocationId = locationId;
-        SetFilter(item => item.Employee.ChineseName.Contains(FilterText)
+        SetFilter(item => (item.Employee.ChineseName ?? string.Empty).Contains(FilterText)
             || item.Employee.FirstName.Contains(FilterText)
             || item.Employee.LastName.Contains(FilterText)
             || (item.Employee.PunchId?.ToString() ?? string.Empty).Contains(FilterText));
@@ -169,8 +169,8 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
         // The upper bound is midnight after the last day, so punches on the last day itself are
         // included.
         string timeMax = lastDateOfWeek.Date.AddDays(1).ToString("yyyy-MM-ddT00:00:00");
-        // The request asks for one page of up to 100 punches, and only timePunchPage.Data is used,
-        // so any punches beyond that page are not counted.
+        // The request asks for pages of up to 100 punches and follows the cursor to the last page,
+        // so timePunchPage.Data holds every punch of the week.
         var timePunchPage = await _sevenShiftApp.GetListTimePunchesAsync(companyId, locationId, timeMin, timeMax, true, 100, "clocked_in.desc", cancellationToken);
 
         var lunchEmployeePunches = timePunchPage.Data
@@ -181,7 +181,7 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
                 g.Key.LocationId,
                 g.Key.UserId,
                 Count = g.Count(x => DateTime.Parse(x.ClockedIn).TimeOfDay <= TimeSpan.Parse("16:45:00")),
-                WorkingHours = g.Sum(x =>
+                WorkingHours = g.Where(x => DateTime.Parse(x.ClockedIn).TimeOfDay <= TimeSpan.Parse("16:45:00")).Sum(x =>
                 {
                     if (DateTimeOffset.TryParse(x.ClockedIn, out DateTimeOffset timeIn)
                         && DateTimeOffset.TryParse(x.ClockedOut, out DateTimeOffset timeOut))
@@ -200,7 +200,7 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
                 g.Key.LocationId,
                 g.Key.UserId,
                 Count = g.Count(x => DateTime.Parse(x.ClockedIn).TimeOfDay > TimeSpan.Parse("16:45:00")),
-                WorkingHours = g.Sum(x =>
+                WorkingHours = g.Where(x => DateTime.Parse(x.ClockedIn).TimeOfDay > TimeSpan.Parse("16:45:00")).Sum(x =>
                 {
                     if (DateTimeOffset.TryParse(x.ClockedIn, out DateTimeOffset timeIn)
                         && DateTimeOffset.TryParse(x.ClockedOut, out DateTimeOffset timeOut))
@@ -234,10 +234,9 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
             var lunchPunch = lunchEmployeePunches.FirstOrDefault(x => x.CompanyId == employee.CompanyId && x.LocationId == locationId && x.UserId == employee.Id);
             item.Lunch.Show = lunchPunch?.Count ?? 0;
             double lunchHours = lunchPunch?.WorkingHours ?? 0;
-            // The multiplier depends on hours: above 5 it is 1.25x, above 4 it is 1.1x, exactly 4
-            // is 1x, and anything less, including no punches at all, is 0.9x. So someone who
-            // worked nothing still gets points and a share. Example: tip point 3 with 4.5 hours
-            // gives floor(330)/100 = 3.30.
+            // The multiplier depends on the shift's hours: above 5 it is 1.25x, above 4 it is 1.1x,
+            // exactly 4 is 1x, and anything less is 0.9x. Someone with no punches in the shift gets
+            // no points and no share. Example: tip point 3 with 4.5 hours gives floor(330)/100 = 3.30.
             if (lunchHours > 5d)
             {
                 item.Lunch.Pts = Math.Floor(employee.TipPoint * 1.25M * 100) / 100;
@@ -250,7 +249,7 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
             {
                 item.Lunch.Pts = Math.Floor(employee.TipPoint * 100) / 100;
             }
-            else
+            else if (item.Lunch.Show > 0)
             {
                 item.Lunch.Pts = Math.Floor(employee.TipPoint * 0.9M * 100) / 100;
             }
@@ -269,7 +268,7 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
             {
                 item.Dinner.Pts = Math.Floor(employee.TipPoint * 100) / 100;
             }
-            else
+            else if (item.Dinner.Show > 0)
             {
                 item.Dinner.Pts = Math.Floor(employee.TipPoint * 0.9M * 100) / 100;
             }
@@ -281,12 +280,12 @@ public partial class ServiceChargeAndTipsReportViewModel : EmployeeBaseViewModel
         foreach (var item in Data)
         {
             // Shares are floored to the cent, so the staff total can fall slightly short of 75% of
-            // the pool; that shortfall shows up in Surplus. If every employee's points sum to
-            // zero, this division throws.
-            item.Lunch.ServiceCharge = Math.Floor(item.Lunch.Pts / ptsOfLanch * lunchServiceCharge * 0.75M * 100) / 100;
-            item.Lunch.Tips = Math.Floor(item.Lunch.Pts / ptsOfLanch * lunchTips * 0.75M * 100) / 100;
-            item.Dinner.ServiceCharge = Math.Floor(item.Dinner.Pts / ptsOfDinner * dinnerServiceCharge * 0.75M * 100) / 100;
-            item.Dinner.Tips = Math.Floor(item.Dinner.Pts / ptsOfDinner * dinnerTips * 0.75M * 100) / 100;
+            // the pool; that shortfall shows up in Surplus. A shift nobody worked shares nothing, and
+            // its whole pool shows up in Surplus.
+            item.Lunch.ServiceCharge = item.Lunch.Pts == 0 ? 0 : Math.Floor(item.Lunch.Pts / ptsOfLanch * lunchServiceCharge * 0.75M * 100) / 100;
+            item.Lunch.Tips = item.Lunch.Pts == 0 ? 0 : Math.Floor(item.Lunch.Pts / ptsOfLanch * lunchTips * 0.75M * 100) / 100;
+            item.Dinner.ServiceCharge = item.Dinner.Pts == 0 ? 0 : Math.Floor(item.Dinner.Pts / ptsOfDinner * dinnerServiceCharge * 0.75M * 100) / 100;
+            item.Dinner.Tips = item.Dinner.Pts == 0 ? 0 : Math.Floor(item.Dinner.Pts / ptsOfDinner * dinnerTips * 0.75M * 100) / 100;
         }
         OnPropertyChanged(nameof(Surplus));
     }

@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
+using DraveLia.MyProjectName.FastReport;
 using DraveLia.MyProjectName.ObtezaService;
 using DraveLia.MyProjectName.ObtezaService.Dtos;
 using DraveLia.MyProjectName.SevenShift;
@@ -109,20 +110,18 @@ public partial class DataItem : ObservableObject
         IProgress<string> progress,
         CancellationToken cancellationToken)
     {
-        // Looks up this employee's lunch record for the week by company, location and user id; if
-        // the employee has none, lunchPunch stays null and the lunch show count and hours fall
-        // back to zero. The dictionary must hold a LunchShift key, or this throws
-        // KeyNotFoundException.
-        var lunchPunch = weekDailyShiftsTimePunchs[WorkShifts.LunchShift]
-            .FirstOrDefault(x => x.CompanyId == employee.CompanyId &&
+        // Looks up this employee's daily lunch records for the week by company, location and user
+        // id; a day without one has a lunch show count and hours of zero. The dictionary must hold
+        // a LunchShift key, or this throws KeyNotFoundException.
+        var lunchPunches = weekDailyShiftsTimePunchs[WorkShifts.LunchShift]
+            .Where(x => x.CompanyId == employee.CompanyId &&
                                                 x.LocationId == locationId &&
-                                                x.UserId == employee.Id);
-        // Same lookup for the dinner shift, and the DinnerShift key must likewise be present. Only
-        // the show count is taken from it below; no dinner hours are set.
-        var dinnerPunch = weekDailyShiftsTimePunchs[WorkShifts.DinnerShift]
-            .FirstOrDefault(x => x.CompanyId == employee.CompanyId &&
+                                                x.UserId == employee.Id).ToList();
+        // Same lookup for the dinner shift, and the DinnerShift key must likewise be present.
+        var dinnerPunches = weekDailyShiftsTimePunchs[WorkShifts.DinnerShift]
+            .Where(x => x.CompanyId == employee.CompanyId &&
                                                  x.LocationId == locationId &&
-                                                 x.UserId == employee.Id);
+                                                 x.UserId == employee.Id).ToList();
 
         var weekItem = new DataItemOfWeek(name);
         // Walks the dates inclusively, adding one day entry per date. If firstDateOfWeek is later
@@ -130,14 +129,17 @@ public partial class DataItem : ObservableObject
         for (var currentDate = firstDateOfWeek; currentDate <= lastDateOfWeek; currentDate = currentDate.AddDays(1))
         {
             cancellationToken.ThrowIfCancellationRequested();
-            // Matches on calendar year, month and day only, so the time part of currentDate does
-            // not affect which records belong to the day.
+            // The employee's records of this day.
+            var lunchPunch = lunchPunches.FirstOrDefault(x => x.Date == currentDate.Date);
+            var dinnerPunch = dinnerPunches.FirstOrDefault(x => x.Date == currentDate.Date);
+            // Matches on the pay year the records are kept with, month and day only, so the time
+            // part of currentDate does not affect which records belong to the day.
             var currentDateDailyServiceChargeAndTipsDtoList = dailyServiceChargeAndTipsList.Where(x =>
-                x.Year == currentDate.Year && x.Month == currentDate.Month && x.Day == currentDate.Day);
-            // Shifts value 0 is counted as lunch and 1 as dinner. Records with any other value
-            // fall into neither total.
-            var lunchDailyServiceChargeAndTipsDtoList = currentDateDailyServiceChargeAndTipsDtoList.Where(x => x.Shifts == 0);
-            var dinnerDailyServiceChargeAndTipsDtoList = currentDateDailyServiceChargeAndTipsDtoList.Where(x => x.Shifts == 1);
+                x.Year == currentDate.PayYear() && x.Month == currentDate.Month && x.Day == currentDate.Day);
+            // Shifts are stored as (int)WorkShifts: 1 is lunch and 2 is dinner. Records with any
+            // other value fall into neither total.
+            var lunchDailyServiceChargeAndTipsDtoList = currentDateDailyServiceChargeAndTipsDtoList.Where(x => x.Shifts == (int)WorkShifts.LunchShift);
+            var dinnerDailyServiceChargeAndTipsDtoList = currentDateDailyServiceChargeAndTipsDtoList.Where(x => x.Shifts == (int)WorkShifts.DinnerShift);
 
             // Create daily entry
             var dailyEntry = new DataItemOfWeekDaily(currentDate);
@@ -145,8 +147,7 @@ public partial class DataItem : ObservableObject
             // Every day and both shifts carry the employee's full tip point, whatever their
             // attendance that day.
             dailyEntry.Lunch.EmployeePts = employee.TipPoint;
-            // Show and WorkingHours come from the week-level record, so each day of the week
-            // repeats the same values.
+            // Show and WorkingHours come from the employee's record of this day.
             dailyEntry.Lunch.Show = lunchPunch?.Count ?? 0;
             dailyEntry.Lunch.WorkingHours = (decimal)(lunchPunch?.WorkingHours ?? 0);
             // These are the day's totals across all employees, not this employee's share. Sum over
@@ -155,6 +156,7 @@ public partial class DataItem : ObservableObject
             dailyEntry.Lunch.DailyShiftsTotalTips = lunchDailyServiceChargeAndTipsDtoList?.Sum(x => x.Tip) ?? 0;
             dailyEntry.Dinner.EmployeePts = employee.TipPoint;
             dailyEntry.Dinner.Show = dinnerPunch?.Count ?? 0;
+            dailyEntry.Dinner.WorkingHours = (decimal)(dinnerPunch?.WorkingHours ?? 0);
             dailyEntry.Dinner.DailyShiftsTotalServiceCharge = dinnerDailyServiceChargeAndTipsDtoList?.Sum(x => x.ServiceFee) ?? 0;
             dailyEntry.Dinner.DailyShiftsTotalTips = dinnerDailyServiceChargeAndTipsDtoList?.Sum(x => x.Tip) ?? 0;
 

@@ -15,9 +15,12 @@ namespace DraveLia.MyProjectName.Models.ServiceChargeAndTipsSheetReport
         private DateTime date;
 
         /// <summary>
-        /// Pts is computed from EmployeePts and WorkingHours, so a change to either must raise Pts.
+        /// Pts is computed from EmployeePts and WorkingHours, so a change to either must raise Pts,
+        /// and ServiceCharge and Tips, which read Pts.
         /// </summary>
         [NotifyPropertyChangedFor(nameof(Pts))]
+        [NotifyPropertyChangedFor(nameof(ServiceCharge))]
+        [NotifyPropertyChangedFor(nameof(Tips))]
         [ObservableProperty]
         private decimal employeePts;
 
@@ -25,6 +28,8 @@ namespace DraveLia.MyProjectName.Models.ServiceChargeAndTipsSheetReport
         private int show;
 
         [NotifyPropertyChangedFor(nameof(Pts))]
+        [NotifyPropertyChangedFor(nameof(ServiceCharge))]
+        [NotifyPropertyChangedFor(nameof(Tips))]
         [ObservableProperty]
         private decimal workingHours;
 

@@ -22,8 +22,9 @@ namespace DraveLia.MyProjectName.Models.ServiceChargeAndTipsSheetReport
             LocationId = locationId; // 设置当前店铺ID
 
             // Ordinal, case-sensitive substring match on Chinese, first or last name, or punch
-            // number. A null punch number becomes text first so the match doesn't throw.
-            SetFilter(item => item.Employee.ChineseName.Contains(FilterText) ||
+            // number. A null Chinese name or punch number becomes text first so the match doesn't
+            // throw.
+            SetFilter(item => (item.Employee.ChineseName ?? string.Empty).Contains(FilterText) ||
                               item.Employee.FirstName.Contains(FilterText) ||
                               item.Employee.LastName.Contains(FilterText) ||
                               (item.Employee.PunchId?.ToString() ?? string.Empty).Contains(FilterText));

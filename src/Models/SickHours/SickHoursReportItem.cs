@@ -6,6 +6,7 @@ using DraveLia.MyProjectName.SevenShift.Dtos;
 using System;
 using System.Globalization;
 using System.Linq;
+using Volo.Abp.Threading;
 
 namespace DraveLia.MyProjectName.Models.SickHours;
 
@@ -144,10 +145,11 @@ public partial class SickHoursReportItem(
     public decimal SickHoursWud
     {
         get => sickHoursWud;
-        // Only a real change sends a record, with Operation 1 and the new value. The call is not
-        // awaited, so the setter returns before the save completes.
+        // Only a real change sends a record, with Operation 1 and the new value. The setter waits
+        // for the save; if it fails, the stored value is put back.
         set
         {
+            var hrs = sickHoursWud;
             if (SetProperty(ref sickHoursWud, value))
             {
                 var dto = new SickHoursPayPeriodDto
@@ -160,7 +162,15 @@ public partial class SickHoursReportItem(
                     Operation = 1, // +
                     Hrs = sickHoursWud
                 };
-                _obtezaApp.CreateSickHoursPayPeriodAsync(dto);
+                try
+                {
+                    AsyncHelper.RunSync(() => _obtezaApp.CreateSickHoursPayPeriodAsync(dto));
+                }
+                catch (Exception ex)
+                {
+                    Serilog.Log.Error(ex, ex.Message);
+                    SetProperty(ref sickHoursWud, hrs);
+                }
                 // AvailableHours depends on this value but is not an observable field, so it is
                 // raised by hand.
                 OnPropertyChanged(nameof(AvailableHours));

@@ -17,11 +17,11 @@ public class SickHoursReportViewModel : EmployeeBaseViewModel<SickHoursReportIte
         CompanyId = companyId;
         LocationRefreshAndUploadCommand.Execute(CancellationToken.None);
         LocationId = locationId;
-        // Matches on Chinese, first or last name or punch id. A null punch id becomes an empty
-        // string so Contains does not throw.
+        // Matches on Chinese, first or last name or punch id. A null Chinese name or punch id
+        // becomes an empty string so Contains does not throw.
         SetFilter((SickHoursReportItem item) =>
         {
-            return item.Employee.ChineseName.Contains(FilterText) ||
+            return (item.Employee.ChineseName ?? string.Empty).Contains(FilterText) ||
                   item.Employee.FirstName.Contains(FilterText) ||
                   item.Employee.LastName.Contains(FilterText) ||
                   (item.Employee.PunchId?.ToString() ?? string.Empty).Contains(FilterText);

@@ -22,6 +22,7 @@ public partial class SickHoursYearBalanceItem(
         get => SickHoursYearBalance.Hrs;
         set
         {
+            var hrs = SickHoursYearBalance.Hrs;
             try
             {
                 // Writes straight into the DTO, so the uploaded object always holds the edited
@@ -34,6 +35,8 @@ public partial class SickHoursYearBalanceItem(
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, ex.Message);
+                // A failed upload puts the stored value back, so the edit does not show as saved.
+                SetProperty(SickHoursYearBalance.Hrs, hrs, SickHoursYearBalance, (u, n) => u.Hrs = n);
             }
         }
     }

@@ -18,7 +18,7 @@ public class SickHoursYearBalanceViewModel : EmployeeBaseViewModel<SickHoursYear
         Year = DateTime.Today.Year;
         SetFilter((SickHoursYearBalanceItem item) =>
         {
-            return item.Employee.ChineseName.Contains(FilterText) ||
+            return (item.Employee.ChineseName ?? string.Empty).Contains(FilterText) ||
                   item.Employee.FirstName.Contains(FilterText) ||
                   item.Employee.LastName.Contains(FilterText) ||
                   (item.Employee.PunchId?.ToString() ?? string.Empty).Contains(FilterText);

@@ -123,7 +123,7 @@ namespace DraveLia.MyProjectName.Models.TimeCardReport
             _departmentIds.AddRange(departmentIds);
             // DepartmentNames is appended to, not replaced, so calling Build again on the same
             // item adds the names a second time.
-            DepartmentNames += string.Join(",", departments.Where(x => _departmentIds.Contains(x.Id)).Select(x => x.Name).Distinct().ToList() ?? [Employee.Dep]);
+            DepartmentNames += string.Join(",", departments.Where(x => _departmentIds.Contains(x.Id)).Select(x => x.Name).Distinct().DefaultIfEmpty(Employee.Dep).ToList());
         }
 
         private void BuildWeek(string name, DateTime firstDateOfWeek, DateTime lastDateOfWeek, IList<EmployeeDailyTimePunchesOfDepartment> timePunches, decimal workPrice)

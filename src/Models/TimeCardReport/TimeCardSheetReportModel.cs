@@ -14,8 +14,8 @@ namespace DraveLia.MyProjectName.Models.TimeCardReport
 
             this.LocationRefreshAndUploadCommand.Execute(CancellationToken.None);
 
-            // Contains is case-sensitive, and a null name field would throw while filtering.
-            SetFilter(item => item.Employee.ChineseName.Contains(FilterText)
+            // Contains is case-sensitive; a null Chinese name or employee number matches as empty text.
+            SetFilter(item => (item.Employee.ChineseName ?? string.Empty).Contains(FilterText)
                 || item.Employee.FirstName.Contains(FilterText) 
                 || item.Employee.LastName.Contains(FilterText)
                 || (item.Employee.EmployeeId?.ToString()??string.Empty).Contains(FilterText));

@@ -51,7 +51,7 @@ namespace DraveLia.MyProjectName.Models.TimePunches
 
             // Only punches dated within the week are kept, sorted by date, so a day with several
             // entries resolves to its earliest one.
-            var timePunchsByWeek = _timePunchs.Where(x => x.Date.Date >= FirstDateOfWeek && x.Date <= LastDateOfWeek).OrderBy(x => x.Date).ToList();
+            var timePunchsByWeek = _timePunchs.Where(x => x.Date.Date >= FirstDateOfWeek && x.Date.Date <= LastDateOfWeek).OrderBy(x => x.Date).ToList();
 
             // Builds one daily entry per calendar day, both bounds included, so a Monday-to-Sunday
             // range gives 7 entries. If the first date is after the last, no entries are built and
