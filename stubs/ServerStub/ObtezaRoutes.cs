@@ -70,10 +70,13 @@ public static class ObtezaRoutes
         g.MapGet($"/{tips}/find-by-day-shifts", (HttpRequest r) => Find(s, r, tips, true, "companyId", "locationId", "year", "month", "day", "shifts"));
 
         // Sick hours: the create routes are spelled with dashes, the look-ups without (as the client calls them).
-        // A record a pay period replaces the one before for the same employee and period.
+        // Each pay period record is kept beside the ones before: a period's hours are the sum of its records.
         const string sick = "sickhours-payperiod", balance = "sickhours-yearbalance";
         g.MapPost("/sick-hours-pay-period", async (HttpRequest r) =>
-            Upload(s, await In(r, "companyId", "locationId", "employeeId", "year"), sick, null, "companyId", "locationId", "employeeId", "year", "payPeriod"));
+        {
+            var o = await In(r, "companyId", "locationId", "employeeId", "year");
+            return Locked(s, () => { Items(s, sick).Add(o); return Json(o.DeepClone()); });
+        });
         g.MapGet($"/{sick}/find-by-year", (HttpRequest r) => Find(s, r, sick, false, "companyId", "locationId", "year"));
 
         g.MapPost("/sick-hours-year-balance", async (HttpRequest r) =>

@@ -145,8 +145,9 @@ public partial class SickHoursReportItem(
     public decimal SickHoursWud
     {
         get => sickHoursWud;
-        // Only a real change sends a record, with Operation 1 and the new value. The setter waits
-        // for the save; if it fails, the stored value is put back.
+        // Only a real change sends a record, with Operation 1 and the change from the old value, as
+        // the period's records are summed when read. The setter waits for the save; if it fails,
+        // the stored value is put back.
         set
         {
             var hrs = sickHoursWud;
@@ -160,7 +161,7 @@ public partial class SickHoursReportItem(
                     Year = Year,
                     PayPeriod = Week,
                     Operation = 1, // +
-                    Hrs = sickHoursWud
+                    Hrs = sickHoursWud - hrs
                 };
                 try
                 {
