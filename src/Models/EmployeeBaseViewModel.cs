@@ -133,7 +133,7 @@ public partial class EmployeeBaseViewModel<T> : ObservableObject where T : class
             {
                 if (!value.HasValue)
                 {
-                    departmentId = null;
+                    SetProperty(ref departmentId, null);
                     EmployeeId = null;
                     Employees.Clear();
                     return;
@@ -414,7 +414,7 @@ public partial class EmployeeBaseViewModel<T> : ObservableObject where T : class
     protected void ShowError(Exception ex)
     {
         Log.Error(ex, ex.StackTrace ?? ex.Message);
-        MessageBox.Show(ex.StackTrace ?? ex.Message);
+        MessageBox.Show(ex.Message);
     }
 
     protected virtual async Task DoInitAsync(IProgress<string> progress, CancellationToken cancellationToken)

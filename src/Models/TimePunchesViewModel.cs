@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Messaging;
 using Obteza.TimeShifts.Organization;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
@@ -46,45 +47,55 @@ namespace DraveLia.MyProjectName.Models
         }
 
         /// <summary>
-        /// async void, so an exception thrown after an await is not returned to the caller.
+        /// async void, so an exception thrown after an await is not returned to the caller; the
+        /// catch below shows it instead.
         /// </summary>
         private async void QueryToolbarQueryEvent(object? sender, QueryToolbarViewModel.QueryToolbarArgs e)
         {
-            if (e.Location == null || e.Department == null) return;
-            // Roles are fetched once and cached for all later queries. A role added later shows as
-            // "not found" until a new view model is created.
-            if(_roles==null)
-                _roles=(await _sevenShiftApp.GetRolesList(_settings.CompanyId)).Data;
-            // Clears the grid before the fetch, so an empty or null result leaves it empty.
-            Data.Clear();
-            var timePunches = await _sevenShiftApp.GetListTimePunchesAsync(_settings.CompanyId, e.Location.Id, e.Department.Id);
-            if (timePunches != null && timePunches.Data.Any())
+            try
             {
-                string loadding = "not found";
-                foreach (var item in timePunches.Data)
+                if (e.Location == null || e.Department == null) return;
+                // Roles are fetched once and cached for all later queries. A role added later shows as
+                // "not found" until a new view model is created.
+                if(_roles==null)
+                    _roles=(await _sevenShiftApp.GetRolesList(_settings.CompanyId)).Data;
+                // Clears the grid before the fetch, so an empty or null result leaves it empty.
+                Data.Clear();
+                var timePunches = await _sevenShiftApp.GetListTimePunchesAsync(_settings.CompanyId, e.Location.Id, e.Department.Id);
+                if (timePunches != null && timePunches.Data.Any())
                 {
-                    // Users must be assigned before a query runs. Any id that cannot be matched
-                    // shows the "not found" text instead of dropping the row.
-                    var user = Users.FirstOrDefault(x=>x.Id==item.UserId)
-                        ??
-                        new() { LastName = loadding, FirstName = loadding };
-                    var role = _roles.FirstOrDefault(x => x.Id == item.RoleId)
-                        ?? new() { Name = loadding };
-
-                    var location = e.Locations.FirstOrDefault(x => x.Id == item.LocationId)
-                        ?? new() { Name = loadding };
-                    var department= e.Departments.FirstOrDefault(x => x.Id == item.DepartmentId)
-                        ?? new() { Name = loadding };
-                    Data.Add(new TimeClockingReportData()
+                    string loadding = "not found";
+                    foreach (var item in timePunches.Data)
                     {
-                        TimePunches=item,
-                        User=user,
-                        Role= role,
-                        Location=location,
-                        Department=department
-                    });
-                }
+                        // Users must be assigned before a query runs. Any id that cannot be matched
+                        // shows the "not found" text instead of dropping the row.
+                        var user = Users.FirstOrDefault(x=>x.Id==item.UserId)
+                            ??
+                            new() { LastName = loadding, FirstName = loadding };
+                        var role = _roles.FirstOrDefault(x => x.Id == item.RoleId)
+                            ?? new() { Name = loadding };
+
+                        var location = e.Locations.FirstOrDefault(x => x.Id == item.LocationId)
+                            ?? new() { Name = loadding };
+                        var department= e.Departments.FirstOrDefault(x => x.Id == item.DepartmentId)
+                            ?? new() { Name = loadding };
+                        Data.Add(new TimeClockingReportData()
+                        {
+                            TimePunches=item,
+                            User=user,
+                            Role= role,
+                            Location=location,
+                            Department=department
+                        });
+                    }
                 
+                }
+            }
+            catch (Exception ex)
+            {
+                // A failed request ends the query with its message in the main window's snackbar.
+                Serilog.Log.Error(ex, ex.Message);
+                WeakReferenceMessenger.Default.Send(new ViewModelMessage(ex.Message, "Done"));
             }
             await Task.CompletedTask;
         }

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.IO.Compression;
 using System.Text.Json.Nodes;
+using CommunityToolkit.Mvvm.Messaging;
 using DraveLia.MyProjectName.FastReport;
 using DraveLia.MyProjectName.Models;
 using DraveLia.MyProjectName.Models.UC;
@@ -47,6 +48,60 @@ public class PunchListTests(ServerFixture server)
         var row = rows.Single(x => x.TimePunches.Id == id);
         Assert.Equal(("Ana", "Server", "Obteza Bistro Downtown", "Front of House"), (row.User.FirstName, row.Role.Name, row.Location.Name, row.Department.Name));
         Assert.All(rows, x => Assert.Equal(FrontOfHouse, x.TimePunches.DepartmentId));
+    }
+
+    /// <summary>Job 24: a location picked while a department is chosen lists each of its employees once.</summary>
+    [Fact]
+    public async Task ALocationPickedWhileADepartmentIsChosenListsEachEmployeeOnce()
+    {
+        using var services = server.CreateServices();
+        var toolbar = services.GetRequiredService<QueryToolbarViewModel>();
+        await toolbar.LoadedCommand.ExecuteAsync(null);
+        Assert.True(await ServerFixture.UntilAsync(() => toolbar.Locations.Any(x => x.Id == Location) && toolbar.Users.Count == 5));
+
+        // Downtown and Front of House, then "All" locations: the company's five employees; three times over.
+        for (var i = 0; i < 3; i++)
+        {
+            toolbar.Location = toolbar.Locations.Single(x => x.Id == Location);
+            Assert.True(await ServerFixture.UntilAsync(() => toolbar.Departments.Any(x => x.Id == FrontOfHouse) && toolbar.Users.Count == 5));
+            toolbar.Department = toolbar.Departments.Single(x => x.Id == FrontOfHouse);
+            Assert.True(await ServerFixture.UntilAsync(() => toolbar.Users.Count == 3));
+
+            toolbar.Location = toolbar.Locations.First();
+            Assert.True(await ServerFixture.UntilAsync(() => toolbar.Users.Count >= 5));
+            await Task.Delay(500); // the user loads the pick started have ended
+            Assert.Equal(5, toolbar.Users.Count);
+        }
+    }
+
+    /// <summary>Job 24: a query the server does not answer ends in a message, not in an exception that stops the program.</summary>
+    [Fact]
+    public async Task AQueryTheServerDoesNotAnswerEndsInAMessage()
+    {
+        var down = new ServerFixture();
+        using var services = down.CreateServices();
+        var toolbar = services.GetRequiredService<QueryToolbarViewModel>();
+        var list = new TimePunchesViewModel(services, toolbar) { Users = [] };
+        try
+        {
+            await toolbar.LoadedCommand.ExecuteAsync(null);
+            Assert.True(await ServerFixture.UntilAsync(() => toolbar.Locations.Any(x => x.Id == Location)));
+            toolbar.Location = toolbar.Locations.Single(x => x.Id == Location);
+            Assert.True(await ServerFixture.UntilAsync(() => toolbar.Departments.Any(x => x.Id == FrontOfHouse)));
+            toolbar.Department = toolbar.Departments.Single(x => x.Id == FrontOfHouse);
+        }
+        finally
+        {
+            down.Dispose();
+        }
+        string shown = null;
+        WeakReferenceMessenger.Default.Register<ViewModelMessage>(this, (_, message) => shown = message.Message);
+
+        await toolbar.QueryCommand.ExecuteAsync(null);
+
+        Assert.True(await ServerFixture.UntilAsync(() => shown != null));
+        Assert.Empty(list.Data);
+        WeakReferenceMessenger.Default.Unregister<ViewModelMessage>(this);
     }
 
     /// <summary>Job 26: a clock-out edited in the grid is saved at the local time typed, on the punch's local day; the machine is on Pacific time here.</summary>

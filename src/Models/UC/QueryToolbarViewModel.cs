@@ -140,6 +140,8 @@ namespace DraveLia.MyProjectName.Models.UC
       {
          // A null response throws instead of leaving the list empty.
          var list7Shifties = await _sevenShiftApp.GetLocationsAsync(_settings7Shifts.CompanyId) ?? throw new BusinessException("访问7Shifts时发生错误,未请读取位置信息，请稍后重试。");
+         // A second load replaces the list, with its "All" entry, instead of appending to it.
+         Locations.Clear();
          foreach (var shifty in list7Shifties.Data)
          {
             var u = _objectMapper?.Map<RespLocationDto, LocationExtendDto>(shifty);
@@ -158,8 +160,9 @@ namespace DraveLia.MyProjectName.Models.UC
 
       private async Task GetDepartments()
       {
-         // Setting Department to null triggers another user load if a department was selected.
-         Department = null;
+         // The department is cleared without the Department setter's user load: the Location
+         // setter loads the new location's users itself.
+         SetProperty(ref department, null, nameof(Department));
          Departments.Clear();
          // Location is read at call time; it is the value just set by the Location setter.
          var departments = await _sevenShiftApp.GetDepartmentsAsync(_settings7Shifts.CompanyId, Location.Id); ;
