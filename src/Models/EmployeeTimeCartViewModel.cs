@@ -31,6 +31,7 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
     private IList<RespRoleDto>? _roles;
     private IList<DraveLia.MyProjectName.SevenShift.Dtos.Shift>? _shift;
     private TimePunchesBuilder _timePunchsBuilder;
+    private int _queries;
 
     public IList<EmployeeExtendDto> Users { get; set; }
 
@@ -86,6 +87,7 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
             {
                 return;
             }
+            var query = ++_queries;
 
             // Roles are fetched once and reused for every later query.
             if (_roles == null)
@@ -193,7 +195,8 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
                 var reportPayrollPeriod = await _timePunchsBuilder.GetWeekTimePunchesOfPayrollWeek(_settings.CompanyId,
                     _settings.LocationId, _queryToolbarArgs.SelectDate.CurrentYear.GetValueOrDefault(),
                     _queryToolbarArgs.SelectDate.CurrentWeek.GetValueOrDefault(), employees.AsQueryable(), null, CancellationToken.None);
-
+                // A later query has cleared the grid meanwhile and fills it itself.
+                if (query != _queries) return;
 
                 for (int i = 0; i < tempData.Count; i++)
                 {

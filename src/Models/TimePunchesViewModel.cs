@@ -30,6 +30,8 @@ namespace DraveLia.MyProjectName.Models
 
         private IList<RespRoleDto> _roles;
 
+        private int _queries;
+
         [ObservableProperty]
         private ObservableCollection<TimeClockingReportData> data=new();
 
@@ -55,6 +57,7 @@ namespace DraveLia.MyProjectName.Models
             try
             {
                 if (e.Location == null || e.Department == null) return;
+                var query = ++_queries;
                 // Roles are fetched once and cached for all later queries. A role added later shows as
                 // "not found" until a new view model is created.
                 if(_roles==null)
@@ -62,6 +65,8 @@ namespace DraveLia.MyProjectName.Models
                 // Clears the grid before the fetch, so an empty or null result leaves it empty.
                 Data.Clear();
                 var timePunches = await _sevenShiftApp.GetListTimePunchesAsync(_settings.CompanyId, e.Location.Id, e.Department.Id);
+                // A later query has cleared the grid meanwhile and fills it itself.
+                if (query != _queries) return;
                 if (timePunches != null && timePunches.Data.Any())
                 {
                     string loadding = "not found";
