@@ -9,12 +9,12 @@ namespace DraveLia.MyProjectName.SevenShift.Dtos
     public class UserWagesDtos
     {
         [JsonProperty("data")]
-        public Data2 Data { get; set; }
+        public WagesData Data { get; set; }
 
         [JsonProperty("object")]
         public string Object { get; set; }
 
-        public class Data2
+        public class WagesData
         {
             [JsonProperty("current_wages")]
             public CurrentWage[] CurrentWages { get; set; }
