@@ -500,9 +500,9 @@ namespace DraveLia.MyProjectName.SevenShift
             {
                 // When local search time is off, the window is the local calendar day of date
                 // converted to UTC. It is written without a Z.
-                var now = date.Date;
-                var utcStartTime = now.ToUniversalTime();
-                var utcEndTime = now.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime();
+                var day = date.Date;
+                var utcStartTime = day.ToUniversalTime();
+                var utcEndTime = day.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime();
 
                 starDate = $"{utcStartTime:yyyy-MM-ddTHH:mm:ss}";
                 endDate = $"{utcEndTime:yyyy-MM-ddTHH:mm:ss}";
