@@ -96,10 +96,9 @@ public class RespTimePunchDto
             // DateTime.Parse throws.
             if (string.IsNullOrEmpty(ClockedIn))
                 return "";
-            var tmp = DateTime.Parse(ClockedIn);
             // Displayed in local time, e.g. a stored "2024-05-01T13:30:00Z" shows as "09:30" on
             // a machine four hours behind UTC.
-            return tmp.ToString("HH:mm");
+            return DateTime.Parse(ClockedIn).ToString("HH:mm");
         }
         set
         {
@@ -121,8 +120,7 @@ public class RespTimePunchDto
         {
             if (string.IsNullOrEmpty(ClockedOut))
                 return "";
-            var tmp = DateTime.Parse(ClockedOut);
-            return tmp.ToString("HH:mm");
+            return DateTime.Parse(ClockedOut).ToString("HH:mm");
         }
         set
         {
