@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Obteza.TimeShifts;
 
 namespace DraveLia.MyProjectName.SevenShift.Dtos;
 
@@ -95,85 +96,85 @@ public class RespLocationDto
     /// 工作时间
     /// </summary>
     [JsonProperty("mon_hours_close")]
-    public string? MonHoursClose { get; set; } = "00:00:00";
+    public string? MonHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
 
     /// <summary>
     /// 周二工作时间
     /// </summary>
     [JsonProperty("tue_hours_close")]
-    public string? TueHoursClose { get; set; } = "00:00:00";
+    public string? TueHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
 
     /// <summary>
     /// 周三工作时间
     /// </summary>
     [JsonProperty("wed_hours_close")]
-    public string? WedHoursClose { get; set; } = "00:00:00";
+    public string? WedHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
 
     /// <summary>
     /// 周四工作时间
     /// </summary>
     [JsonProperty("thu_hours_close")]
-    public string? ThuHoursClose { get; set; } = "00:00:00";
+    public string? ThuHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
 
     /// <summary>
     /// 周五工作时间
     /// </summary>
     [JsonProperty("fri_hours_close")]
-    public string? FriHoursClose { get; set; } = "00:00:00";
+    public string? FriHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
 
     /// <summary>
     /// 周六工作时间
     /// </summary>
     [JsonProperty("sat_hours_close")]
-    public string? SatHoursClose { get; set; } = "00:00:00";
+    public string? SatHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
 
     /// <summary>
     /// 周日工作时间
     /// </summary>
     [JsonProperty("sun_hours_close")]
-    public string? SunHoursClose { get; set; } = "00:00:00";
+    public string? SunHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
 
     /// <summary>
     /// 周一工作时间
     /// </summary>
     [JsonProperty("mon_hours_open")]
-    public string? MonHoursOpen { get; set; } = "07:00:00";
+    public string? MonHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
 
     /// <summary>
     /// 周二工作时间
     /// </summary>
     [JsonProperty("tue_hours_open")]
-    public string? TueHoursOpen { get; set; } = "07:00:00";
+    public string? TueHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
 
     /// <summary>
     /// 周三工作时间
     /// </summary>
     [JsonProperty("wed_hours_open")]
-    public string? WedHoursOpen { get; set; } = "07:00:00";
+    public string? WedHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
 
     /// <summary>
     /// 周四工作时间
     /// </summary>
     [JsonProperty("thu_hours_open")]
-    public string? ThuHoursOpen { get; set; } = "07:00:00";
+    public string? ThuHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
 
     /// <summary>
     /// 周五工作时间
     /// </summary>
     [JsonProperty("fri_hours_open")]
-    public string? FriHoursOpen { get; set; } = "07:00:00";
+    public string? FriHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
 
     /// <summary>
     /// 周六工作时间
     /// </summary>
     [JsonProperty("sat_hours_open")]
-    public string? SatHoursOpen { get; set; } = "07:00:00";
+    public string? SatHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
 
     /// <summary>
     /// 周日工作时间
     /// </summary>
     [JsonProperty("sun_hours_open")]
-    public string? SunHoursOpen { get; set; } = "07:00:00";
+    public string? SunHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
 
     /// <summary>
     /// 周一是否关闭

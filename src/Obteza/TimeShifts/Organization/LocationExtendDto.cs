@@ -42,20 +42,20 @@ public class LocationExtendDto
     /// Hours are "HH:mm:ss" strings. The defaults are open at 07:00:00 and close at 00:00:00, with
     /// every day marked not closed.
     /// </summary>
-    public string MonHoursClose { get; set; } = "00:00:00";
-    public string TueHoursClose { get; set; } = "00:00:00";
-    public string WedHoursClose { get; set; } = "00:00:00";
-    public string ThuHoursClose { get; set; } = "00:00:00";
-    public string FriHoursClose { get; set; } = "00:00:00";
-    public string SatHoursClose { get; set; } = "00:00:00";
-    public string SunHoursClose { get; set; } = "00:00:00";
-    public string MonHoursOpen { get; set; } = "07:00:00";
-    public string TueHoursOpen { get; set; } = "07:00:00";
-    public string WedHoursOpen { get; set; } = "07:00:00";
-    public string ThuHoursOpen { get; set; } = "07:00:00";
-    public string FriHoursOpen { get; set; } = "07:00:00";
-    public string SatHoursOpen { get; set; } = "07:00:00";
-    public string SunHoursOpen { get; set; } = "07:00:00";
+    public string MonHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
+    public string TueHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
+    public string WedHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
+    public string ThuHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
+    public string FriHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
+    public string SatHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
+    public string SunHoursClose { get; set; } = TimeShiftsSharedConsts.HoursClose;
+    public string MonHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
+    public string TueHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
+    public string WedHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
+    public string ThuHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
+    public string FriHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
+    public string SatHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
+    public string SunHoursOpen { get; set; } = TimeShiftsSharedConsts.HoursOpen;
     public string Created { get; set; } = string.Empty;
     public string Modified { get; set; } = string.Empty;
     /// <summary>
