@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using Obteza.TimeShifts.Organization;
 using DraveLia.MyProjectName.ObtezaService.Dtos;
+using DraveLia.MyProjectName.Models;
 using DraveLia.MyProjectName.Models.TimePunches;
 
 namespace DraveLia.MyProjectName.SevenShift.Dtos
@@ -35,8 +36,8 @@ namespace DraveLia.MyProjectName.SevenShift.Dtos
         /// A start before 10:30 local time counts as neither lunch nor dinner. The counts use all
         /// Shifts, while the hour totals keep only starts within Gte to Lte.
         /// </summary>
-        public int LunchShiftsCount => Shifts.Count(x => x.Start.ToLocalTime().TimeOfDay.IsBetween(TimeSpan.Parse("10:30:00"), TimeSpan.Parse("16:30:00")));
-        public int DinnerShiftsCount => Shifts.Count(x => x.Start.ToLocalTime().TimeOfDay >= TimeSpan.Parse("16:30:00"));
+        public int LunchShiftsCount => Shifts.Count(x => x.Start.ToLocalTime().TimeOfDay.IsBetween(TimeSpan.Parse(ViewModelConst.LunchStartTime), TimeSpan.Parse(ViewModelConst.LunchEndTime)));
+        public int DinnerShiftsCount => Shifts.Count(x => x.Start.ToLocalTime().TimeOfDay >= TimeSpan.Parse(ViewModelConst.DinnerStartTime));
         public int ShiftsCount => LunchShiftsCount + DinnerShiftsCount;
         /// <summary>
         /// Each local day of Start sums its shifts and counts at most 8 hours. For example,
@@ -70,13 +71,13 @@ namespace DraveLia.MyProjectName.SevenShift.Dtos
             get
             {
                 return TimePunchesItems.Where(x =>
-                    x.ClockedInDateTime.ToLocalTime().TimeOfDay > TimeSpan.Parse("10:30:00")
-                    && x.ClockedInDateTime.ToLocalTime().TimeOfDay <= TimeSpan.Parse("16:30:00"));
+                    x.ClockedInDateTime.ToLocalTime().TimeOfDay > TimeSpan.Parse(ViewModelConst.LunchStartTime)
+                    && x.ClockedInDateTime.ToLocalTime().TimeOfDay <= TimeSpan.Parse(ViewModelConst.LunchEndTime));
             }
         }
         public IEnumerable<RespTimePunchDto>? TimePunchesItemsDinner
         {
-            get { return TimePunchesItems.Where(x=> x.ClockedInDateTime.ToLocalTime().TimeOfDay > TimeSpan.Parse("16:30:00")); }
+            get { return TimePunchesItems.Where(x=> x.ClockedInDateTime.ToLocalTime().TimeOfDay > TimeSpan.Parse(ViewModelConst.DinnerStartTime)); }
         }
 
         public double InOutLunchHours => TimePunchesItemsLunch.Sum(x => x.InOutHours);
