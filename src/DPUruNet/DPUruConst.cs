@@ -6,6 +6,6 @@ namespace DPUruNet
         /// <summary>
         /// Equals int.MaxValue, the largest value an int can hold.
         /// </summary>
-        public const int DPFJ_PROBABILITY_ONE = (int)0X7FFFFFFF;
+        public const int DPFJ_PROBABILITY_ONE = int.MaxValue;
     }
 }
