@@ -456,9 +456,9 @@ namespace DraveLia.MyProjectName.Models
             var lastPunch = timePunches.SelectMany(punch => punch.timePunches.Data).OrderBy(punch => punch.ClockedIn).LastOrDefault();
 
 
-            if (lastPunch != null && DateTimeOffset.TryParse(lastPunch.ClockedIn, out var res))
+            if (lastPunch != null && DateTimeOffset.TryParse(lastPunch.ClockedIn, out var clockedIn))
             {
-                var span = DateTime.UtcNow - res.ToUniversalTime();
+                var span = DateTime.UtcNow - clockedIn.ToUniversalTime();
                 // A punch whose clock-in is under 180 seconds old counts as a repeat and stops
                 // here before any action is built; clock-in times that fail to parse skip this
                 // check. Example: a clock-in at 09:00:00 UTC scanned again at 09:02:30 gives 150
@@ -486,9 +486,9 @@ namespace DraveLia.MyProjectName.Models
                 if (lastTimePunch.Breaks?.Any(x => x.Out is null) ?? false)
                 {
                     var lastBreakPunch = lastTimePunch.Breaks?.Where(x => x.Out is null).OrderBy(x => x.In).Last();
-                    if (lastBreakPunch != null && DateTimeOffset.TryParse(lastBreakPunch?.In, out var res4))
+                    if (lastBreakPunch != null && DateTimeOffset.TryParse(lastBreakPunch?.In, out var breakIn))
                     {
-                        var span = DateTime.UtcNow - res4.ToUniversalTime();
+                        var span = DateTime.UtcNow - breakIn.ToUniversalTime();
                         // A break under 180 seconds old is not ended, so the same scan cannot
                         // start and close a break. Over 900 seconds only adds a message and the
                         // break is still ended.
@@ -540,7 +540,7 @@ namespace DraveLia.MyProjectName.Models
 
             foreach (var role in assignments.Data.Roles)
             {
-                var tmp = new MyProjectName.Models.DPuruActionClockedInViewModel(_serviceProvider)
+                var actionClockedIn = new DPuruActionClockedInViewModel(_serviceProvider)
                 {
                     CompanyId = role.CompanyId,
                     LocationId = role.LocationId,
@@ -553,7 +553,7 @@ namespace DraveLia.MyProjectName.Models
                     PunchId = long.Parse(currentEmployoee?.PunchId ?? employeeId.ToString()),
                     EmployeeName = currentEmployoee?.FirstName + "," + currentEmployoee?.LastName
                 };
-                AvailableActions.Add(tmp);
+                AvailableActions.Add(actionClockedIn);
             }
         }
 
