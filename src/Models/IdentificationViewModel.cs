@@ -315,14 +315,12 @@ namespace DraveLia.MyProjectName.Models
                 previousControl?.Dispose();
                 if (_identificationControl.StartIdentification())
                 {
-                    var str = L["IdentificationViewModel:FingerprintDeviceStartedSuccessfully"];
-                    ShowInformation(str);
+                    ShowInformation(L["IdentificationViewModel:FingerprintDeviceStartedSuccessfully"]);
                     return;
                 }
                 else
                 {
-                    var str = L["IdentificationViewModel:FingerprintDeviceStartedFailed"];
-                    ShowInformation(str);
+                    ShowInformation(L["IdentificationViewModel:FingerprintDeviceStartedFailed"]);
                 }
             }
             catch (Exception ex)
