@@ -14,16 +14,16 @@ using Xunit;
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// The fingerprint kiosk (jobs 1, 4, 6): its data loaded from 7shifts into Obteza, the clock actions it
+/// The fingerprint kiosk: its data loaded from 7shifts into Obteza, the clock actions it
 /// sends, and its saved location. IdentificationViewModel names WindowsFormsHost in its constructor and
-/// in StartIdentificationAsync (job 3, left to reading), so these go through the classes it calls.
+/// in StartIdentificationAsync (left to reading), so these go through the classes it calls.
 /// </summary>
 [Collection(ServerCollection.Name)]
 public class KioskTests(ServerFixture server)
 {
     private const long Company = 1233;
 
-    /// <summary>Job 1: locations, departments and employees are read from 7shifts and stored on Obteza.</summary>
+    /// <summary>Locations, departments and employees are read from 7shifts and stored on Obteza.</summary>
     [Fact]
     public async Task TheKiosksDataIsReadFrom7shiftsAndStoredOnObteza()
     {
@@ -45,7 +45,7 @@ public class KioskTests(ServerFixture server)
     }
 
     /// <summary>
-    /// Job 4: clock in, begin a break, end it and clock out, each through the action the kiosk
+    /// Clock in, begin a break, end it and clock out, each through the action the kiosk
     /// builds, each seen on the punch on the server.
     /// </summary>
     [Fact]
@@ -96,7 +96,7 @@ public class KioskTests(ServerFixture server)
         Assert.Contains(punch.Breaks, x => x.In == openBreak.In);
     }
 
-    /// <summary>Job 6: the kiosk's location is written to Option7Shifts.json and read back at the next start.</summary>
+    /// <summary>The kiosk's location is written to Option7Shifts.json and read back at the next start.</summary>
     [Fact]
     public void TheKiosksLocationIsReadBackAtTheNextStart()
     {
@@ -125,7 +125,7 @@ public class KioskTests(ServerFixture server)
         }
     }
 
-    /// <summary>Jobs 1 and 4 rest on both logins: a refused 7shifts token, Obteza login or Obteza client secret makes the call throw.</summary>
+    /// <summary>The kiosk's data and clock actions rest on both logins: a refused 7shifts token, Obteza login or Obteza client secret makes the call throw.</summary>
     [Fact]
     public async Task ARefusedLoginThrows()
     {
