@@ -92,7 +92,7 @@ namespace DraveLia.MyProjectName.Models
          {
             try
             {
-               using var stepsToken = CancellationTokenSource.CreateLinkedTokenSource(token, CancellationTokenSource.Token);
+               using var stepsCancellation = CancellationTokenSource.CreateLinkedTokenSource(token, CancellationTokenSource.Token);
                // Steps run one after another in insertion order; the first exception stops the
                // remaining steps.
                foreach (var task in Tasks.Keys)
@@ -101,11 +101,11 @@ namespace DraveLia.MyProjectName.Models
                   taskStatus.IsIndeterminate = true;
                   // The command's own token is linked with CancellationTokenSource, so CancelAsync
                   // reaches running steps too.
-                  await task(ProgressReport, taskStatus, stepsToken.Token);
+                  await task(ProgressReport, taskStatus, stepsCancellation.Token);
                   taskStatus.IsIndeterminate = false;
                }
                // A cancelled run keeps the cancel text.
-               if (!stepsToken.IsCancellationRequested) Status = " 所有步骤完成。";
+               if (!stepsCancellation.IsCancellationRequested) Status = " 所有步骤完成。";
             }
             catch (Exception e)
             {
