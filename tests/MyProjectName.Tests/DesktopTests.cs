@@ -12,8 +12,8 @@ using Xunit;
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// The main window's board (jobs 7, 8, 11): the day's departments, employees and punches of a shift, an
-/// employee's card, and a punch deleted by hand. Punches added and edited by hand (jobs 9, 10) are left
+/// The main window's board: the day's departments, employees and punches of a shift, an
+/// employee's card, and a punch deleted by hand. Punches added and edited by hand are left
 /// to reading: their commands build the punch in the editor dialog, WPF.
 /// </summary>
 [Collection(ServerCollection.Name)]
@@ -21,7 +21,7 @@ public class DesktopTests(ServerFixture server)
 {
     private const long Company = 1233, Location = 5538, FrontOfHouse = 2612, BackOfHouse = 2613;
 
-    /// <summary>Job 7: the board lists each department's employees, with their punches of the chosen shift.</summary>
+    /// <summary>The board lists each department's employees, with their punches of the chosen shift.</summary>
     [Fact]
     public async Task TheBoardShowsTheDepartmentsEmployeesAndTheShiftsPunches()
     {
@@ -45,7 +45,7 @@ public class DesktopTests(ServerFixture server)
         Assert.DoesNotContain(dinner, ids);
     }
 
-    /// <summary>Job 7: a reload keeps the location the first load fell back to, where the settings name one that doesn't exist.</summary>
+    /// <summary>A reload keeps the location the first load fell back to, where the settings name one that doesn't exist.</summary>
     [Fact]
     public async Task AReloadKeepsTheBoardsLocation()
     {
@@ -61,7 +61,7 @@ public class DesktopTests(ServerFixture server)
         Assert.Equal(Location, main.Desktop.LocationId);
     }
 
-    /// <summary>Job 8: an employee's card loads the employee's roles and the day's punches of its department.</summary>
+    /// <summary>An employee's card loads the employee's roles and the day's punches of its department.</summary>
     [Fact]
     public async Task TheCardLoadsItsRolesAndTheDaysPunches()
     {
@@ -82,7 +82,7 @@ public class DesktopTests(ServerFixture server)
         Assert.DoesNotContain(card.TimePunches, x => x.Id == serverPunch);
     }
 
-    /// <summary>Job 11: a punch deleted by hand leaves the card; a missing punch cannot be edited or deleted.</summary>
+    /// <summary>A punch deleted by hand leaves the card; a missing punch cannot be edited or deleted.</summary>
     [Fact]
     public async Task ADeletedPunchLeavesTheCardAndCannotBeEditedOrDeletedAgain()
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// The punch lists and the 7shifts reports (jobs 24, 26-28). The time card grid (job 25) is left to
+/// The punch lists and the 7shifts reports. The time card grid is left to
 /// reading but for its scheduled hours: its query handler fills the columns of its WPF window.
 /// </summary>
 [Collection(ServerCollection.Name)]
@@ -25,7 +25,7 @@ public class PunchListTests(ServerFixture server)
     private const long Ana = 291719, Ben = 291720, Chen = 291721;
     private const long ServerRole = 40561, HostRole = 40562, CookRole = 40563;
 
-    /// <summary>Job 24: the toolbar's query lists the department's punches with their employee, role, location and department.</summary>
+    /// <summary>The toolbar's query lists the department's punches with their employee, role, location and department.</summary>
     [Fact]
     public async Task ThePunchListShowsTheDepartmentsPunchesWithTheirNames()
     {
@@ -50,7 +50,7 @@ public class PunchListTests(ServerFixture server)
         Assert.All(rows, x => Assert.Equal(FrontOfHouse, x.TimePunches.DepartmentId));
     }
 
-    /// <summary>Job 24: a location picked while a department is chosen lists each of its employees once.</summary>
+    /// <summary>A location picked while a department is chosen lists each of its employees once.</summary>
     [Fact]
     public async Task ALocationPickedWhileADepartmentIsChosenListsEachEmployeeOnce()
     {
@@ -74,7 +74,7 @@ public class PunchListTests(ServerFixture server)
         }
     }
 
-    /// <summary>Job 24: a query the server does not answer ends in a message, not in an exception that stops the program.</summary>
+    /// <summary>A query the server does not answer ends in a message, not in an exception that stops the program.</summary>
     [Fact]
     public async Task AQueryTheServerDoesNotAnswerEndsInAMessage()
     {
@@ -104,7 +104,7 @@ public class PunchListTests(ServerFixture server)
         WeakReferenceMessenger.Default.Unregister<ViewModelMessage>(this);
     }
 
-    /// <summary>Job 26: a clock-out edited in the grid is saved at the local time typed, on the punch's local day; the machine is on Pacific time here.</summary>
+    /// <summary>A clock-out edited in the grid is saved at the local time typed, on the punch's local day; the machine is on Pacific time here.</summary>
     [Fact]
     public async Task AClockOutTimeEditedInTheGridIsSavedAtTheLocalTimeTyped()
     {
@@ -137,7 +137,7 @@ public class PunchListTests(ServerFixture server)
         }
     }
 
-    /// <summary>Job 26: the grid's query with no employee picked brings every punch of the period, past the 200 of a page.</summary>
+    /// <summary>The grid's query with no employee picked brings every punch of the period, past the 200 of a page.</summary>
     [Fact]
     public async Task TheGridsQueryBringsEveryPunchOfThePeriod()
     {
@@ -155,7 +155,7 @@ public class PunchListTests(ServerFixture server)
         Assert.Equal(ids.Order(), punches.Data.Select(x => x.Id).Order());
     }
 
-    /// <summary>Job 26: a clock-out typed in the grid on an open punch closes it on its clock-in's day.</summary>
+    /// <summary>A clock-out typed in the grid on an open punch closes it on its clock-in's day.</summary>
     [Fact]
     public async Task AClockOutTimeTypedOnAnOpenPunchClosesIt()
     {
@@ -173,7 +173,7 @@ public class PunchListTests(ServerFixture server)
         Assert.True(await ServerFixture.UntilAsync(async () => (await Punch()).ClockedOut is { } o && DateTimeOffset.Parse(o) == new DateTime(2025, 3, 3, 15, 0, 0)));
     }
 
-    /// <summary>Job 26: a punch update the server refuses, a clock-out before the clock-in, throws.</summary>
+    /// <summary>A punch update the server refuses, a clock-out before the clock-in, throws.</summary>
     [Fact]
     public async Task ARefusedPunchUpdateThrows()
     {
@@ -187,7 +187,7 @@ public class PunchListTests(ServerFixture server)
         await Assert.ThrowsAsync<HttpRequestException>(() => sevenShifts.UpdateTimePunches(punch));
     }
 
-    /// <summary>Job 25: the time card grid's scheduled hours take each shift on its local day; the location and the machine are on Pacific time here.</summary>
+    /// <summary>The time card grid's scheduled hours take each shift on its local day; the location and the machine are on Pacific time here.</summary>
     [Fact]
     public async Task TheTimeCardGridsScheduledHoursTakeEachShiftOnItsLocalDay()
     {
@@ -220,7 +220,7 @@ public class PunchListTests(ServerFixture server)
         }
     }
 
-    /// <summary>Job 27: the hours and wages query reports the dates' hours and pay of each employee.</summary>
+    /// <summary>The hours and wages query reports the dates' hours and pay of each employee.</summary>
     [Fact]
     public async Task TheHoursAndWagesQueryReportsTheDatesHoursAndPay()
     {
@@ -241,7 +241,7 @@ public class PunchListTests(ServerFixture server)
         Assert.Equal(["Server"], ana.Roles.Select(x => x.RoleLabel));
     }
 
-    /// <summary>Job 27: the export saves the 7shifts spreadsheet (opening it needs a desktop shell, which this machine lacks).</summary>
+    /// <summary>The export saves the 7shifts spreadsheet (opening it needs a desktop shell, which this machine lacks).</summary>
     [Fact]
     public async Task TheHoursAndWagesExportIsSavedAsASpreadsheet()
     {
@@ -267,7 +267,7 @@ public class PunchListTests(ServerFixture server)
         }
     }
 
-    /// <summary>Job 28: the tips manager lists each employee's role with the lunch and dinner shifts of the dates.</summary>
+    /// <summary>The tips manager lists each employee's role with the lunch and dinner shifts of the dates.</summary>
     [Fact]
     public async Task TheTipsManagerListsEachRoleWithItsLunchAndDinnerShows()
     {

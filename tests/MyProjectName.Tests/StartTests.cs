@@ -10,7 +10,7 @@ using Xunit;
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// Job 29: the module's settings files are merged and bound, the texts resolve, and the services
+/// The module's settings files are merged and bound, the texts resolve, and the services
 /// reach the servers.
 /// </summary>
 [Collection(ServerCollection.Name)]
