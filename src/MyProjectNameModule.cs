@@ -36,12 +36,12 @@ namespace DraveLia.MyProjectName
             // the options at their defaults.
             Configure<Option7Shifts>(options =>
             {
-                configuration.Bind("Option7Shifts", options);
+                configuration.Bind(Option7Shifts.Position, options);
             });
 
             Configure<OptionObteza>(options =>
             {
-                configuration.Bind("OptionObteza", options);
+                configuration.Bind(OptionObteza.Position, options);
             });
 
             Configure<FastReportOptions>(options =>

@@ -8,10 +8,10 @@ public static class ShiftTimeFrameHelper
         // Clears any existing entries first, so calling this on a filled dictionary resets it to
         // the three defaults.
         shiftTimeFrame.Clear();
-        shiftTimeFrame.Add(WorkShifts.BreakfastShift, new ShiftTimeFrame("00:00:00", "10:30:00"));
-        shiftTimeFrame.Add(WorkShifts.LunchShift, new ShiftTimeFrame("10:30:00", "16:30:00"));
+        shiftTimeFrame.Add(WorkShifts.BreakfastShift, new ShiftTimeFrame(ViewModelConst.BreakfastStartTime, ViewModelConst.BreakfastEndTime));
+        shiftTimeFrame.Add(WorkShifts.LunchShift, new ShiftTimeFrame(ViewModelConst.LunchStartTime, ViewModelConst.LunchEndTime));
         // Dinner ends at 23:59:59, so these windows cover the whole day.
-        shiftTimeFrame.Add(WorkShifts.DinnerShift, new ShiftTimeFrame("16:30:00", "23:59:59"));
+        shiftTimeFrame.Add(WorkShifts.DinnerShift, new ShiftTimeFrame(ViewModelConst.DinnerStartTime, ViewModelConst.DinnerEndTime));
         return shiftTimeFrame;
     }
     public static Dictionary<WorkShifts, ShiftTimeFrame> Default(this Dictionary<WorkShifts, ShiftTimeFrame> dest, Dictionary<WorkShifts, ShiftTimeFrame> source)
