@@ -30,8 +30,7 @@ public partial class MainWindow : Window, IRecipient<ViewModelMessage>
         InitializeComponent();
         // GetService returns null if MainViewModel is not registered, and the cast in
         // OnContentRendered would then throw.
-        var dataContext = serviceProvider.GetService<MainViewModel>();
-        DataContext = dataContext;
+        DataContext = serviceProvider.GetService<MainViewModel>();
         WeakReferenceMessenger.Default.Register<ViewModelMessage>(this);
         Title = $"Time Card Ver: {Assembly.GetEntryAssembly()?.GetName().Version}";
     }

@@ -333,8 +333,7 @@ namespace DraveLia.MyProjectName.Models
                                     outTime = outTime.ToUniversalTime();
                                     outString = $"{outTime:yyyy-MM-ddTHH:mm:ss.fffZ}";
                                 }
-                                var b = new { paid = item.Paid, @in = inString, @out = outString };
-                                list.Add(b);
+                                list.Add(new { paid = item.Paid, @in = inString, @out = outString });
                             }
                             // Clock-in falls on Date; a clock-out earlier than the clock-in time
                             // ends a shift past midnight and falls on the next day.
@@ -422,8 +421,6 @@ namespace DraveLia.MyProjectName.Models
                     {
                         return;
                     }
-                    var date = DateOnly.FromDateTime(clockedIn.ToLocalTime().DateTime);
-
                     var clockInTimePunchDialog = new TimePunchEditorView();
                     TimePunchEditorViewModel viewModel = new TimePunchEditorViewModel(role)
                     {
@@ -493,8 +490,7 @@ namespace DraveLia.MyProjectName.Models
                                     outTime = outTime.ToUniversalTime();
                                     outString = $"{outTime:yyyy-MM-ddTHH:mm:ss.fffZ}";
                                 }
-                                var b = new { paid = item.Paid, @in = inString, @out = outString };
-                                list.Add(b);
+                                list.Add(new { paid = item.Paid, @in = inString, @out = outString });
                             }
                             var clockInTime = viewModel.Date.ToDateTime(viewModel.ClockInTime);
                             clockInTime = clockInTime.ToUniversalTime();

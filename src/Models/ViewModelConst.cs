@@ -32,13 +32,12 @@ public class ViewModelConst
     /// </summary>
     public static Dictionary<WorkShifts, ShiftTimeFrame> BuildShiftTimeFrame()
     {
-        var result = new Dictionary<WorkShifts, ShiftTimeFrame>()
+        return new Dictionary<WorkShifts, ShiftTimeFrame>()
         {
             { WorkShifts.BreakfastShift, new ShiftTimeFrame(BreakfastStartTime,BreakfastEndTime) },
             { WorkShifts.LunchShift, new ShiftTimeFrame(LunchStartTime,LunchEndTime) },
             { WorkShifts.DinnerShift, new ShiftTimeFrame(DinnerStartTime,DinnerEndTime) },
         };
-        return result;
     }
 
     /// <summary>

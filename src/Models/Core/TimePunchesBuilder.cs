@@ -73,7 +73,7 @@ namespace DraveLia.MyProjectName.Models.Core
         public async Task<IList<EmployeeDailyShiftsTimePunchs>> GetEmployeeDailyTimePunches(long companyId, long locationId, DateTime firstDateOfWeek, DateTime lastDateOfWeek, IProgress<string> progress, CancellationToken cancellationToken)
         {
             var list = await GetTimePunches(companyId, locationId, firstDateOfWeek, lastDateOfWeek, progress, cancellationToken);
-            var dailyTimePunch = list.GroupBy(x => new
+            return list.GroupBy(x => new
             {
                 x.TimePunch.CompanyId,
                 x.TimePunch.LocationId,
@@ -109,7 +109,6 @@ namespace DraveLia.MyProjectName.Models.Core
                     DinnerMealCount = g.Sum(x => x.DinnerMealCount),
                 };
             }).ToList() ?? [];
-            return dailyTimePunch;
         }
 
         public async Task<List<ReportPayPeriodViewModel>> GetWeekTimePunchesOfPayrollWeek(long companyId, long locationId, int year, int week, IQueryable<EmployeeViewModel> employees, IProgress<string> progress, CancellationToken cancellationToken)
@@ -169,7 +168,7 @@ namespace DraveLia.MyProjectName.Models.Core
             // Only punches of the requested shift are kept. Punches with no shift are dropped, so
             // the Other fields are always zero here and only the requested shift's fields can be
             // non-zero.
-            var dailyTimePunch = list.Where(x => x.WorkShift == workShifts).GroupBy(x => new
+            return list.Where(x => x.WorkShift == workShifts).GroupBy(x => new
             {
                 x.TimePunch.CompanyId,
                 x.TimePunch.LocationId,
@@ -208,7 +207,6 @@ namespace DraveLia.MyProjectName.Models.Core
                     Details = g.ToList(),
                 };
             }).ToList() ?? [];
-            return dailyTimePunch;
         }
 
         public async Task<IList<EmployeeDailyTimePunchesOfDepartment>> GetTimeCardReport(long companyId, long locationId, int year, int week, IProgress<string>? progress = null, CancellationToken cancellationToken = default)
@@ -221,7 +219,7 @@ namespace DraveLia.MyProjectName.Models.Core
             var list = await GetTimePunches(companyId, locationId, firstDateOfWeeik, lastDateOfWeek, progress, cancellationToken);
             // The grouping includes DepartmentId, so an employee who punched in two departments on
             // the same day gets two rows. The tier limits then apply to each row separately.
-            var dailyTimePunch = list.GroupBy(x => new
+            return list.GroupBy(x => new
             {
                 x.TimePunch.CompanyId,
                 x.TimePunch.LocationId,
@@ -258,8 +256,6 @@ namespace DraveLia.MyProjectName.Models.Core
                     Details = g.ToList(),
                 };
             }).ToList() ?? [];
-
-            return dailyTimePunch;
         }
 
         public async Task<Dictionary<string, Dictionary<WorkShifts, List<DailyShiftsTimePunch>>>> BuildWeeks(long companyId, long locationId, int year, int week, IProgress<string> progress, CancellationToken cancellationToken)

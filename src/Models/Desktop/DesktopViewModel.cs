@@ -389,7 +389,7 @@ public partial class DesktopViewModel : ObservableObject, ISingletonDependency
 
                 if (!employee.HasBeenScheduled)
                 {
-                    bool hasBeng = employee.ScheduledShifts.Any(x =>
+                    employee.HasBeenScheduled = employee.ScheduledShifts.Any(x =>
                     {
                         if (x.CompanyId == department.BaseModel.CompanyId &&
                             x.LocationId == department.BaseModel.LocationId &&
@@ -406,7 +406,6 @@ public partial class DesktopViewModel : ObservableObject, ISingletonDependency
 
                         return false;
                     });
-                    employee.HasBeenScheduled = hasBeng;
                 }
             }
         }
