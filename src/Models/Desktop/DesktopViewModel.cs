@@ -230,7 +230,7 @@ public partial class DesktopViewModel : ObservableObject, ISingletonDependency
             token.ThrowIfCancellationRequested();
             UserListAssignments.Clear();
             int maxDegreeOfParallelism = Environment.ProcessorCount * 2;
-            var p = new ParallelOptions()
+            var parallelOptions = new ParallelOptions()
             {
                 MaxDegreeOfParallelism = maxDegreeOfParallelism,
                 CancellationToken = token
@@ -239,13 +239,13 @@ public partial class DesktopViewModel : ObservableObject, ISingletonDependency
             // the shared collection are locked because ObservableCollection is not thread-safe.
             // The order of UserListAssignments then follows completion order, not the order of
             // Users.
-            await Parallel.ForAsync(0, Users.Count, p, async (i, s) =>
+            await Parallel.ForAsync(0, Users.Count, parallelOptions, async (i, cancellationToken) =>
             {
-                s.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
                 var user = Users[i];
                 var assignment = await _sevenShiftApp.GetUserListAssignments(CompanyId,
                                      user.Id,
-                                     s) ??
+                                     cancellationToken) ??
                                  throw new BusinessException(message: "访问7Shifts时发生错误,未请读取职员关系信息，请稍后重试。");
                 assignment.User = user.EmployeeExtendDto;
                 lock (UserListAssignments)
@@ -281,7 +281,7 @@ public partial class DesktopViewModel : ObservableObject, ISingletonDependency
     private async Task GetUserListAssignments(CancellationToken token = default)
     {
         //读取关系信息
-        var uploadResult = await _obtezaApp.FindRoleAssignmentByAsync(CompanyId, null, token);
+        var roleAssignments = await _obtezaApp.FindRoleAssignmentByAsync(CompanyId, null, token);
         UserListAssignments.Clear();
         foreach (var user in Users)
         {
@@ -289,12 +289,12 @@ public partial class DesktopViewModel : ObservableObject, ISingletonDependency
             // Every user gets an entry even when no role assignment matches, so
             // UserListAssignments always has one item per user, possibly with an empty Roles list.
             assignment.User = user.EmployeeExtendDto;
-            var temps = uploadResult.Where(x => x.EmployeeId == user.Id);
-            foreach (var temp in temps)
+            var userRoleAssignments = roleAssignments.Where(x => x.EmployeeId == user.Id);
+            foreach (var roleAssignment in userRoleAssignments)
             {
                 //abp获取对象然后赋值
-                var tempDto = _objectMapper.Map<EmployeeRoleAssignmentExtendDto, RespUserAssignmentRolesItem>(temp);
-                assignment.Data.Roles.Add(tempDto);
+                var role = _objectMapper.Map<EmployeeRoleAssignmentExtendDto, RespUserAssignmentRolesItem>(roleAssignment);
+                assignment.Data.Roles.Add(role);
             }
 
             UserListAssignments.Add(assignment);
@@ -472,10 +472,10 @@ public partial class DesktopViewModel : ObservableObject, ISingletonDependency
                 foreach (var item in details)
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    foreach (var x in item.Details)
+                    foreach (var detail in item.Details)
                     {
                         cancellationToken.ThrowIfCancellationRequested();
-                        emp.TimePunches.Add(new DesktopEmployeeTimePunchItemViewModel(x.TimePunch));
+                        emp.TimePunches.Add(new DesktopEmployeeTimePunchItemViewModel(detail.TimePunch));
                     }
                 }
             }
