@@ -139,13 +139,13 @@ namespace DraveLia.MyProjectName.Models.UC
       private async Task GetLocations()
       {
          // A null response throws instead of leaving the list empty.
-         var list7Shifties = await _sevenShiftApp.GetLocationsAsync(_settings7Shifts.CompanyId) ?? throw new BusinessException("访问7Shifts时发生错误,未请读取位置信息，请稍后重试。");
+         var respLocations = await _sevenShiftApp.GetLocationsAsync(_settings7Shifts.CompanyId) ?? throw new BusinessException("访问7Shifts时发生错误,未请读取位置信息，请稍后重试。");
          // A second load replaces the list, with its "All" entry, instead of appending to it.
          Locations.Clear();
-         foreach (var shifty in list7Shifties.Data)
+         foreach (var respLocation in respLocations.Data)
          {
-            var u = _objectMapper?.Map<RespLocationDto, LocationExtendDto>(shifty);
-            if (u != null)
+            var mappedLocation = _objectMapper?.Map<RespLocationDto, LocationExtendDto>(respLocation);
+            if (mappedLocation != null)
             {
                // An "All" entry is put first, and only once at least one location maps
                // successfully.
@@ -153,7 +153,7 @@ namespace DraveLia.MyProjectName.Models.UC
                {
                   locations.Add(new LocationExtendDto() { Name = "All" });
                }
-               locations.Add(u);
+               locations.Add(mappedLocation);
             }
          }
       }
@@ -165,13 +165,13 @@ namespace DraveLia.MyProjectName.Models.UC
          SetProperty(ref department, null, nameof(Department));
          Departments.Clear();
          // Location is read at call time; it is the value just set by the Location setter.
-         var departments = await _sevenShiftApp.GetDepartmentsAsync(_settings7Shifts.CompanyId, Location.Id); ;
+         var departments = await _sevenShiftApp.GetDepartmentsAsync(_settings7Shifts.CompanyId, Location.Id);
          if (departments != null)
          {
             foreach (var department in departments.Data)
             {
-               var u = _objectMapper?.Map<RespDepartmentDto, DepartmentExtendDto>(department);
-               if (u != null)
+               var mappedDepartment = _objectMapper?.Map<RespDepartmentDto, DepartmentExtendDto>(department);
+               if (mappedDepartment != null)
                {
                   // Same as locations: "All" is added first, and only when at least one department
                   // maps.
@@ -179,7 +179,7 @@ namespace DraveLia.MyProjectName.Models.UC
                   {
                      Departments.Add(new DepartmentExtendDto() { Name = "All" });
                   }
-                  Departments.Add(u);
+                  Departments.Add(mappedDepartment);
                }
             }
          }
