@@ -138,7 +138,7 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
                     // First throws when a punch belongs to a user missing from Users, which ends this
                     // handler through the catch below.
                     var user = Users.First(x => x.Id == userId);
-                    var datas = timePunches.Data.Where(x => x.UserId == userId);
+                    var userPunches = timePunches.Data.Where(x => x.UserId == userId);
 
                     var employeeData = new EmployeeTimeCartData()
                     {
@@ -151,31 +151,31 @@ public partial class EmployeeTimeCartViewModel : ObservableObject
                         },
                         Sun = new WeekData()
                         {
-                            TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Sunday)
+                            TimePunchesItems = userPunches.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Sunday)
                         },
                         Mon = new WeekData()
                         {
-                            TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Monday)
+                            TimePunchesItems = userPunches.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Monday)
                         },
                         Tue = new WeekData()
                         {
-                            TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Tuesday)
+                            TimePunchesItems = userPunches.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Tuesday)
                         },
                         Wed = new WeekData()
                         {
-                            TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Wednesday)
+                            TimePunchesItems = userPunches.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Wednesday)
                         },
                         Thu = new WeekData()
                         {
-                            TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Thursday)
+                            TimePunchesItems = userPunches.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Thursday)
                         },
                         Fri = new WeekData()
                         {
-                            TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Friday)
+                            TimePunchesItems = userPunches.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Friday)
                         },
                         Sat = new WeekData()
                         {
-                            TimePunchesItems = datas.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Saturday)
+                            TimePunchesItems = userPunches.Where(x => x.ClockedInDateTime.DayOfWeek == DayOfWeek.Saturday)
                         },
                     };
 

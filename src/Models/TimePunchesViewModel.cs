@@ -69,21 +69,21 @@ namespace DraveLia.MyProjectName.Models
                 if (query != _queries) return;
                 if (timePunches != null && timePunches.Data.Any())
                 {
-                    string loadding = "not found";
+                    string notFound = "not found";
                     foreach (var item in timePunches.Data)
                     {
                         // Users must be assigned before a query runs. Any id that cannot be matched
                         // shows the "not found" text instead of dropping the row.
                         var user = Users.FirstOrDefault(x=>x.Id==item.UserId)
                             ??
-                            new() { LastName = loadding, FirstName = loadding };
+                            new() { LastName = notFound, FirstName = notFound };
                         var role = _roles.FirstOrDefault(x => x.Id == item.RoleId)
-                            ?? new() { Name = loadding };
+                            ?? new() { Name = notFound };
 
                         var location = e.Locations.FirstOrDefault(x => x.Id == item.LocationId)
-                            ?? new() { Name = loadding };
+                            ?? new() { Name = notFound };
                         var department= e.Departments.FirstOrDefault(x => x.Id == item.DepartmentId)
-                            ?? new() { Name = loadding };
+                            ?? new() { Name = notFound };
                         Data.Add(new TimeClockingReportData()
                         {
                             TimePunches=item,

@@ -81,13 +81,13 @@ namespace DraveLia.MyProjectName.Models.Core
         }
         private WorkShifts? GetServiceChargeAndTipsShifts()
         {
-            if (DateTimeOffset.TryParse(TimePunch.ClockedIn, out var timeOfDay))
+            if (DateTimeOffset.TryParse(TimePunch.ClockedIn, out var clockedIn))
             {
-                TimeSpan localTimeOfDay = timeOfDay.ToLocalTime().TimeOfDay;
-                var timeSpan = TimeSpan.Parse(_optionWorkShifts[WorkShifts.DinnerShift].StartTime);
+                TimeSpan localTimeOfDay = clockedIn.ToLocalTime().TimeOfDay;
+                var dinnerStartTime = TimeSpan.Parse(_optionWorkShifts[WorkShifts.DinnerShift].StartTime);
                 // Strictly later than the dinner start counts as dinner. With a 16:00 start, a
                 // 16:00 clock-in is lunch and 16:01 is dinner.
-                if (localTimeOfDay > timeSpan)
+                if (localTimeOfDay > dinnerStartTime)
                 {
                     return WorkShifts.DinnerShift;
                 }
@@ -100,9 +100,9 @@ namespace DraveLia.MyProjectName.Models.Core
         }
         private void ComputeShiftsMealCount()
         {
-            if (DateTimeOffset.TryParse(TimePunch.ClockedIn, out var timeOfDay))
+            if (DateTimeOffset.TryParse(TimePunch.ClockedIn, out var clockedIn))
             {
-                TimeSpan localTimeOfDay = timeOfDay.ToLocalTime().TimeOfDay;
+                TimeSpan localTimeOfDay = clockedIn.ToLocalTime().TimeOfDay;
                 
                 // Counts start at zero and are set only here, once. Breakfast can add to lunch,
                 // but lunch and dinner never both apply. With breakfast at 07:00 and lunch at
