@@ -19,10 +19,10 @@ public partial class EditTimePunchesViewModel : ObservableObject
     private long userId;
 
     [ObservableProperty]
-    private ObservableCollection<GroupData> data = [];
+    private ObservableCollection<GroupData> firstWeek = [];
 
     [ObservableProperty]
-    private ObservableCollection<GroupData> data2 = [];
+    private ObservableCollection<GroupData> secondWeek = [];
 
     private readonly Service7ShiftApp _sevenShiftApp;
     private readonly Option7Shifts _settings7Shifts;
@@ -42,8 +42,8 @@ public partial class EditTimePunchesViewModel : ObservableObject
     private async void QueryToolbarQueryEvent(object sender, QueryToolbarViewModel.QueryToolbarArgs e)
     {
         var query = ++_queries;
-        Data.Clear();
-        Data2.Clear();
+        FirstWeek.Clear();
+        SecondWeek.Clear();
 
         // 选择了部门, location or department null表示还没有选择
         if (e.Location == null || e.Department == null) return;
@@ -62,8 +62,8 @@ public partial class EditTimePunchesViewModel : ObservableObject
         var clockIns = await _sevenShiftApp.GetListTimePunchesAsync(_settings7Shifts.CompanyId, e.Location.Id, e.Department.Id, 0, UserId, start, end, true, 200L, "clocked_in.desc");
         // A later query has cleared the grids meanwhile and fills them itself.
         if (query != _queries) return;
-        // The first seven days fill Data and the rest fill Data2, so a two-week period becomes one
-        // week per grid.
+        // The first seven days fill FirstWeek and the rest fill SecondWeek, so a two-week period
+        // becomes one week per grid.
         foreach (var day in e.SelectDate.AvailableDays.Take(7))
         {
             var clockIn = new GroupData
@@ -81,7 +81,7 @@ public partial class EditTimePunchesViewModel : ObservableObject
 
             // Blank rows get the service reference too, so every row can reach it.
             clockIn.List.ForEach(x => x.SevenShiftApp = _sevenShiftApp); //为每个list保存一个参考
-            Data.Add(clockIn);
+            FirstWeek.Add(clockIn);
         }
 
         foreach (var day in e.SelectDate.AvailableDays.Skip(7))
@@ -98,7 +98,7 @@ public partial class EditTimePunchesViewModel : ObservableObject
             }
 
             clockIn.List.ForEach(x => x.SevenShiftApp = _sevenShiftApp); //为每个list保存一个参考
-            Data2.Add(clockIn);
+            SecondWeek.Add(clockIn);
         }
 
         //第一次运行时load不会触发，先判断是否load过
