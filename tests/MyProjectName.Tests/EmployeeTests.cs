@@ -6,7 +6,7 @@ using Xunit;
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// The employees window (jobs 14, 15): the list and the payroll fields. The enrollment of fingerprints (job 16)
+/// The employees window: the list and the payroll fields. The enrollment of fingerprints
 /// is left to reading: CompleteEnrollmentAsync closes an EnrollmentWindow (WPF), so it cannot run here.
 /// </summary>
 [Collection(ServerCollection.Name)]
@@ -14,7 +14,7 @@ public class EmployeeTests(ServerFixture server)
 {
     private const long Company = 1233, Location = 5538, FrontOfHouse = 2612;
 
-    /// <summary>Job 14: the list opens on the location's first department, whose 7shifts users are stored on Obteza, listed and filtered.</summary>
+    /// <summary>The list opens on the location's first department, whose 7shifts users are stored on Obteza, listed and filtered.</summary>
     [Fact]
     public async Task TheListShowsTheFirstDepartmentsEmployeesStoredOnObteza()
     {
@@ -32,7 +32,7 @@ public class EmployeeTests(ServerFixture server)
         Assert.Equal([291720L], list.Data.Where(list.Filter).Select(x => x.Id));
     }
 
-    /// <summary>Job 15: a payroll field set on an employee is posted with upload-extend and found on Obteza.</summary>
+    /// <summary>A payroll field set on an employee is posted with upload-extend and found on Obteza.</summary>
     [Fact]
     public async Task APayrollFieldSetOnAnEmployeeIsStoredOnObteza()
     {
@@ -47,7 +47,7 @@ public class EmployeeTests(ServerFixture server)
         Assert.Equal((workPrice, tipPoint), (stored.WorkPrice, stored.TipPoint));
     }
 
-    /// <summary>Job 15: a birth date and a hire date set on an employee read back, and are stored as those dates with the next post.</summary>
+    /// <summary>A birth date and a hire date set on an employee read back, and are stored as those dates with the next post.</summary>
     [Fact]
     public async Task BirthAndHireDatesSetOnAnEmployeeAreStoredAsDates()
     {

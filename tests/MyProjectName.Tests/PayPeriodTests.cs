@@ -5,7 +5,7 @@ using Xunit;
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// Jobs 18-28 pick a pay year and period in the date selector; the reports find its days through
+/// The report windows pick a pay year and period in the date selector; the reports find its days through
 /// ReportWeekOfDate.
 /// </summary>
 public class PayPeriodTests

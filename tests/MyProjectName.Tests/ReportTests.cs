@@ -18,7 +18,7 @@ using TimeCardSheetItem = DraveLia.MyProjectName.Models.TimeCardReport.SheetItem
 namespace DraveLia.MyProjectName.Tests;
 
 /// <summary>
-/// A day's service charge and tips (job 12) and the reports (jobs 18-23): each report view model of
+/// A day's service charge and tips and the reports: each report view model of
 /// location 5538 refreshed as its window does it, for punches made in a past pay period of each
 /// test's own. The view models are subclassed only to leave out the view's filter (SetFilter calls
 /// CollectionViewSource, WPF); RefreshAsync runs DoRefreshAsync without the progress dialog.
@@ -30,7 +30,7 @@ public class ReportTests(ServerFixture server)
     private const long Ana = 291719, Ben = 291720, Chen = 291721, Dana = 291722, Eli = 291723;
     private const long ServerRole = 40561, HostRole = 40562, CookRole = 40563, DishwasherRole = 40564;
 
-    /// <summary>Job 12: the form opens blank for a new day and shift, checks its amounts, and reads back the day's record of its shift, kept with its pay year.</summary>
+    /// <summary>The form opens blank for a new day and shift, checks its amounts, and reads back the day's record of its shift, kept with its pay year.</summary>
     [Fact]
     public async Task TheTipsFormReadsBackItsDaysRecordOfItsPayYear()
     {
@@ -50,7 +50,7 @@ public class ReportTests(ServerFixture server)
     }
 
     /// <summary>
-    /// Jobs 18-23: a report opens on the pay period that holds today, and so does its date selector.
+    /// A report opens on the pay period that holds today, and so does its date selector.
     /// .ci/run runs it again on 22 December 2026, a day of the next year's first period.
     /// </summary>
     [Fact]
@@ -66,7 +66,7 @@ public class ReportTests(ServerFixture server)
         Assert.Contains(report.DateSelector.AvailableDays, x => x.Key == DateTime.Today);
     }
 
-    /// <summary>Job 18: the time card shows each day's punches and hours, split into regular and overtime, and pays them.</summary>
+    /// <summary>The time card shows each day's punches and hours, split into regular and overtime, and pays them.</summary>
     [Fact]
     public async Task TheTimeCardShowsEachDaysPunchesAndPaysItsHours()
     {
@@ -94,7 +94,7 @@ public class ReportTests(ServerFixture server)
         Assert.Equal(380m, sheet.TotalAmount);
     }
 
-    /// <summary>Job 18: the time card of period 26 of a 53-week pay year runs its second week to the period's last day.</summary>
+    /// <summary>The time card of period 26 of a 53-week pay year runs its second week to the period's last day.</summary>
     [Fact]
     public async Task TheTimeCardOfA21DayPeriodShowsItsThirdWeek()
     {
@@ -112,7 +112,7 @@ public class ReportTests(ServerFixture server)
         Assert.Equal((5m, 14, 4m, 9m), (sheet.Weeks[0].TotalHours, sheet.Weeks[1].Dailys.Count, sheet.Weeks[1].TotalHours, sheet.TotalHours));
     }
 
-    /// <summary>Job 19: with no department picked, the worksheet has a row per employee and department with the period's hours, to its last second.</summary>
+    /// <summary>With no department picked, the worksheet has a row per employee and department with the period's hours, to its last second.</summary>
     [Fact]
     public async Task ThePayrollWorksheetTotalsEachDepartmentsHoursOfThePeriod()
     {
@@ -134,7 +134,7 @@ public class ReportTests(ServerFixture server)
                 .Select(x => (x.DepartmentName, x.Hours, x.Regular, x.Ot15, x.Ot20, x.BreakfastCount, x.LunchCount, x.DinnerCount)));
     }
 
-    /// <summary>Job 20: the weekly report pools each shift's money and shares 75% of it by the employees' points.</summary>
+    /// <summary>The weekly report pools each shift's money and shares 75% of it by the employees' points.</summary>
     [Fact]
     public async Task TheWeeklyTipsReportPoolsEachShiftAndSharesItByPoints()
     {
@@ -162,7 +162,7 @@ public class ReportTests(ServerFixture server)
     }
 
     /// <summary>
-    /// Job 21: the tips sheet shares a day's pool among the staff who worked it, by their points, on a
+    /// The tips sheet shares a day's pool among the staff who worked it, by their points, on a
     /// December day of the next pay year; with one employee picked, that page stays as it was.
     /// </summary>
     [Fact]
@@ -193,7 +193,7 @@ public class ReportTests(ServerFixture server)
         Assert.Equal([(Ana, 22.50m, 37.50m)], report.Data.Select(x => (x.Employee.Id, x.ServiceCharge, x.Tips)));
     }
 
-    /// <summary>Job 22: the sick hours row earns an hour per 30 worked, carries last year's balance, and an edit of the hours used is posted.</summary>
+    /// <summary>The sick hours row earns an hour per 30 worked, carries last year's balance, and an edit of the hours used is posted.</summary>
     [Fact]
     public async Task TheSickHoursRowAddsUpAndAnEditOfTheHoursUsedIsPosted()
     {
@@ -224,7 +224,7 @@ public class ReportTests(ServerFixture server)
         }));
     }
 
-    /// <summary>Job 23: an employee without a balance gets a new one, and editing it posts it.</summary>
+    /// <summary>An employee without a balance gets a new one, and editing it posts it.</summary>
     [Fact]
     public async Task AnEditedSickHoursYearBalanceIsPosted()
     {
