@@ -15,7 +15,7 @@ public partial class SickHoursReportItem(
     ServiceObtezaApp obtezaApp,
     EmployeeExtendDto employee,
     RespListTimePunchesDto timePunches,
-    decimal hoursWorked) : ObservableObject
+    decimal sickHoursWud) : ObservableObject
 {
     /// <summary>
     /// Kept for the pay-period records the SickHoursWud setter sends.
@@ -72,9 +72,9 @@ public partial class SickHoursReportItem(
     {
         get
         {
-            var year = new DateTime(Year, 1, 1);
-            FirstDateOfWeek = year.ReportWeekOfDate().Where(x => x.Value.DoubleWeekId == Week).Min(x => x.Value.Date);
-            LastDateOfWeek = year.ReportWeekOfDate().Where(x => x.Value.DoubleWeekId == Week).Max(x => x.Value.Date);
+            var firstDayInYear = new DateTime(Year, 1, 1);
+            FirstDateOfWeek = firstDayInYear.ReportWeekOfDate().Where(x => x.Value.DoubleWeekId == Week).Min(x => x.Value.Date);
+            LastDateOfWeek = firstDayInYear.ReportWeekOfDate().Where(x => x.Value.DoubleWeekId == Week).Max(x => x.Value.Date);
             return $"{FirstDateOfWeek.Date.ToString("MM/dd/yy(ddd)", CultureInfo.InvariantCulture)} - {LastDateOfWeek.Date.ToString("MM/dd/yy(ddd)", CultureInfo.InvariantCulture)}";
         }
     }
@@ -103,7 +103,7 @@ public partial class SickHoursReportItem(
               {
                   if (x.Breaks != null && x.Breaks.Count > 0)
                   {
-                      var hours = x.Breaks.Sum(b =>
+                      var breakHours = x.Breaks.Sum(b =>
                       {
                           if (DateTimeOffset.TryParse(b.In, out DateTimeOffset breakIn) &&
                               DateTimeOffset.TryParse(b.Out, out DateTimeOffset breakOut))
@@ -115,7 +115,7 @@ public partial class SickHoursReportItem(
                               return decimal.Zero;
                           }
                       });
-                      return (decimal)(clockedOut - clockedIn).TotalHours - hours;
+                      return (decimal)(clockedOut - clockedIn).TotalHours - breakHours;
                   }
                   else
                   {
@@ -138,7 +138,7 @@ public partial class SickHoursReportItem(
     /// recorded for this pay period. A field initializer skips the setter, so nothing is uploaded
     /// on construction.
     /// </summary>
-    private decimal sickHoursWud = hoursWorked;
+    private decimal sickHoursWud = sickHoursWud;
     /// <summary>
     /// 已使用病假
     /// </summary>

@@ -57,7 +57,7 @@ public class SickHoursReportViewModel : EmployeeBaseViewModel<SickHoursReportIte
         // period.
         var from = new DateTime(Year, 1, 1).ReportWeekOfDate().Min(x => x.Value.Date).Date.ToString("yyyy-MM-ddT00:00:00");
         var to = LastDateOfWeek.Date.ToString("yyyy-MM-ddT23:59:59");
-        var sevenshift = await _sevenShiftApp.GetListTimePunchesAsync(CompanyId, LocationId.Value, from, to, true, 100, "clocked_in.desc", cancellationToken);
+        var timePunches = await _sevenShiftApp.GetListTimePunchesAsync(CompanyId, LocationId.Value, from, to, true, 100, "clocked_in.desc", cancellationToken);
 
         foreach (var employee in Employees)
         {
@@ -70,7 +70,7 @@ public class SickHoursReportViewModel : EmployeeBaseViewModel<SickHoursReportIte
             // The constructor's hours are the amounts recorded for exactly this pay period.
             // SickHoursWudTotal sums only the earlier pay periods of the same year, so the current
             // period is not counted twice.
-            Data.Add(new SickHoursReportItem(LocationId.Value, _obtezaApp, employee.EmployeeExtendDto, sevenshift, sickHoursPayPeriod.Where(x => x.CompanyId == employee.CompanyId && x.LocationId == LocationId && x.EmployeeId == employee.Id && x.Year == Year && x.PayPeriod == Week).Sum(x => x.Hrs))
+            Data.Add(new SickHoursReportItem(LocationId.Value, _obtezaApp, employee.EmployeeExtendDto, timePunches, sickHoursPayPeriod.Where(x => x.CompanyId == employee.CompanyId && x.LocationId == LocationId && x.EmployeeId == employee.Id && x.Year == Year && x.PayPeriod == Week).Sum(x => x.Hrs))
             {
                 Year = Year,
                 Week = Week,
