@@ -77,21 +77,21 @@ namespace DraveLia.MyProjectName.Models.TimePunches
             if (_timePunch == null)
                 return;
             // Rows are matched on the day, stored with its pay year. The time of day in Date is ignored.
-            var temp = dailyServiceChargeAndTipsList.Where(x => x.Year == this.Date.PayYear() && x.Month == this.Date.Month && x.Day == this.Date.Day);
+            var dayRecords = dailyServiceChargeAndTipsList.Where(x => x.Year == this.Date.PayYear() && x.Month == this.Date.Month && x.Day == this.Date.Day);
             // Shifts 0, 1 and 2 are breakfast, lunch and dinner. OtherShift never receives a
             // service charge, tips or points.
-            var breakfastSum = temp.Where(x => x.Shifts == 0);
-            var lunchSum = temp.Where(x => x.Shifts == 1);
-            var dinnerSum = temp.Where(x => x.Shifts == 2);
-            BreakfastShift.ServiceCharge = GetServiceCharge(dailyTotalPts, breakfastSum?.Sum(x => x.ServiceFee) ?? 0);
-            BreakfastShift.Tips = GetServiceCharge(dailyTotalPts, breakfastSum?.Sum(x => x.Tip) ?? 0);
+            var breakfastRecords = dayRecords.Where(x => x.Shifts == (int)WorkShifts.BreakfastShift);
+            var lunchRecords = dayRecords.Where(x => x.Shifts == (int)WorkShifts.LunchShift);
+            var dinnerRecords = dayRecords.Where(x => x.Shifts == (int)WorkShifts.DinnerShift);
+            BreakfastShift.ServiceCharge = GetServiceCharge(dailyTotalPts, breakfastRecords?.Sum(x => x.ServiceFee) ?? 0);
+            BreakfastShift.Tips = GetServiceCharge(dailyTotalPts, breakfastRecords?.Sum(x => x.Tip) ?? 0);
             // Shift points are set after that shift's shares and do not feed into them.
             BreakfastShift.Pts = GetPts(BreakfastShift.Hours, _employee.TipPoint);
-            LunchShift.ServiceCharge = GetServiceCharge(dailyTotalPts, lunchSum?.Sum(x => x.ServiceFee) ?? 0);
-            LunchShift.Tips = GetServiceCharge(dailyTotalPts, lunchSum?.Sum(x => x.Tip) ?? 0);
+            LunchShift.ServiceCharge = GetServiceCharge(dailyTotalPts, lunchRecords?.Sum(x => x.ServiceFee) ?? 0);
+            LunchShift.Tips = GetServiceCharge(dailyTotalPts, lunchRecords?.Sum(x => x.Tip) ?? 0);
             LunchShift.Pts = GetPts(LunchShift.Hours, _employee.TipPoint);
-            DinnerShift.ServiceCharge = GetServiceCharge(dailyTotalPts, dinnerSum?.Sum(x => x.ServiceFee) ?? 0);
-            DinnerShift.Tips = GetServiceCharge(dailyTotalPts, dinnerSum?.Sum(x => x.Tip) ?? 0);
+            DinnerShift.ServiceCharge = GetServiceCharge(dailyTotalPts, dinnerRecords?.Sum(x => x.ServiceFee) ?? 0);
+            DinnerShift.Tips = GetServiceCharge(dailyTotalPts, dinnerRecords?.Sum(x => x.Tip) ?? 0);
             DinnerShift.Pts = GetPts(DinnerShift.Hours, _employee.TipPoint);
             // The totals are computed from the shift view models, so no change notification is
             // generated for them and they must be raised here.
