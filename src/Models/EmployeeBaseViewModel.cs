@@ -649,7 +649,7 @@ public partial class EmployeeBaseViewModel<T> : ObservableObject where T : class
             // the last. If Week has no days in that table, Min and Max throw on the empty
             // sequence. The getter also sets FirstDateOfWeek and LastDateOfWeek, so reading
             // PayPeriod changes those two properties and raises their change notifications.
-            FirstDateOfWeek = FirstDateOfWeek =
+            FirstDateOfWeek =
                 firstDayInYear.ReportWeekOfDate().Where(x => x.Value.DoubleWeekId == Week).Select(x => x.Value.Date)
                     .Min();
             LastDateOfWeek =
