@@ -130,9 +130,9 @@ namespace DraveLia.MyProjectName.Models
             await obtezaApp.CreateDailyServiceChargeAndTipsAsync(data);
             // The dialog is closed only after the create call returns. An exception from the
             // create call leaves it open.
-            var property = "MyDialogHost";
-            if (DialogHost.IsDialogOpen(property))
-                DialogHost.Close(property);
+            var dialogIdentifier = "MyDialogHost";
+            if (DialogHost.IsDialogOpen(dialogIdentifier))
+                DialogHost.Close(dialogIdentifier);
         }
     }
 }
