@@ -120,13 +120,13 @@ namespace DraveLia.MyProjectName.Models
             foreach (KeyValuePair<int, string?> item in fmds)
             {
                 int key = item.Key;
-                string? xmlStr = item.Value;
+                string? fingerPrint = item.Value;
                 var fingerPrintDto = new EmployeeFingerPrintExtendDto
                 {
                     CompanyId = this.EmployeeExtendDto.CompanyId,
                     EmployeeId = this.EmployeeExtendDto.Id,
                     FingerPosition = key,
-                    FingerPrint = xmlStr
+                    FingerPrint = fingerPrint
                 };
                 // The service reference is assumed present here. Unlike UploadEmployee, there is
                 // no null check.
