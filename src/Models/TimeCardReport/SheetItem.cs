@@ -111,13 +111,9 @@ namespace DraveLia.MyProjectName.Models.TimeCardReport
             // on the page.
             var timeSheetTimePunches = timePunches.Where(x => x.LocationId == LocationId && x.EmployeeId == Employee.Id && x.Date >= firstDateOfWeek1.Date && x.Date <= lastDateOfWeek2.Date);
             var timeSheetDetails = timeSheetTimePunches.SelectMany(x => x.Details).ToList();
-            var breakfastMealCount = timeSheetDetails.Sum(x => x.BreakfastMealCount);
-            var lunchMealCount = timeSheetDetails.Sum(x => x.LunchMealCount);
-            var dinnerMealCount = timeSheetDetails.Sum(x => x.DinnerMealCount);
-
-            BreakfastMealCount = breakfastMealCount;
-            LunchMealCount = lunchMealCount;
-            DinnerMealCount = dinnerMealCount;
+            BreakfastMealCount = timeSheetDetails.Sum(x => x.BreakfastMealCount);
+            LunchMealCount = timeSheetDetails.Sum(x => x.LunchMealCount);
+            DinnerMealCount = timeSheetDetails.Sum(x => x.DinnerMealCount);
 
             var departmentIds = timeSheetTimePunches.Select(x => x.DepartmentId).Distinct().ToList();
             _departmentIds.AddRange(departmentIds);
