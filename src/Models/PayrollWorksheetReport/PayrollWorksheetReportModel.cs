@@ -59,7 +59,7 @@ public class PayrollWorksheetReportModel : EmployeeBaseViewModel<SheetItem>
         progress.Report("计算员工考勤数据...");
         // Punches are grouped per user, department and local calendar day of the clock-in, so a
         // shift that crosses midnight counts wholly toward the day it started.
-        var timePunchDto = dtos.Data
+        var dailyTotals = dtos.Data
             .GroupBy(s => new
             {
                 s.CompanyId,
@@ -137,7 +137,7 @@ public class PayrollWorksheetReportModel : EmployeeBaseViewModel<SheetItem>
 
         // Daily rows are summed into one row per user and department, so someone working two
         // departments gets two sheet lines.
-        var dailyTimePunchs = timePunchDto.GroupBy(s => new { s.CompanyId, s.LocationId, s.DepartmentId, s.UserId })
+        var departmentTotals = dailyTotals.GroupBy(s => new { s.CompanyId, s.LocationId, s.DepartmentId, s.UserId })
             .Select(g => new
             {
                 UserId = g.Key.UserId,
@@ -170,20 +170,20 @@ public class PayrollWorksheetReportModel : EmployeeBaseViewModel<SheetItem>
             cancellationToken.ThrowIfCancellationRequested();
             // No department picked (null, or 0) means no department filter. A punch user with no
             // matching entry in Employees never reaches Data.
-            foreach (var dailyRecord in dailyTimePunchs.Where(x => x.CompanyId == employee.CompanyId && x.UserId == employee.Id && (x.DepartmentId == DepartmentId || DepartmentId is null or 0)))
+            foreach (var departmentTotal in departmentTotals.Where(x => x.CompanyId == employee.CompanyId && x.UserId == employee.Id && (x.DepartmentId == DepartmentId || DepartmentId is null or 0)))
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
-                SheetItem item = new(_sevenShiftApp, dailyRecord.LocationId, Year, Week, employee.EmployeeExtendDto)
+                SheetItem item = new(_sevenShiftApp, departmentTotal.LocationId, Year, Week, employee.EmployeeExtendDto)
                 {
-                    DepartmentName = dailyRecord.Name,
-                    Hours = dailyRecord.Hours,
-                    Regular = dailyRecord.Regular,
-                    Ot15 = dailyRecord.Ot15,
-                    Ot20 = dailyRecord.Ot20,
-                    BreakfastCount = dailyRecord.BreakfastCount,
-                    LunchCount = dailyRecord.LunchCount,
-                    DinnerCount = dailyRecord.DinnerCount
+                    DepartmentName = departmentTotal.Name,
+                    Hours = departmentTotal.Hours,
+                    Regular = departmentTotal.Regular,
+                    Ot15 = departmentTotal.Ot15,
+                    Ot20 = departmentTotal.Ot20,
+                    BreakfastCount = departmentTotal.BreakfastCount,
+                    LunchCount = departmentTotal.LunchCount,
+                    DinnerCount = departmentTotal.DinnerCount
                 };
 
                 Data.Add(item);
