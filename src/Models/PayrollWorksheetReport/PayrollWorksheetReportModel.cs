@@ -105,9 +105,9 @@ public class PayrollWorksheetReportModel : EmployeeBaseViewModel<SheetItem>
                             return 0.00m; // 直接返回 decimal 类型
                         }
                     }),
-                    BreakfastCount = g.Count(x => DateTimeOffset.TryParse(x.ClockedIn, out var time) && time.ToLocalTime().TimeOfDay <= TimeSpan.Parse("10:30:00")),
-                    LunchCount = g.Count(x => DateTimeOffset.TryParse(x.ClockedIn, out var time) && time.ToLocalTime().TimeOfDay > TimeSpan.Parse("10:30:00") && time.ToLocalTime().TimeOfDay <= TimeSpan.Parse("16:30:00")),
-                    DinnerCount = g.Count(x => DateTimeOffset.TryParse(x.ClockedIn, out var time) && time.ToLocalTime().TimeOfDay > TimeSpan.Parse("16:30:00"))
+                    BreakfastCount = g.Count(x => DateTimeOffset.TryParse(x.ClockedIn, out var time) && time.ToLocalTime().TimeOfDay <= TimeSpan.Parse(ViewModelConst.BreakfastEndTime)),
+                    LunchCount = g.Count(x => DateTimeOffset.TryParse(x.ClockedIn, out var time) && time.ToLocalTime().TimeOfDay > TimeSpan.Parse(ViewModelConst.LunchStartTime) && time.ToLocalTime().TimeOfDay <= TimeSpan.Parse(ViewModelConst.LunchEndTime)),
+                    DinnerCount = g.Count(x => DateTimeOffset.TryParse(x.ClockedIn, out var time) && time.ToLocalTime().TimeOfDay > TimeSpan.Parse(ViewModelConst.DinnerStartTime))
                 };
             }).Join(Departments,
                 u => new { u.Key.CompanyId, u.Key.LocationId, u.Key.DepartmentId },
