@@ -72,8 +72,8 @@ public class RespTimePunchDto
         {
             // TryParse ignores failure, so a null, empty or malformed value yields
             // DateTime.MinValue instead of throwing.
-            DateTime.TryParse(ClockedIn, out var tmpDT);
-            return tmpDT;
+            DateTime.TryParse(ClockedIn, out var clockedIn);
+            return clockedIn;
         }
     }
 
@@ -82,8 +82,8 @@ public class RespTimePunchDto
     { 
         get
         {
-            DateTime.TryParse(ClockedOut, out var tmpDT);
-            return tmpDT;
+            DateTime.TryParse(ClockedOut, out var clockedOut);
+            return clockedOut;
         }
     }
 
@@ -107,8 +107,8 @@ public class RespTimePunchDto
             // Takes the local date of the current clock-in and puts the local time value, which
             // must be "HH:mm", on it, with the local offset of that time; the new text is then
             // sent to the service straight away.
-            var tmp = DateTime.Parse(ClockedIn).Date.Add(TimeSpan.Parse(value));
-            ClockedIn = tmp.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture);
+            var clockedIn = DateTime.Parse(ClockedIn).Date.Add(TimeSpan.Parse(value));
+            ClockedIn = clockedIn.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture);
             SevenShiftApp.UpdateTimePunches(this);
         }
     }
@@ -127,8 +127,8 @@ public class RespTimePunchDto
             if (string.IsNullOrEmpty(value))
                 return;
             // An open punch has no clock-out yet, so the clock-in's local date is taken.
-            var tmp = DateTime.Parse(string.IsNullOrEmpty(ClockedOut) ? ClockedIn : ClockedOut).Date.Add(TimeSpan.Parse(value));
-            ClockedOut = tmp.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture);
+            var clockedOut = DateTime.Parse(string.IsNullOrEmpty(ClockedOut) ? ClockedIn : ClockedOut).Date.Add(TimeSpan.Parse(value));
+            ClockedOut = clockedOut.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture);
             SevenShiftApp.UpdateTimePunches(this);
         }
     }
